@@ -1,0 +1,6 @@
+namespace SponsorPay 
+{
+	/// <summary>Represents a function, that will be called as a response to a Brand Engage request that has failed</summary>
+	/// <param name="message">The error message</param>
+	public delegate void BrandEngageRequestErrorReceivedHandler (string message);
+}

@@ -1,0 +1,55 @@
+using System;
+
+using dortelor.tech;
+
+using SportsData.Util;
+
+namespace SportsData
+{
+    public static class Energy
+    {
+		/// <summary>
+		/// energyChangeType is matched as an exact string. Unknown values only log and leave energy
+		/// unchanged.
+		/// </summary>
+		public static void ProvisionEnergy(ApiParams apiParams, GameStateData gameState, EnergyType type, string energyChangeType)
+        {
+            // Re-reads the user document on each call instead of holding one EnergyData across the
+            // steps.
+            Func<EnergyData> getEnergyDataByType = () =>
+            {
+                return gameState.GetDocument<UserData>(apiParams).GetEnergyByType(type);
+            };
+
+            switch (energyChangeType)
+            {
+                case "GameEnergy_Refill":
+                case "EventEnergy_Refill":
+				case "EnergyRefill":
+                    {
+                        int max = getEnergyDataByType().GetEnergyMaxValue(apiParams.tuning);
+                        // Sets the level to current plus max, so a refill adds a full bar on top
+                        // of what remains. For example, 3 remaining with a max of 10 gives 13.
+                        int deltaToMax = getEnergyDataByType().GetCurrentEnergyData(apiParams.tuning, apiParams.time).energyLevel;
+                        getEnergyDataByType().SetEnergyLevel(gameState._id, apiParams, deltaToMax + max, apiParams.time);
+                        break;
+                    }
+				case "EnergyIncrement":
+				{
+					getEnergyDataByType().IncrementEnergyLevel(gameState._id, apiParams, 1, apiParams.time);
+                    break;
+                }
+				case "EnergyDecrement":
+				{
+					getEnergyDataByType().DecrementEnergyLevel(gameState._id, apiParams, 1, apiParams.time);
+                    break;
+                }
+                default:
+                    {
+                        Debug.Log("No implemenation yet for Energy Change Type: " + energyChangeType);
+                        break;
+                    }
+            }
+        }
+    }
+}
