@@ -17,7 +17,7 @@ namespace BestHTTP
         /// <summary>
         /// Time allowed for one request, as the library's default request timeout.
         /// </summary>
-        public static TimeSpan RequestTimeout = TimeSpan.FromSeconds(60);
+        private static readonly TimeSpan RequestTimeout = TimeSpan.FromSeconds(60);
 
         private static readonly ConcurrentQueue<HTTPRequest> finished = new ConcurrentQueue<HTTPRequest>();
         private static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();

@@ -5,7 +5,7 @@ namespace BestHTTP
 {
     public class HTTPProxy
     {
-        public Uri Address { get; private set; }
+        internal Uri Address { get; private set; }
 
         public HTTPProxy(Uri address)
         {

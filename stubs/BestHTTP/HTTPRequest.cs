@@ -14,9 +14,10 @@ namespace BestHTTP
     public class HTTPRequest
     {
         public Uri Uri { get; private set; }
-        public HTTPMethods MethodType { get; private set; }
-        public bool IsKeepAlive { get; private set; }
-        public OnRequestFinishedDelegate Callback { get; set; }
+        private readonly HTTPMethods methodType;
+        private readonly bool isKeepAlive;
+        private readonly OnRequestFinishedDelegate callback;
+        private HTTPResponse response;
 
         public HTTPProxy Proxy { get; set; }
         public byte[] RawData { get; set; }
@@ -26,15 +27,14 @@ namespace BestHTTP
         /// </summary>
         public bool DisableRetry { get; set; }
 
-        public HTTPResponse Response { get; private set; }
         public Exception Exception { get; private set; }
 
         public HTTPRequest(Uri uri, HTTPMethods methodType, bool isKeepAlive, OnRequestFinishedDelegate callback)
         {
             Uri = uri;
-            MethodType = methodType;
-            IsKeepAlive = isKeepAlive;
-            Callback = callback;
+            this.methodType = methodType;
+            this.isKeepAlive = isKeepAlive;
+            this.callback = callback;
             // A POST is not resent unless the caller turns retry on.
             DisableRetry = true;
         }
@@ -56,7 +56,7 @@ namespace BestHTTP
                     using (var answer = await HTTPManager.GetClient(Proxy).SendAsync(message).ConfigureAwait(false))
                     {
                         byte[] body = await answer.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                        Response = new HTTPResponse((int)answer.StatusCode, body);
+                        response = new HTTPResponse((int)answer.StatusCode, body);
                         Exception = null;
                     }
                     break;
@@ -77,17 +77,17 @@ namespace BestHTTP
 
         private HttpRequestMessage BuildMessage()
         {
-            var message = new HttpRequestMessage(HttpMethod.Post, Uri);
-            message.Headers.ConnectionClose = !IsKeepAlive;
+            var message = new HttpRequestMessage(new HttpMethod(methodType.ToString().ToUpperInvariant()), Uri);
+            message.Headers.ConnectionClose = !isKeepAlive;
             message.Content = new ByteArrayContent(RawData ?? new byte[0]);
             return message;
         }
 
         internal void CallCallback()
         {
-            if (Callback != null)
+            if (callback != null)
             {
-                Callback(this, Response);
+                callback(this, response);
             }
         }
     }

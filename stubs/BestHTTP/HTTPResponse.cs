@@ -7,14 +7,14 @@ namespace BestHTTP
     {
         public int StatusCode { get; private set; }
 
-        public byte[] Data { get; private set; }
+        private readonly byte[] data;
 
         private string dataAsText;
 
         internal HTTPResponse(int statusCode, byte[] data)
         {
             StatusCode = statusCode;
-            Data = data;
+            this.data = data;
         }
 
         /// <summary>
@@ -24,9 +24,9 @@ namespace BestHTTP
         {
             get
             {
-                if (dataAsText == null && Data != null)
+                if (dataAsText == null && data != null)
                 {
-                    dataAsText = Encoding.UTF8.GetString(Data);
+                    dataAsText = Encoding.UTF8.GetString(data);
                 }
                 return dataAsText;
             }
