@@ -1,0 +1,141 @@
+// Stand-in for the Unity engine: the host's part. The engine's player loop becomes one call,
+// Host.Step, which the example and the tests call to advance a frame; the other members set what
+// the engine would read from the device (keys, axes, mouse, touches, IMGUI presses, screen
+// size, platform) and register the assets Resources.Load returns. Game code never calls Host.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Host
+    {
+        private sealed class PendingDestroy
+        {
+            public Object target;
+            public float time;
+        }
+
+        private static readonly List<PendingDestroy> s_PendingDestroy = new List<PendingDestroy>();
+
+        /// <summary>
+        /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), then Start
+        /// (before a script's first Update), Update, due Invoke calls, coroutines, LateUpdate,
+        /// pending Destroy calls, OnGUI and WaitForEndOfFrame coroutines run, in the engine's order.
+        /// </summary>
+        public static void Step(float deltaTime = 1f / 60f)
+        {
+            FlushDestroys();
+            Time.BeginFrame(deltaTime);
+            Input.BeginFrame();
+
+            RunStarts();
+            foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
+            {
+                if (mb.m_Started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
+            }
+            Scheduler.RunInvokes();
+            Scheduler.RunCoroutines();
+            foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
+            {
+                if (mb.m_Started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
+            }
+            FlushDestroys();
+
+            GUI.BeginFrame();
+            foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
+            {
+                if (mb.m_Started && mb.isActiveAndEnabled && Messages.FindMessage(mb.GetType(), "OnGUI") != null)
+                {
+                    GUI.changed = false;
+                    Messages.Call(mb, "OnGUI");
+                }
+            }
+            GUI.EndFrame();
+
+            Scheduler.RunEndOfFrame();
+            FlushDestroys();
+            Input.EndFrame();
+        }
+
+        private static void RunStarts()
+        {
+            bool any = true;
+            while (any)
+            {
+                any = false;
+                foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
+                {
+                    if (mb.m_Started || !mb.m_Awakened || !mb.isActiveAndEnabled) continue;
+                    mb.m_Started = true;
+                    any = true;
+                    IEnumerator routine = Messages.Call(mb, "Start") as IEnumerator;
+                    if (routine != null && mb.isActiveAndEnabled) mb.StartCoroutine(routine);
+                }
+            }
+        }
+
+        internal static void ScheduleDestroy(Object target, float delay)
+        {
+            s_PendingDestroy.Add(new PendingDestroy { target = target, time = Time.time + delay });
+        }
+
+        private static void FlushDestroys()
+        {
+            foreach (PendingDestroy p in s_PendingDestroy.ToArray())
+            {
+                if (Time.time < p.time) continue;
+                s_PendingDestroy.Remove(p);
+                if (!Object.IsNull(p.target)) p.target.DestroyNow();
+            }
+        }
+
+        // ---- input the engine would read from the device ----
+
+        /// <summary>Holds a key down (true) or releases it (false) from the next frame on.</summary>
+        public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
+
+        /// <summary>Sets the value Input.GetAxis/GetAxisRaw return for an axis name.</summary>
+        public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
+
+        /// <summary>Holds a named virtual button (Input.GetButton) down or releases it.</summary>
+        public static void SetButton(string buttonName, bool down) { Input.SetButton(buttonName, down); }
+
+        /// <summary>Holds a mouse button (0 left, 1 right, 2 middle) down or releases it.</summary>
+        public static void SetMouseButton(int button, bool down) { Input.SetMouseButton(button, down); }
+
+        public static void SetMousePosition(Vector3 position) { Input.SetMousePosition(position); }
+
+        /// <summary>The touches Input.touches/GetTouch report until changed; none clears them.</summary>
+        public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
+
+        /// <summary>
+        /// Presses the IMGUI control with this text during the next frame's OnGUI: GUI.Button
+        /// returns true, GUI.Toggle flips, GUI.Toolbar returns that entry's index.
+        /// </summary>
+        public static void PressGUIButton(string text) { GUI.Press(text); }
+
+        /// <summary>Text that the next GUI.TextField drawn during OnGUI returns.</summary>
+        public static void TypeGUIText(string text) { GUI.Type(text); }
+
+        public static void SetScreenSize(int width, int height) { Screen.SetSize(width, height); }
+
+        public static void SetPlatform(RuntimePlatform platform) { Application.s_Platform = platform; }
+
+        /// <summary>
+        /// Makes Resources.Load(path) return the asset. A GameObject becomes a prefab: it and its
+        /// children stay inactive and get no messages; Instantiate makes live copies.
+        /// </summary>
+        public static void RegisterResource(string path, Object asset)
+        {
+            GameObject go = asset as GameObject;
+            if (go != null)
+            {
+                bool wasActive = go.activeInHierarchy;
+                go.m_IsAsset = true;
+                if (wasActive) Messages.ActivationChanged(go, false);
+            }
+            Resources.s_Registered[path] = asset;
+        }
+    }
+}

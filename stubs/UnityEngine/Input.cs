@@ -1,0 +1,182 @@
+// Stand-in for the Unity engine: Input. It returns what the host part set through Host
+// (keys, axes, buttons, mouse, touches); Down/Up are true for the frame in which a state changed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<string> s_Held = new HashSet<string>();
+        private static readonly HashSet<string> s_HeldLastFrame = new HashSet<string>();
+        private static readonly HashSet<string> s_HeldThisFrame = new HashSet<string>();
+        private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+        private static Touch[] s_Touches = new Touch[0];
+
+        public static Vector3 mousePosition { get; private set; }
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool anyKey { get { return s_HeldThisFrame.Count > 0; } }
+        public static bool anyKeyDown { get { foreach (string k in s_HeldThisFrame) if (!s_HeldLastFrame.Contains(k)) return true; return false; } }
+
+        private static string Key(KeyCode key) { return "key:" + key; }
+        private static string Button(string name) { return "button:" + name; }
+        private static string Mouse(int button) { return "mouse:" + button; }
+
+        private static bool Held(string id) { return s_HeldThisFrame.Contains(id); }
+        private static bool Down(string id) { return s_HeldThisFrame.Contains(id) && !s_HeldLastFrame.Contains(id); }
+        private static bool Up(string id) { return !s_HeldThisFrame.Contains(id) && s_HeldLastFrame.Contains(id); }
+
+        public static bool GetKey(KeyCode key) { return Held(Key(key)); }
+        public static bool GetKeyDown(KeyCode key) { return Down(Key(key)); }
+        public static bool GetKeyUp(KeyCode key) { return Up(Key(key)); }
+        public static bool GetButton(string buttonName) { return Held(Button(buttonName)); }
+        public static bool GetButtonDown(string buttonName) { return Down(Button(buttonName)); }
+        public static bool GetButtonUp(string buttonName) { return Up(Button(buttonName)); }
+        public static bool GetMouseButton(int button) { return Held(Mouse(button)); }
+        public static bool GetMouseButtonDown(int button) { return Down(Mouse(button)); }
+        public static bool GetMouseButtonUp(int button) { return Up(Mouse(button)); }
+
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return s_Axes.TryGetValue(axisName, out value) ? value : 0f;
+        }
+
+        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+
+        public static int touchCount { get { return s_Touches.Length; } }
+        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
+        public static Touch GetTouch(int index) { return s_Touches[index]; }
+
+        internal static void SetKey(KeyCode key, bool down) { Set(Key(key), down); }
+        internal static void SetButton(string name, bool down) { Set(Button(name), down); }
+        internal static void SetMouseButton(int button, bool down) { Set(Mouse(button), down); }
+        internal static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
+        internal static void SetMousePosition(Vector3 position) { mousePosition = position; }
+        internal static void SetTouches(Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
+
+        private static void Set(string id, bool down)
+        {
+            if (down) s_Held.Add(id);
+            else s_Held.Remove(id);
+        }
+
+        // The state the host set between frames becomes this frame's state.
+        internal static void BeginFrame()
+        {
+            s_HeldThisFrame.Clear();
+            s_HeldThisFrame.UnionWith(s_Held);
+        }
+
+        internal static void EndFrame()
+        {
+            s_HeldLastFrame.Clear();
+            s_HeldLastFrame.UnionWith(s_HeldThisFrame);
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Clear = 12,
+        Return = 13,
+        Pause = 19,
+        Escape = 27,
+        Space = 32,
+        Exclaim = 33,
+        DoubleQuote = 34,
+        Hash = 35,
+        Dollar = 36,
+        Ampersand = 38,
+        Quote = 39,
+        LeftParen = 40,
+        RightParen = 41,
+        Asterisk = 42,
+        Plus = 43,
+        Comma = 44,
+        Minus = 45,
+        Period = 46,
+        Slash = 47,
+        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
+        Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
+        Colon = 58,
+        Semicolon = 59,
+        Less = 60,
+        Equals = 61,
+        Greater = 62,
+        Question = 63,
+        At = 64,
+        LeftBracket = 91,
+        Backslash = 92,
+        RightBracket = 93,
+        Caret = 94,
+        Underscore = 95,
+        BackQuote = 96,
+        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106,
+        K = 107, L = 108, M = 109, N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116,
+        U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
+        Delete = 127,
+        Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260,
+        Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265,
+        KeypadPeriod = 266,
+        KeypadDivide = 267,
+        KeypadMultiply = 268,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
+        KeypadEnter = 271,
+        KeypadEquals = 272,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Insert = 277,
+        Home = 278,
+        End = 279,
+        PageUp = 280,
+        PageDown = 281,
+        F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289,
+        F9 = 290, F10 = 291, F11 = 292, F12 = 293, F13 = 294, F14 = 295, F15 = 296,
+        Numlock = 300,
+        CapsLock = 301,
+        ScrollLock = 302,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        RightAlt = 307,
+        LeftAlt = 308,
+        RightCommand = 309,
+        RightApple = 309,
+        LeftCommand = 310,
+        LeftApple = 310,
+        LeftWindows = 311,
+        RightWindows = 312,
+        AltGr = 313,
+        Help = 315,
+        Print = 316,
+        SysReq = 317,
+        Break = 318,
+        Menu = 319,
+        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for the Unity engine: Time. Game time advances only through Host.Step.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+        private static float s_TimeScale = 1f;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static int frameCount { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+
+        public static float timeScale
+        {
+            get { return s_TimeScale; }
+            set { s_TimeScale = value < 0f ? 0f : value; }
+        }
+
+        private static float s_LevelLoadTime;
+
+        internal static void LevelLoaded() { s_LevelLoadTime = time; }
+
+        internal static void BeginFrame(float unscaledDelta)
+        {
+            frameCount++;
+            unscaledDeltaTime = unscaledDelta;
+            unscaledTime += unscaledDelta;
+            deltaTime = unscaledDelta * s_TimeScale;
+            time += deltaTime;
+        }
+    }
+}
