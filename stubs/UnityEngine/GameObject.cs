@@ -382,7 +382,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;
-            if (activeInHierarchy) Messages.ActivationChanged(this, false);
+            if (activeInHierarchy) Messages.ActivationChanged(this, false, true);
             DestroyTree(this);
             m_Transform.Detach();
         }

@@ -123,8 +123,10 @@ namespace UnityEngine
         public static void SetPlatform(RuntimePlatform platform) { Application.s_Platform = platform; }
 
         /// <summary>
-        /// Makes Resources.Load(path) return the asset. A GameObject becomes a prefab: it and its
-        /// children stay inactive and get no messages; Instantiate makes live copies.
+        /// Makes Resources.Load(path) return the asset. A GameObject becomes a prefab: it and
+        /// everything attached to it stay inactive and get no messages; Instantiate makes live
+        /// copies. Register a prefab's root before adding its scripts and children, so that they
+        /// never run as scene objects.
         /// </summary>
         public static void RegisterResource(string path, Object asset)
         {

@@ -113,10 +113,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The object's activeInHierarchy changed: every object below it whose state changed with it
-        /// gets Awake/OnEnable, or OnDisable (and its coroutines stopped).
+        /// The object's activeInHierarchy changed (or it is being destroyed): every object below it
+        /// whose state changed with it gets Awake/OnEnable, or OnDisable (and its coroutines stopped).
         /// </summary>
-        internal static void ActivationChanged(GameObject root, bool active)
+        internal static void ActivationChanged(GameObject root, bool active, bool destroying = false)
         {
             List<GameObject> affected = new List<GameObject>();
             Collect(root, affected);
@@ -132,7 +132,7 @@ namespace UnityEngine
                     }
                     else
                     {
-                        if (mb.m_Awakened && mb.m_Enabled && !go.activeInHierarchy) Call(mb, "OnDisable");
+                        if (mb.m_Awakened && mb.m_Enabled && (destroying || !go.activeInHierarchy)) Call(mb, "OnDisable");
                         mb.StopAllCoroutines();
                     }
                 }
