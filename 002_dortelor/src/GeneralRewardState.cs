@@ -8,4 +8,5 @@ public enum GeneralRewardState
 	Claimed = 1,
 	InProgress = 2,
 	Count = 3,
+	Unclaimed = Claimable,
 }

@@ -254,5 +254,6 @@ public class UIScreen_TournamentRewardsList : UIScreen
 	{
 		LeaderboadRewards = 0,
 		MilestoneRewards = 1,
+		NORMAL = 0,
 	}
 }

@@ -89,6 +89,7 @@ namespace SportsData
             FixedDates,
             // A reward is gotten starting a fixed date amount following an initial day
             UserDates,
+            Relative,
 
             /// <summary>
             /// Count is a sentinel for the number of real schedule types, not a schedule itself.

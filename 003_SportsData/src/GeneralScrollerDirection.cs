@@ -1,0 +1,7 @@
+/// <summary>
+/// Axis along which a GeneralScroller scrolls.
+/// </summary>
+public enum GeneralScrollerDirection
+{
+	Horizontal,
+}

@@ -1,0 +1,12 @@
+namespace SportsData
+{
+	/// <summary>
+	/// Kind of bonus a purchase bonus grants.
+	/// </summary>
+	public enum BonusRewardType
+	{
+		Energy,
+		EnergyCap,
+		EnergyExtension,
+	}
+}

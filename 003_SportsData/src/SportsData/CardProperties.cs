@@ -1,0 +1,11 @@
+namespace SportsData
+{
+	/// <summary>
+	/// Property of a player card that can raise its target bonus probability.
+	/// </summary>
+	public enum CardProperties
+	{
+		Elite,
+		MaxLevel,
+	}
+}

@@ -1,0 +1,10 @@
+namespace SportsData
+{
+	/// <summary>
+	/// Country of a player card; None means no country.
+	/// </summary>
+	public enum Country
+	{
+		None,
+	}
+}

@@ -1,0 +1,12 @@
+namespace SportsData
+{
+	/// <summary>
+	/// Whether the daily reward can be claimed now.
+	/// </summary>
+	public enum DailyRewardClaimResult
+	{
+		OK,
+		ErrorRewardClaimed,
+		ErrorRewardExpired,
+	}
+}
