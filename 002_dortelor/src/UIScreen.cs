@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of every screen ScreenManager shows.
+/// </summary>
+public class UIScreen : MonoBehaviour
+{
+}
