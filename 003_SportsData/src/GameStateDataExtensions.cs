@@ -1,5 +1,4 @@
 using SportsData;
-using SportsDataInterface;
 using dortelor.tech;
 
 

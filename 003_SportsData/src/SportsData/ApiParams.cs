@@ -3,7 +3,6 @@
 //
 
 using System;
-using JsonFx.Json;
 using System.Collections.Generic;
 
 namespace SportsData

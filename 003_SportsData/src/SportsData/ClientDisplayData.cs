@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Kampai.Game;
-using Kampai.Util;
 using dortelor.tech;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnibillSupport;
-using P31RestKit;
 
 namespace SportsData
 {

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using PigeonCoopToolkit.Utilities;
-using Tutorial;
 using Newtonsoft.Json.Linq;
 
 // RMEJSON001 - Note: Object structure change.

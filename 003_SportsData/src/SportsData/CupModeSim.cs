@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 
 using dortelor.tech;
-using dortelor.tech.sim;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using SimUtil;
+using static SportsData.SimUtil;
 
 
 namespace SportsData

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using dortelor.tech;
-using UnibillSupport;
 using UnityEngine;
 
 namespace SportsData

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using dortelor.tech;
-using dortelor.games.baseball.tuning;
 
 namespace SportsData
 {
@@ -194,7 +193,7 @@ namespace SportsData
             }
         }
         
-        internal void AddToBalance(GameStateData state, ApiParams apiParams, CurrencyDict currencyChange, bool fireChangedEvent, Action<string, CurrencyDict, CurrencyDict> onCurrencyBalaceChangedOneShot)
+        internal void AddToBalance(GameStateData state, ApiParams apiParams, CurrencyDict currencyChange, bool fireChangedEvent = true, Action<string, CurrencyDict, CurrencyDict> analytics = null)
         {
             // Copy taken before mutating, because balance is changed in place below.
             CurrencyDict prev = new CurrencyDict(balance);
@@ -208,12 +207,12 @@ namespace SportsData
             if (fireChangedEvent) {
                 CurrencyBalanceChanged(state._id, prev, balance);
             }
-            if (onCurrencyBalaceChangedOneShot != null) {
-                onCurrencyBalaceChangedOneShot(state._id, prev, balance);
+            if (analytics != null) {
+                analytics(state._id, prev, balance);
             }
         }
         
-        internal void SubtractFromBalance(GameStateData state, ApiParams apiParams, CurrencyDict currencyChange, bool fireChangedEvent, Action<string, CurrencyDict, CurrencyDict> onCurrencyBalaceChangedOneShot)
+        internal void SubtractFromBalance(GameStateData state, ApiParams apiParams, CurrencyDict currencyChange, bool fireChangedEvent = true, Action<string, CurrencyDict, CurrencyDict> analytics = null)
         {
             CurrencyDict prev = new CurrencyDict(balance);
             // No funds check is made here; callers must check SufficientFunds first or the balance
@@ -228,8 +227,8 @@ namespace SportsData
             if (fireChangedEvent) {
                 CurrencyBalanceChanged(state._id, prev, balance);
             }
-            if (onCurrencyBalaceChangedOneShot != null) {
-                onCurrencyBalaceChangedOneShot(state._id, prev, balance);
+            if (analytics != null) {
+                analytics(state._id, prev, balance);
             }
         }
         

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using dortelor.tech;
-using UnibillSupport;
-using P31RestKit;
 
 namespace SportsData
 {

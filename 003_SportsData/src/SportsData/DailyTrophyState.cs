@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using dortelor.games.baseball;
 using dortelor.tech;
 
 using hg = dortelor.games.baseball;

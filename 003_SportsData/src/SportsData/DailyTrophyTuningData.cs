@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SM.GameEvents;
 using UnityEngine;
 
 namespace SportsData

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Newtonsoft.Json;
-using dortelor.games.baseball.tuning;
 
 namespace SportsData
 {

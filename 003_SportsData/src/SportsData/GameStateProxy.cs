@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using SportsData;
 using Newtonsoft.Json;
-using SportsData.Prod;
 using dortelor.tech;
 using SportsData.ClientDisplay;
 
@@ -28,7 +27,7 @@ namespace SportsData
 
 		#region Constructors
 
-		public GameStateProxy( GameStateData state, ApiParams apiParams )
+		public GameStateProxy( GameStateData state, ApiParams apiParams = null )
 		{
 			_state      = state;
 			_apiParams  = apiParams;

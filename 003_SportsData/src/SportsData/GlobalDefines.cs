@@ -420,7 +420,7 @@ namespace SportsData
         /// Reading a singleton through apiParams with markDirtyDocs set marks it dirty, on the
         /// assumption that the caller may change it.
         /// </summary>
-        public T GetDocument<T>(ApiParams apiParams)
+        public T GetDocument<T>(ApiParams apiParams = null)
             where T : Document, new()
         {
             T item = DictionaryBackedField.getSingletonValue<T>(this.fields);

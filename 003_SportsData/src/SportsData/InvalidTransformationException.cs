@@ -1,6 +1,5 @@
 using dortelor.tech;
 using System;
-using SportsDataInterface;
 
 namespace SportsData
 {

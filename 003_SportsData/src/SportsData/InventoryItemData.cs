@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using dortelor.tech;
 using System.Linq.Expressions;
-using JsonFx.Json;
-using JsonFx.Serialization;
 using Newtonsoft.Json; 
 using Newtonsoft.Json.Serialization;
 

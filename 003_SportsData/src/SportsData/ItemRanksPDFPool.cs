@@ -1,6 +1,3 @@
-using JsonFx.Serialization;
-using JsonFx.Serialization.Resolvers;
-using JsonFx.Json;
 
 using dortelor.tech;
 

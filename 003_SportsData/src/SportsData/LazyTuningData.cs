@@ -39,9 +39,7 @@ namespace SportsData {
             private T Load(string name)
             {
                 Profile.StartProfile("LazyTuningData." + name);
-                // Path is plain concatenation, so tuningBasePath must end with a directory
-                // separator.
-                var datatext = tuningBasePath + name + ".json";
+                var datatext = System.IO.Path.Combine(tuningBasePath, name + ".json");
 
                 if (System.IO.File.Exists(datatext))
                 {
@@ -122,7 +120,7 @@ namespace SportsData {
         /// <summary>
         /// Only stores the path; nothing is read until a property is first used.
         /// </summary>
-        public bool Load(string tuningCachePath, TuningDBDocInfo tuningDBDocInfo) {
+        public bool Load(string tuningCachePath, TuningDBDocInfo tuningDBDocInfo = null) {
             tuningBasePath = tuningCachePath;
             return true;
         }

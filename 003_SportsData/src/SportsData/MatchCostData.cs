@@ -1,7 +1,4 @@
 using System;
-using JsonFx.Json;
-using JsonFx.Serialization;
-using JsonFx.Serialization.Resolvers;
 
 using dortelor.tech;
 using Newtonsoft.Json;

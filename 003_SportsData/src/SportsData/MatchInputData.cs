@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JsonFx.Json;
-using JsonFx.Serialization;
-using JsonFx.Serialization.Resolvers;
 using Newtonsoft.Json; 
 
 using dortelor.tech;

@@ -1,9 +1,7 @@
 using System;
-using JsonFx.Json.PropertyConverters;
 using UnityEngine;
 using System.Collections.Generic;
 using dortelor.tech;
-using JsonFx.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

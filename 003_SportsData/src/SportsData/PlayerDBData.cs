@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using dortelor.tech;
-using JsonFx.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,4 +1,3 @@
-using SportsDataInterface;
 using System;
 using dortelor.tech;
 

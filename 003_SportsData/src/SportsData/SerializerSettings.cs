@@ -65,10 +65,10 @@ namespace SportsData {
             instance.Converters.Add( new RewardConverter() );
 
             instance.Error += ( object sender, ErrorEventArgs args ) => {
-                                
-                if ( args.Contract is JsonArrayContract || args.Contract is JsonDictionaryContract ) {
+                var contract = args.CurrentObject == null ? null : ( (JsonSerializer)sender ).ContractResolver.ResolveContract( args.CurrentObject.GetType() );
+                if ( contract is JsonArrayContract || contract is JsonDictionaryContract ) {
                     
-                    var gnericArgs = args.Contract.UnderlyingType.GetGenericArguments();
+                    var gnericArgs = contract.UnderlyingType.GetGenericArguments();
 
                     if ( gnericArgs.Length > 0 && gnericArgs[ 0 ].IsEnum ) {
                         

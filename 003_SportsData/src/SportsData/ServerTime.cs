@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Newtonsoft.Json;
-using JsonFx;
-using JsonFx.Serialization;
 
 using SportsData.Util;
 

@@ -1,10 +1,8 @@
-using EE = CardboardItemDataExtensions;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UE = UnityEngine;
 using dortelor.tech;
-using Flve = CardboardItemDataExtensions.FilterListValue;
 using JsonO = Newtonsoft.Json.JsonObjectAttribute;
 using JsonP = Newtonsoft.Json.JsonPropertyAttribute;
 using MemberSer = Newtonsoft.Json.MemberSerialization;

@@ -7,7 +7,6 @@ using System.Linq;
 using JsonO = Newtonsoft.Json.JsonObjectAttribute;
 using JsonP = Newtonsoft.Json.JsonPropertyAttribute;
 using dortelor.tech;
-using Flvt = CardboardItemDataExtensions.FilterListValue;
 
 
 namespace SportsData {

@@ -1,4 +1,3 @@
-using MonsterLove.DataModel;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System;

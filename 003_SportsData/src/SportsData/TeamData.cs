@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UE = UnityEngine;
-using EE = CardboardItemDataExtensions;
 using UnityEngine.UI;
 using Newtonsoft.Json;
 using JsonO = Newtonsoft.Json.JsonObjectAttribute;
 using JsonP = Newtonsoft.Json.JsonPropertyAttribute;
 using dortelor.tech;
-using Flve = CardboardItemDataExtensions.FilterListValue;
 
 namespace SportsData {
   [JsonO(MemberSerialization.OptIn)]

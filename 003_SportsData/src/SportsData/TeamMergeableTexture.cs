@@ -3,8 +3,6 @@ using System.Text;
 using System.Linq;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using PigeonCoopToolkit.Utilities;
-using Tutorial;
 using Newtonsoft.Json.Linq;
 
 namespace SportsData

@@ -1,4 +1,3 @@
-using Game.Meta;
 using dortelor.tech;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -81,9 +80,7 @@ namespace SportsData {
     }
 
 		public bool IsValid {
-			// Returns true when UID is null or empty, which is the reverse of what the name reads
-			// as.
-			get { return string.IsNullOrEmpty(UID); }
+			get { return !string.IsNullOrEmpty(UID); }
 		}
 
     /// <summary>

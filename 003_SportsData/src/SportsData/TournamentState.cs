@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using SportsData.Prod;
 using dortelor.tech;
 
 namespace SportsData

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SportsData;
-using SportsDataInterface;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using P31RestKit;
 using SportsData.Util;
 using dortelor.tech;
 using System;
-using JsonFx.Json;
 using SportsData;
 
 namespace SportsData {
@@ -161,7 +159,7 @@ namespace SportsData {
       GeneralReward reward = apiParams.tuning.cardcatalog.GetCompletionReward(p.country);
       bool collectionComplete = true;
       foreach (CardCatalogPlayerData playerData in countryPlayers) {
-        if (!playerIds.Contains(playerData.templateId) && !reward.TemplateCardIDs.Contains(playerData.templateId)) {
+        if (!playerIds.Contains(playerData.templateId) && (reward.TemplateCardIDs == null || !reward.TemplateCardIDs.Contains(playerData.templateId))) {
           collectionComplete = false;
           break;
         }
@@ -274,7 +272,7 @@ namespace SportsData {
       else {
         string reason = string.Empty;
         string cup = string.Empty;
-        if (State == null && !State.GetIsCupComplete(State.CupKey)) {
+        if (State == null && State?.GetIsCupComplete(State.CupKey) != true) {
           reason += "No Cup Mode Game State Data & Cup Isn't Complete!";
         }
         else if (State == null) {
@@ -1237,6 +1235,9 @@ namespace SportsData {
       }
 
       StoreOfferState.OfferState offerState = doc.GetOfferData(p.offerKey);
+      if (offerState.generalRewardsSeed == null) {
+        throw new InvalidTransformationException(String.Format("Offer {0} has invalid tuning data!", p.offerKey));
+      }
       StoreOfferTuningData.OfferData data = storeOffers.OffersList[p.offerKey];
 
       CurrencyData currencyData = gameState.GetDocument<UserData>(apiParams).currency;
@@ -1269,10 +1270,6 @@ namespace SportsData {
         ActivateTreeOffer(p.offerKey, storeOffers, doc, ts, true);
       }
       offerState.lastTimeClaimed = time;
-
-      if (offerState.generalRewardsSeed == null) {
-        throw new InvalidTransformationException(String.Format("Offer {0} has invalid tuning data!", p.offerKey));
-      }
 
       if (string.IsNullOrEmpty(data.IAPStoreItem)) {
         GeneralReward.Apply(apiParams, gameState, rewarded);
@@ -2950,7 +2947,7 @@ namespace SportsData {
 
           if (purchaseHistoryData.purchaseBonusesRedeemed.ContainsKey(bonusKey)) {
             int redemptions = purchaseHistoryData.purchaseBonusesRedeemed[bonusKey];
-            if (result.MaxRedemptions > 0 && redemptions == result.MaxRedemptions) {
+            if (result.MaxRedemptions > 0 && redemptions >= result.MaxRedemptions) {
               result = null;
               continue;
             }
@@ -2980,7 +2977,7 @@ namespace SportsData {
       MatchInputData matchInputData = gameState.GetDocument<MatchInputData>(apiParams);
       out_params.ScoreResults = InteractivityUtils.GetScoreResults(apiParams.tuning.matchflow, matchResultData);
 
-      if (matchInputData.gameType == GameType.INITIAL_TUTORIAL_GAME) {
+      if (matchInputData != null && matchInputData.gameType == GameType.INITIAL_TUTORIAL_GAME) {
         out_params.LadderRewards = new List<GeneralReward>();
         CupModeState cupMode = gameState.GetDocument<CupModeState>(apiParams);
         out_params.OpponentRecord = cupMode.UpdateCupModeProgress(apiParams, matchInputData, matchResultData, out out_params.CupMatchRewards);

@@ -31,7 +31,7 @@ namespace SportsData
 				{
 					// All seven values are read in one pass once the first string token is seen. A
 					// reordered, shorter or longer array shifts every later field.
-					tmp.Title = JsonDeserializer.DeserializeValue<String>( reader );
+					tmp.Title = JsonDeserializer.ConvertValue<String>( reader );
 					tmp.TopMessage = JsonDeserializer.DeserializeValue<String>( reader );
 					tmp.BottomMessage = JsonDeserializer.DeserializeValue<String>( reader );
 					tmp.ButtonText = JsonDeserializer.DeserializeValue<String>( reader );

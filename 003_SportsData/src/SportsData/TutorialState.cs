@@ -1,6 +1,5 @@
 using UnityEngine;
 using Newtonsoft.Json;
-using SportsData.Prod;
 using dortelor.tech;
 using Newtonsoft.Json.Linq;
 

@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using SportsData.Tools;
 using dortelor.tech;
 
 namespace SportsData

@@ -17,7 +17,7 @@ namespace Newtonsoft.Json.Linq
         /// <summary>
         /// Gets a JToken by key.
         /// 
-        /// Returns null if the key is not found (JObject.KeyError).
+        /// Returns null if the key is not found.
         /// </summary>
         public static JToken get(this JToken d, string k)
         {
@@ -26,7 +26,7 @@ namespace Newtonsoft.Json.Linq
                 // Only the library's key error is caught; other lookup failures still propagate.
                 return d[k];
             }
-            catch (JObject.KeyError)
+            catch (KeyNotFoundException)
 			{
 				return null;
             }
@@ -35,7 +35,7 @@ namespace Newtonsoft.Json.Linq
         /// <summary>
         /// Used to get a value from a JToken. After get, Value will automatically cast to target type T
         /// 
-        /// Returns defaultValue if the key is not found (JObject.KeyError).
+        /// Returns defaultValue if the key is not found (a missing key reads as null).
         /// </summary>
         public static T get<T>(this JToken d, string k, T defaultValue)
         {
@@ -45,7 +45,7 @@ namespace Newtonsoft.Json.Linq
                 // than return the default.
                 return (T)((JValue)d[k]).Value;
             }
-            catch (JObject.KeyError)
+            catch (System.NullReferenceException)
             {
                 return defaultValue;
             }
