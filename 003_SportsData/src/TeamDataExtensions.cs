@@ -92,7 +92,7 @@ public static class TeamDataExtensions
 			foreach (string id in ids)
 			{
 				PlayerData player = players[id];
-				Debug.Log("{0,-2} {1,-4} {2,-10} {3,6} {4,-20} {5,-10}", player.teamSlot, player.role, player.rank, (int)player.GetRawSkillValue(), player.firstName + " " + player.lastName, player.country);
+				SportsData.Util.Debug.Log("{0,-2} {1,-4} {2,-10} {3,6} {4,-20} {5,-10}", player.teamSlot, player.role, player.rank, (int)player.GetRawSkillValue(), player.firstName + " " + player.lastName, player.country);
 			}
 			Debug.Log("______________________________________________");
 		}

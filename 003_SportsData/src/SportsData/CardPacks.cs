@@ -191,6 +191,8 @@ namespace SportsData
     public class GrabBag<T> : SortedDictionary<T, ItemRanksDict<int>>
     {
         private SortedDictionary<T, IList<ItemRank>> items = new SortedDictionary<T, IList<ItemRank>>();
+        public GrabBag() { }
+        public GrabBag( GrabBag<T> bag ) : base( bag ) { }
         public static GrabBag<T> ReadJson( JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer )
         {
             JsonDeserializer.InstantiateMethod instMethod = ( r, o, e, s ) => ItemRanksDict<int>.ReadJson( r, o, e, s );

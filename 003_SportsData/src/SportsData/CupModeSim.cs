@@ -355,7 +355,7 @@ namespace SportsData
                 simState.userEntry = new SimState.Entry(new CupModeTeam() { name = gs.userTeam.name });
                 simState.userEntry.record = state.UserRecord;
                 // The table must be sorted only after every simulated match has been applied.
-                simState.UpdateSortedTable(step: true);
+                simState.UpdateSortedTable(addUserEntry: true);
 
                 //update the documents to keep track of stats
                 foreach (var entry in simState.sortedTable)

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using dortelor.tech;
 
-using hg = dortelor.games.baseball;
 
 namespace SportsData
 {

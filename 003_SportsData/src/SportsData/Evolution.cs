@@ -204,7 +204,7 @@ namespace SportsData
             // throws if that entry is missing.
             CurrencyDict cost = prices.PriceEvolutionCostPerRank[basePlayer.rank];
             Debug.Log("Price for rank " + basePlayer.rank + ":");
-            Debug.Log("{0} Standard", cost[CurrencyType.Standard]);
+            Util.Debug.Log("{0} Standard", cost[CurrencyType.Standard]);
             return cost;
         }
     }

@@ -138,7 +138,7 @@ namespace SportsData
                 + bonusTypeBonusProbability;
             
             // Limit precision.
-            return (MathHelper.RoundToInt(finalProbability).Clamp(0, tunables.GeneralTuning.TargetTuning.MaxDisplayedProbability));
+            return (MathHelper.RoundToInt(finalProbability).Clamp(0, (int)tunables.GeneralTuning.TargetTuning.MaxDisplayedProbability));
         }
 
         /// <summary>

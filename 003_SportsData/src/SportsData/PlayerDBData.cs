@@ -150,7 +150,7 @@ namespace SportsData
     /// Every call parses a new PlayerData from ByID. Without apiParams the id is set to a fixed
     /// placeholder and no document id is created.
     /// </summary>
-    public PlayerData CreatePlayerInstance(string templateId, ApiParams apiParams)
+    public PlayerData CreatePlayerInstance(string templateId, ApiParams apiParams = null)
     {
       PlayerData data = JObject.Parse(ByID[templateId]).ToObject<PlayerData>(reader);
       if (apiParams != null)

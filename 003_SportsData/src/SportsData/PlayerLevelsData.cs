@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using pvp = ProCore.Common.PersistentValueProvider;
 using dortelor.tech;
 using System.Reflection;
 

@@ -72,9 +72,9 @@ namespace SportsData
 		// Ctr - no associations
 		public CharacterSocket(CombinedCharacterData a_character,
 								string a_socket,
-								string a_partId,
-								bool buildMesh,
-								bool saveSocketData ) {
+								string a_partId = null,
+								bool buildMesh = true,
+								bool saveSocketData = false ) {
 			scriptManaged = false;
 			
 			character = a_character;

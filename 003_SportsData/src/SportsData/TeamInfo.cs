@@ -183,9 +183,10 @@ namespace SportsData
 			float deviation = lerpedRating * 0.5f;
 			int maxGames = (int)SportsData.RandomExtensions.RandomExtensions.Gaussian(apiParams.r, new SportsData.RandomExtensions.GaussianParams()
 				{
-					Mean = (float)team.record.GamesPlayed,
-					Deviation = lerpedRating,
-					MaxDeviation = deviation
+					(float)team.record.GamesPlayed,
+					lerpedRating,
+					(float)team.record.GamesPlayed - deviation,
+					(float)team.record.GamesPlayed + deviation
 				});
 
 			// The three MatchResult values are filled in random order; the last takes whatever

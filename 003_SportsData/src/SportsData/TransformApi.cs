@@ -1816,7 +1816,7 @@ namespace SportsData {
       TeamData opponentTeam = TeamInfo.CreateOpponentTeam(opponentApiParams, opponentGameState, userState, tuning.opponentdifficulty.Tunables.Difficulty.get(p.difficulty));
       GameStateProxy opponentState = new GameStateProxy(opponentGameState, opponentApiParams);
       opponentTeam.ValidateTeam(opponentGameState, true);
-      Debug.Log("Team Rating {0} {1}", p.difficulty.ToString(), (int)opponentTeam.CalculateTeamRating(opponentGameState));
+      Util.Debug.Log("Team Rating {0} {1}", p.difficulty.ToString(), (int)opponentTeam.CalculateTeamRating(opponentGameState));
 
       CreateMatchInputParams matchInputParams = new CreateMatchInputParams();
       matchInputParams.gameType = p.gameType;
@@ -1949,12 +1949,12 @@ namespace SportsData {
 
       CurrencyDict cost = Fusion.GetCostOfFusion(apiParams.tuning, fodderItems);
 
-      Debug.Log("Cost of Fusion is: {0} Standard" , cost[CurrencyType.Standard]);
+      Util.Debug.Log("Cost of Fusion is: {0} Standard" , cost[CurrencyType.Standard]);
 
       var userData = gameState.GetDocument<UserData>(apiParams);
       var currencyData = userData.currency;
       if (currencyData.balance.SufficientFunds(cost)) {
-        Debug.Log("We have sufficient funds for fusion, subtracting {0} Standard" , cost[CurrencyType.Standard]);
+        Util.Debug.Log("We have sufficient funds for fusion, subtracting {0} Standard" , cost[CurrencyType.Standard]);
 
         currencyData.SubtractFromBalance(gameState, apiParams, cost, analytics: CurrencyData.AnalyticsEventSink("Fuse", () => {     
           List<Analytics_CardData> cards = new List<Analytics_CardData>(); 
@@ -2023,7 +2023,7 @@ namespace SportsData {
       PlayerData playerA = state.GetTransformPlayerData(apiParams, request.playerA_Id);
       PlayerData playerB = state.GetTransformPlayerData(apiParams, request.playerB_Id);
       if (TeamInfo.CanSwapPlayers(teamData, playerB, playerA)) {
-        Debug.Log("Swapped {0} {1} {2} for {3} {4} {5}", playerA.lastName, playerA.teamSlot, playerA.role, playerB.lastName, playerB.teamSlot, playerB.role);
+        Util.Debug.Log("Swapped {0} {1} {2} for {3} {4} {5}", playerA.lastName, playerA.teamSlot, playerA.role, playerB.lastName, playerB.teamSlot, playerB.role);
         int indexB = listB.IndexOf(playerB._id);
         listA[listA.IndexOf(playerA._id)] = playerB._id;
         listB[indexB] = playerA._id;
@@ -2423,10 +2423,10 @@ namespace SportsData {
       BailOnFail(!Evolution.CanEvolvePlayer(basePlayer, fodderPlayer, gameState.GetDocument<TeamData>(null).lineup.players), "Evolution.CanEvolePlayer returns false", true);
       bool evoSuccess = false;
       CurrencyDict cost = Evolution.GetCostOfEvolution(apiParams.tuning.prices, basePlayer);
-      Debug.Log("Cost of evolution is: {0} Standard" , cost[CurrencyType.Standard]);
+      Util.Debug.Log("Cost of evolution is: {0} Standard" , cost[CurrencyType.Standard]);
       CurrencyData currencyData = gameState.GetDocument<UserData>(apiParams).currency;
       if (currencyData.balance.SufficientFunds(cost)) {
-        Debug.Log("We have sufficient funds for evolution, subtracting {0} Standard" , cost[CurrencyType.Standard]);     
+        Util.Debug.Log("We have sufficient funds for evolution, subtracting {0} Standard" , cost[CurrencyType.Standard]);     
 
         currencyData.SubtractFromBalance(gameState, apiParams, cost, analytics: CurrencyData.AnalyticsEventSink("Evolve", () => {
           Analytics_EventInfo eventData = new Analytics_EventInfo();
@@ -3095,7 +3095,7 @@ namespace SportsData {
           List<PlayerData> playersData = gameState.GetTransformPlayerDataList(apiParams, teamData.lineup.players); //expensive!!
           out_params.EventBonus = teamData.CalculateTeamEventBonus(playersData);
 
-          TournamentMatchCostData matchCostData = tournamentState.TournamentSnapshotData.MatchCost;
+          MatchCostData matchCostData = tournamentState.TournamentSnapshotData.MatchCost;
           out_params.EnergyOverChargeMultiplier = matchInputData.useOverChargeEnergyCost ? matchCostData.pointMultiplierFromOverCharge : 1f;
           out_params.TournamentPoints = tournamentState.GetPointsForResult(apiParams, out_params);
 
