@@ -1,12 +1,11 @@
 namespace SportsData
 {
 	/// <summary>
-	/// The platforms the game ships on; asset bundle lists are kept per platform. Every platform
-	/// other than Android and iOS counts as pc.
+	/// Platform whose asset bundles are used; pc is the default.
 	/// </summary>
 	public enum Platform
 	{
-		pc,
+		pc = 0,
 		android,
 		ios,
 	}
