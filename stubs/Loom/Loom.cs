@@ -1,82 +1,90 @@
-// Stand-in for the Loom threading helper: runs work on a worker thread and runs the main-thread
-// part on the next frame, from the Update of a hidden object.
+// Replacement of the Loom threading helper: RunAsync runs work on a worker thread, and
+// QueueOnMainThread keeps an action for the main thread, where the Loom object's Update runs it
+// on the next frame.
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
+using System.Threading;
 using UnityEngine;
 
 public class Loom : MonoBehaviour
 {
-	private static Loom _current;
-	private static readonly object _lock = new object();
-	private static List<Action> _queued = new List<Action>();
-	private List<Action> _running = new List<Action>();
+    private static Loom _current;
+    private static bool _initialized;
+    private static readonly object _lock = new object();
+    private static readonly List<Action> _actions = new List<Action>();
+    private readonly List<Action> _currentActions = new List<Action>();
 
-	/// <summary>
-	/// The object that runs the queued main-thread work, created on first use.
-	/// </summary>
-	public static Loom Current
-	{
-		get
-		{
-			if (_current == null)
-			{
-				var go = new GameObject("Loom");
-				DontDestroyOnLoad(go);
-				_current = go.AddComponent<Loom>();
-			}
-			return _current;
-		}
-	}
+    void Awake()
+    {
+        _current = this;
+        _initialized = true;
+    }
 
-	/// <summary>
-	/// Runs action on a worker thread; an exception is logged.
-	/// </summary>
-	public static void RunAsync(Action action)
-	{
-		var unused = Current;
-		Task.Run(() =>
-		{
-			try
-			{
-				action();
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-			}
-		});
-	}
+    void OnDestroy()
+    {
+        if (_current == this)
+        {
+            _current = null;
+            _initialized = false;
+        }
+    }
 
-	/// <summary>
-	/// Queues action to run on the main thread in the next Update.
-	/// </summary>
-	public static void QueueOnMainThread(Action action)
-	{
-		lock (_lock)
-		{
-			_queued.Add(action);
-		}
-	}
+    // Creates the Loom object that drains the queue; only from the main thread.
+    private static void Initialize()
+    {
+        if (_initialized)
+        {
+            return;
+        }
+        _initialized = true;
+        GameObject go = new GameObject("Loom");
+        DontDestroyOnLoad(go);
+        _current = go.AddComponent<Loom>();
+    }
 
-	void Update()
-	{
-		lock (_lock)
-		{
-			_running.Clear();
-			_running.AddRange(_queued);
-			_queued.Clear();
-		}
+    /// <summary>Queues action to run on the main thread during the next frame's Update.</summary>
+    public static void QueueOnMainThread(Action action)
+    {
+        if (!_initialized && !Thread.CurrentThread.IsThreadPoolThread)
+        {
+            Initialize();
+        }
+        lock (_lock)
+        {
+            _actions.Add(action);
+        }
+    }
 
-		foreach (var action in _running)
-		{
-			action();
-		}
-	}
+    /// <summary>Runs action on a worker thread; returns at once.</summary>
+    public static void RunAsync(Action action)
+    {
+        Initialize();
+        ThreadPool.QueueUserWorkItem(RunAction, action);
+    }
 
-	void OnDestroy()
-	{
-		if (_current == this)
-			_current = null;
-	}
+    private static void RunAction(object action)
+    {
+        try
+        {
+            ((Action)action)();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+    }
+
+    void Update()
+    {
+        lock (_lock)
+        {
+            _currentActions.Clear();
+            _currentActions.AddRange(_actions);
+            _actions.Clear();
+        }
+        foreach (Action a in _currentActions)
+        {
+            a();
+        }
+    }
 }

@@ -1,10 +1,10 @@
-// Stand-in for the Unibill billing library: the stores it can bill through.
+// Plain stand-in of the Unibill billing SDK: the stores a build can bill through.
 namespace Unibill.Impl
 {
-	public enum BillingPlatform
-	{
-		GooglePlay,
-		AmazonAppstore,
-		AppleAppStore,
-	}
+    public enum BillingPlatform
+    {
+        GooglePlay,
+        UnityEditor,
+        FakeStore,
+    }
 }
