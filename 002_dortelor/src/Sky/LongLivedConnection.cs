@@ -195,7 +195,7 @@ namespace Sky
         /// </summary>
         private static void GoToGeneralRewardScreen()
         {
-            var isInteractivity = dalnevex.soccer.Interactivity.InteractivityManager.IsInInteractivy();
+            var isInteractivity = Interactivity.InteractivityManager.IsInInteractivy();
             if (!isInteractivity && !ScreenManager.Instance.GetIsSceneActive(Scenes.GeneralRewards)
                 && !ScreenManager.Instance.GetIsSceneActive(Scenes.Boot)
                 && !ScreenManager.Instance.GetIsSceneActive(Scenes.PreMatchFlow)

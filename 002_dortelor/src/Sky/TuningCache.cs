@@ -56,8 +56,8 @@ namespace Sky
                 if (_instance == null)
                 {
                     _instance = new TuningCache();
-                    // Runs before Init, when tuningCachePath is null; Directory.Exists(null)
-                    // returns false, so a fresh empty signature is used.
+                    // Init first, so the saved signature is found in the existing cache.
+                    _instance.Init();
                     _instance.LoadSavedTuningSignature();
                 }
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using dalnevex.android;
 using I2.Loc;
 using System.Linq;
 using dortelor.tech.ui;
@@ -79,9 +78,9 @@ namespace dalnevex.soccer
 								clientCallback(error, valid, transactionID);
 							}
 
-							// Queued work is flushed only after a response with a nonzero error
-							// that is still valid.
-							if (error == 0 || !valid || queuedSendReasons.Count <= 0)
+							// Queued work is flushed only after a response with no error that is
+							// valid.
+							if (error != 0 || !valid || queuedSendReasons.Count <= 0)
 							{
 							}
 							else

@@ -30,7 +30,8 @@ namespace dortelor.tech.ui
             No,
             First,
             Second,
-            Third
+            Third,
+            Default
         }
 
 
