@@ -1,15 +1,15 @@
 /// <summary>
-/// The game's scenes and screens, as ScreenManager loads and shows them.
+/// Screens of the game. A screen's root object is named "Root_" plus its member name.
 /// </summary>
 public enum Scenes
 {
-	None,
+	None = 0,
 	Boot,
 	PlayMode,
 	Store,
 	Upgrade,
-	GeneralRewards,
 	KnockOut,
+	GeneralRewards,
 	PreMatchFlow,
 	MatchFlow,
 	MatchFlowCardSelect,
