@@ -215,7 +215,7 @@ namespace dalnevex.soccer
 
 		public GameStateProxy GetGameStateProxy(TeamType t = TeamType.User)
 		{
-			if (t == TeamType.Opponent || t == TeamType.AwayTeam || t == TeamType.AWAY)
+			if (t == TeamType.Opponent)
 				return _opponentProxy;
 
 			return _userProxy;
