@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using dalnevex.soccer;
+using Newtonsoft.Json;
 using Sky;
 using SportsData;
 using UnityEngine;
@@ -81,7 +82,10 @@ public class MainBootstrap : MonoBehaviour
 		// Let ManagerBehaviour rebuild the managers first when rebooting.
 		yield return null;
 
-		SkySerializer.SetJsonSerializerSettings(SerializerSettings.WriterSettings, SerializerSettings.ReaderSettings);
+		// The Sky reader also picks the subclass of each long-lived event's data.
+		var readerSettings = new JsonSerializerSettings(SerializerSettings.ReaderSettings);
+		readerSettings.Converters = new List<JsonConverter>(SerializerSettings.ReaderSettings.Converters) { new EventDataConverter() };
+		SkySerializer.SetJsonSerializerSettings(SerializerSettings.WriterSettings, readerSettings);
 
 		SkyClient skyClient = SkyApiSports.GetSkyClient();
 		bool skyReady = false;

@@ -72,10 +72,9 @@ public class TestGameStateManager : IGameStateManager {
     private static GameStateProxy CreateTeamProxy(string teamId, ItemRank playersRank, GameStateData gameData, ApiParams apiParams,
                                                   TeamSlotType[] slots, PlayerRole[] roles)
     {
-        // Every player is the first catalog entry of rank F for its role, so playersRank has no
-        // effect and both teams get the same players.
+        // Every player is the first catalog entry of playersRank for its role.
         for (int i = 0; i < 7; i++) {
-            string playerCatalogId = apiParams.tuning.playerdb.ByRank[ItemRank.F][roles[i]][0];
+            string playerCatalogId = apiParams.tuning.playerdb.ByRank[playersRank][roles[i]][0];
             PlayerData playerData = apiParams.tuning.playerdb.CreatePlayerInstance(playerCatalogId, apiParams);
             // The player is added to the lineup before its slot is set; each index i pairs
             // roles[i] with slots[i].
