@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using TMPro;
-using ProDebug;
 using Interactivity;
 using dalnevex.soccer;
 

@@ -144,7 +144,7 @@ namespace Interactivity
 			Camera xCamera = GameScript.GetInteractivityCamera();
 			ArrowMask.SetActive(true);
 
-			GameObject Ball = global::Ball.GetInstance();
+			GameObject Ball = Interactivity.Ball.GetInstance();
 			// The ball highlight is placed once at the start and does not follow the ball
 			// afterward.
 			TutorialBallMask.transform.position = Util.TranslateCamera1WorldPosToCamera2WorldPos(xCamera, Ball.transform.position, TutorialCamera, TutorialBallMask.transform.position);

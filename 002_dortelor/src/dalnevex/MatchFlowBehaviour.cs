@@ -8,6 +8,7 @@ using System;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
+using Analytics_CardData = Interactivity.Analytics_CardData;
 
 namespace dalnevex
 {
@@ -1074,7 +1075,7 @@ namespace dalnevex
 				foreach (PlayerData player in lineup)
 				{
 					float eventBoostStrength = 0.0f;
-					bool isBoosted = player.GetEventPointBoostValue(ref eventBoostStrength);
+					bool isBoosted = player.GetEventPointBoostValue(out eventBoostStrength);
 					if (isBoosted)
 					{
 						boostedCards.Add(player._id);
