@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using dortelor.tech;
+using SportsData;
 
 /// <summary>
 /// Keeps the card pictures made from player models. A picture is keyed by the player template,
@@ -77,10 +78,11 @@ public class CardRenderManagerBehaviour : MonoBehaviour
 	}
 
 	/// <summary>
-	/// cb gets a RenderTextureLoadData with the picture; an existing picture of the same key is
-	/// handed out again without drawing.
+	/// Makes the card picture of the player from the player's model; cb gets a
+	/// RenderTextureLoadData with the picture. An existing picture of the same key is handed out
+	/// again without drawing.
 	/// </summary>
-	public void RenderCharacter(RenderTextureUniqueKey key, CharacterModel model, Action<object> cb)
+	public void RenderPlayerTexture(RenderTextureUniqueKey key, PlayerData player, CharacterModel model, Action<object> cb)
 	{
 		string fileName = key.GetTextureFileNameNoValidate();
 		Picture picture;
