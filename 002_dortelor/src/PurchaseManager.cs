@@ -146,7 +146,7 @@ public class PurchaseManager : MonoBehaviour
                     true,
                     true,
                     dialogId,
-                    0UL,
+                    0,
                     MessageBoxConfig.Button.Close);
 
                 EventManager.Raise(new ShowMessageBoxEvent(messageBoxConfig));

@@ -1,8 +1,247 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Base of every screen ScreenManager shows.
+/// Base of every screen ScreenManager shows. The manager binds the screen to its scene, runs
+/// Initialize once, sets it up with a model (kept, and read back through GetCachedModel), and
+/// drives its transitions: OnSceneBecameVisible, OnPreTransitionIn, the "in" clip,
+/// OnTransitionInComplete; later OnPreTransitionOut, the "out" clip, OnTransitionOutComplete,
+/// OnSceneBecameInvisible. Components below the screen marked [ScreenListener] get the events
+/// they name as calls of their public method of the same name.
 /// </summary>
 public class UIScreen : MonoBehaviour
 {
+	/// <summary>
+	/// Set on a screen whose scene is opened on its own (prototyping): the screen then sets itself
+	/// up instead of waiting for ScreenManager.
+	/// </summary>
+	public bool standAlone;
+
+	private IModel _cachedModel;
+	private bool _initialized;
+	private List<KeyValuePair<Component, ScreenListenerEvent>> _listeners;
+
+	/// <summary>
+	/// The scene ScreenManager bound this screen to.
+	/// </summary>
+	public Scenes Scene { get; set; }
+
+	public bool IsInitialized
+	{
+		get { return _initialized; }
+	}
+
+	public IModel CachedModel
+	{
+		get { return _cachedModel; }
+	}
+
+	protected virtual void Awake()
+	{
+	}
+
+	/// <summary>
+	/// Sets the screen up with a new model.
+	/// </summary>
+	public void Setup(IModel model)
+	{
+		Setup(model, false);
+	}
+
+	/// <summary>
+	/// cachedModel is true when the screen is set up again with the model it kept, as when the
+	/// player comes back to it.
+	/// </summary>
+	public void Setup(IModel model, bool cachedModel)
+	{
+		_cachedModel = model;
+		OnSetup(model, cachedModel);
+	}
+
+	protected virtual void OnSetup(IModel model, bool cachedModel)
+	{
+	}
+
+	/// <summary>
+	/// The model of the last setup as T, or null when there is none or it is another type.
+	/// </summary>
+	public T GetCachedModel<T>() where T : class, IModel
+	{
+		return _cachedModel as T;
+	}
+
+	/// <summary>
+	/// Runs OnFirstTimeInitialize the first time only.
+	/// </summary>
+	public virtual IEnumerator Initialize()
+	{
+		if (!_initialized)
+		{
+			_initialized = true;
+			OnFirstTimeInitialize();
+		}
+		yield break;
+	}
+
+	public virtual void OnFirstTimeInitialize()
+	{
+		NotifyListeners(ScreenListenerEvent.OnFirstTimeInitialize);
+	}
+
+	/// <summary>
+	/// Shows the screen: it becomes visible, then plays its "in" clip.
+	/// </summary>
+	public IEnumerator TransitionIn(string animTransitionIn)
+	{
+		OnSceneBecameVisible();
+		OnPreTransitionIn();
+		yield return StartCoroutine(PlayTransition(animTransitionIn));
+		OnTransitionInComplete();
+	}
+
+	/// <summary>
+	/// Hides the screen: it plays its "out" clip, then becomes invisible.
+	/// </summary>
+	public IEnumerator TransitionOut(string animTransitionOut)
+	{
+		OnPreTransitionOut();
+		yield return StartCoroutine(PlayTransition(animTransitionOut));
+		OnTransitionOutComplete();
+		OnSceneBecameInvisible();
+	}
+
+	private IEnumerator PlayTransition(string clipName)
+	{
+		Animation anim = GetComponent<Animation>();
+		if (anim == null || string.IsNullOrEmpty(clipName))
+		{
+			yield break;
+		}
+
+		anim.Play(clipName);
+		while (anim.IsPlaying(clipName))
+		{
+			yield return null;
+		}
+	}
+
+	protected virtual void OnPreTransitionIn()
+	{
+		NotifyListeners(ScreenListenerEvent.OnPreTransitionIn);
+	}
+
+	public virtual void OnTransitionInComplete()
+	{
+		NotifyListeners(ScreenListenerEvent.OnTransitionInComplete);
+	}
+
+	public virtual void OnPreTransitionOut()
+	{
+		NotifyListeners(ScreenListenerEvent.OnPreTransitionOut);
+	}
+
+	public virtual void OnTransitionOutComplete()
+	{
+		NotifyListeners(ScreenListenerEvent.OnTransitionOutComplete);
+	}
+
+	public virtual void OnSceneBecameVisible()
+	{
+		NotifyListeners(ScreenListenerEvent.OnSceneBecameVisible);
+	}
+
+	public virtual void OnSceneBecameInvisible()
+	{
+		NotifyListeners(ScreenListenerEvent.OnSceneBecameInvisible);
+	}
+
+	/// <summary>
+	/// Called on the screen that was shown before this one once it has gone.
+	/// </summary>
+	public virtual void OnPreviousScreenTransitionedOut()
+	{
+		NotifyListeners(ScreenListenerEvent.OnPreviousScreenTransitionedOut);
+	}
+
+	/// <summary>
+	/// The device back button: goes to the previous screen, or, with no history, to
+	/// OnBackButtonUndefined.
+	/// </summary>
+	public virtual void BackButtonSelected()
+	{
+		if (!ScreenManager.Instance.TransitionToPreviousScreen())
+		{
+			OnBackButtonUndefined();
+		}
+	}
+
+	protected virtual void OnBackButtonUndefined()
+	{
+	}
+
+	/// <summary>
+	/// The key of the help picture shown for this screen.
+	/// </summary>
+	public virtual string GetScreenInfographicKey()
+	{
+		return GetSceneId();
+	}
+
+	public virtual string GetDisplayName()
+	{
+		return Scene.ToString();
+	}
+
+	public virtual string GetSceneId()
+	{
+		return Scene.ToString();
+	}
+
+	public void PlayAudio(string audioId)
+	{
+		AudioController.Play(audioId);
+	}
+
+	public void StopAudio(string audioId)
+	{
+		AudioController.Stop(audioId, 0f);
+	}
+
+	/// <summary>
+	/// Calls the method named after the event on every listener below the screen that asked for
+	/// it. OnFirstTimeInitialize (0) reaches every listener.
+	/// </summary>
+	private void NotifyListeners(ScreenListenerEvent screenEvent)
+	{
+		if (_listeners == null)
+		{
+			_listeners = new List<KeyValuePair<Component, ScreenListenerEvent>>();
+			foreach (MonoBehaviour behaviour in GetComponentsInChildren<MonoBehaviour>(true))
+			{
+				ScreenListenerAttribute attribute = (ScreenListenerAttribute)Attribute.GetCustomAttribute(behaviour.GetType(), typeof(ScreenListenerAttribute), true);
+				if (attribute != null && behaviour != this)
+				{
+					_listeners.Add(new KeyValuePair<Component, ScreenListenerEvent>(behaviour, attribute.Events));
+				}
+			}
+		}
+
+		string methodName = screenEvent.ToString();
+		foreach (KeyValuePair<Component, ScreenListenerEvent> listener in _listeners)
+		{
+			if (listener.Key == null || (listener.Value & screenEvent) != screenEvent)
+			{
+				continue;
+			}
+
+			MethodInfo method = listener.Key.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+			if (method != null)
+			{
+				method.Invoke(listener.Key, null);
+			}
+		}
+	}
 }

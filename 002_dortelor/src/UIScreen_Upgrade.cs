@@ -10,7 +10,7 @@ using TMPro;
 using dalnevex.soccer;
 using dortelor.tech;
 
-using Scenes = dalnevex.soccer.Scenes;
+using Scenes = global::Scenes;
 
 public class UIScreen_Upgrade : UIScreen
 {
