@@ -189,7 +189,7 @@ public class StoreOfferCombinedView : UI_Custom_Modal_Dialog
 	/// no new rewards.
 	/// </summary>
 	bool _IsRewardsSetup = false;
-	void SetupRewards(string poolId, PoolDisplayOptions animation)
+	void SetupRewards(string poolId, StoreOfferTuningData.PoolDisplayOptions animation)
 	{
 		Debug.Assert (!string.IsNullOrEmpty (poolId));
 		Debug.Assert (poolWidget != null);
