@@ -1,4 +1,5 @@
 using dalnevex.soccer;
+using Analytics = dalnevex.soccer.Analytics;
 using dortelor.tech;
 using SportsData;
 using System;

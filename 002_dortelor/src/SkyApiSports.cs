@@ -286,7 +286,7 @@ public static class SkyApiSports
                 {
                     // Throws if Data or TuningSignature is missing from a successful response.
                     JObject signature = (JObject)response["Data"]["TuningSignature"];
-                    if (signature != TuningCache.Instance.tuningSignature)
+                    if (TuningCache.Instance.tuningSignature != signature)
                         TuningCache.Instance.UpdateTuningSignature(signature);
                 }
 

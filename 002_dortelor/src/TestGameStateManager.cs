@@ -1,5 +1,4 @@
 using SportsData;
-using SportsData.Localization;
 
 public class TestGameStateManager : IGameStateManager {
 
