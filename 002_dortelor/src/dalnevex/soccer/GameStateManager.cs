@@ -287,10 +287,11 @@ namespace dalnevex.soccer
 
 		/// <summary>
 		/// Sends the transforms made since the last send; true when they were sent now.
+		/// clientCallback gets the server's verdict: error, valid and the transaction id.
 		/// </summary>
-		public bool SendCurrentTransactionToServer(string postReason, bool retry = true)
+		public bool SendCurrentTransactionToServer(string postReason, bool retry = true, Action<int, bool, string> clientCallback = null)
 		{
-			return _transactionManager.SendToServer(_transformManager, postReason, retry);
+			return _transactionManager.SendToServer(_transformManager, postReason, retry, clientCallback);
 		}
 
 		#endregion
