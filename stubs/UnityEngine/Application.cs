@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: Application. Log lines reach the console and the registered
-// log callbacks; the data paths point at folders under the temp directory; levels are records.
+// log callbacks; the data paths point at folders under the temp directory; levels are built by
+// the scene builders the host part registered (Host.RegisterScene).
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -115,6 +117,7 @@ namespace UnityEngine
         public static string companyName { get { return "DefaultCompany"; } }
         public static string identifier { get { return "com.company.game"; } }
         public static string bundleIdentifier { get { return identifier; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
 
@@ -149,18 +152,74 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { }
 
+        // ---- levels: their objects are made by the builders the host part registered ----
+
+        private sealed class PendingLoad
+        {
+            public int index;
+            public bool additive;
+            public AsyncOperation operation;
+        }
+
+        private static readonly List<PendingLoad> s_PendingLoads = new List<PendingLoad>();
         private static string s_LoadedLevelName = string.Empty;
         private static int s_LoadedLevel;
 
         public static string loadedLevelName { get { return s_LoadedLevelName; } }
         public static int loadedLevel { get { return s_LoadedLevel; } }
-        public static bool isLoadingLevel { get { return false; } }
+        public static bool isLoadingLevel { get { return s_PendingLoads.Count > 0; } }
 
-        public static void LoadLevel(string name) { s_LoadedLevelName = name; Time.LevelLoaded(); }
-        public static void LoadLevel(int index) { s_LoadedLevel = index; Time.LevelLoaded(); }
-        public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(true); }
-        public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(true); }
-        public static void LoadLevelAdditive(string name) { }
-        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return new AsyncOperation(true); }
+        /// <summary>Destroys the scene's objects (all but DontDestroyOnLoad ones) and builds the level.</summary>
+        public static void LoadLevel(string name) { Load(SceneIndex(name), false); }
+
+        /// <summary>Builds the level beside the objects already there.</summary>
+        public static void LoadLevelAdditive(string name) { Load(SceneIndex(name), true); }
+
+        /// <summary>Loads at the start of the next frame; the operation is done from then on.</summary>
+        public static AsyncOperation LoadLevelAsync(string name) { return Queue(SceneIndex(name), false); }
+
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Queue(SceneIndex(name), true); }
+
+        private static int SceneIndex(string name)
+        {
+            int index = Host.SceneIndex(name);
+            if (index < 0) Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+            return index;
+        }
+
+        private static AsyncOperation Queue(int index, bool additive)
+        {
+            if (index < 0) return null;
+            AsyncOperation op = new AsyncOperation();
+            s_PendingLoads.Add(new PendingLoad { index = index, additive = additive, operation = op });
+            return op;
+        }
+
+        private static void Load(int index, bool additive)
+        {
+            if (index < 0) return;
+            if (!additive)
+            {
+                foreach (GameObject go in GameObject.AllGameObjects())
+                {
+                    if (ReferenceEquals(go.transform.parent, null) && !go.m_DontDestroyOnLoad && !go.m_IsAsset && !go.m_Destroyed) go.DestroyNow();
+                }
+                s_LoadedLevel = index;
+                s_LoadedLevelName = Host.SceneName(index);
+                Time.LevelLoaded();
+            }
+            Host.BuildScene(index);
+        }
+
+        /// <summary>Runs the loads asked for since the last frame (called by Host.Step).</summary>
+        internal static void RunPendingLoads()
+        {
+            foreach (PendingLoad p in s_PendingLoads.ToArray())
+            {
+                s_PendingLoads.Remove(p);
+                Load(p.index, p.additive);
+                p.operation.SetDone(true);
+            }
+        }
     }
 }

@@ -21,6 +21,13 @@ namespace UnityEngine
         }
 
         public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+
+        // The engine's old shortcuts to a sibling component (null when there is none).
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
         public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }

@@ -37,19 +37,24 @@ namespace UnityEngine
             s_Typed = null;
         }
 
-        private static bool TakePress(string text)
+        internal static bool TakePress(string text)
         {
             if (text == null || !s_Pressed.Remove(text)) return false;
             changed = true;
             return true;
         }
 
+        public static GUISkin skin { get; set; } = new GUISkin();
+
         public static bool Button(Rect position, string text) { return TakePress(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return TakePress(text); }
         public static bool Button(Rect position, Texture image) { return image != null && TakePress(image.name); }
         public static void Label(Rect position, string text) { }
         public static void Box(Rect position, string text) { }
 
-        public static string TextField(Rect position, string text)
+        public static string TextField(Rect position, string text) { return TakeTyped(text); }
+
+        internal static string TakeTyped(string text)
         {
             if (s_Typed == null) return text;
             string typed = s_Typed;

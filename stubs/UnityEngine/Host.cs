@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: the host's part. The engine's player loop becomes one call,
 // Host.Step, which the example and the tests call to advance a frame; the other members set what
 // the engine would read from the device (keys, axes, mouse, touches, IMGUI presses, screen
-// size, platform) and register the assets Resources.Load returns. Game code never calls Host.
+// size, platform), register the assets Resources.Load returns and the scenes levels are built
+// from, and play the animation system's part. Game code never calls Host.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +20,8 @@ namespace UnityEngine
         private static readonly List<PendingDestroy> s_PendingDestroy = new List<PendingDestroy>();
 
         /// <summary>
-        /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), then Start
+        /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), levels asked
+        /// for with LoadLevel*Async are built, then Start
         /// (before a script's first Update), Update, due Invoke calls, coroutines, LateUpdate,
         /// pending Destroy calls, OnGUI and WaitForEndOfFrame coroutines run, in the engine's order.
         /// </summary>
@@ -28,6 +30,7 @@ namespace UnityEngine
             FlushDestroys();
             Time.BeginFrame(deltaTime);
             Input.BeginFrame();
+            Application.RunPendingLoads();
 
             RunStarts();
             foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
@@ -139,5 +142,49 @@ namespace UnityEngine
             }
             Resources.s_Registered[path] = asset;
         }
+
+        // ---- scenes ----
+
+        private static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
+
+        /// <summary>
+        /// Registers a scene's builder: Application.LoadLevel*(name) calls it to make the scene's
+        /// objects. A scene's build index is its place in the order of registration.
+        /// </summary>
+        public static void RegisterScene(string name, Action build)
+        {
+            int index = SceneIndex(name);
+            if (index >= 0) s_Scenes[index] = new KeyValuePair<string, Action>(name, build);
+            else s_Scenes.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        internal static int SceneIndex(string name) { return s_Scenes.FindIndex(p => p.Key == name); }
+        internal static string SceneName(int index) { return s_Scenes[index].Key; }
+        internal static void BuildScene(int index) { s_Scenes[index].Value(); }
+
+        // ---- animation: what the engine's animation system would do ----
+
+        /// <summary>
+        /// Fires an animation event of a clip playing on the object: the function is called on
+        /// every script of that object that has it (with the parameter, if it takes one).
+        /// </summary>
+        public static void FireAnimationEvent(Component animated, string functionName, object parameter = null)
+        {
+            if (!Messages.Send(animated.gameObject, functionName, parameter))
+            {
+                Debug.LogError("'" + animated.name + "' AnimationEvent '" + functionName + "' has no receiver! Are you missing a component?");
+            }
+        }
+
+        /// <summary>Moves the animator to a state, as its controller's transitions would.</summary>
+        public static void SetAnimatorState(Animator animator, string stateName, int layer = 0) { animator.Play(stateName, layer); }
+
+        /// <summary>The clip an Animation last played, or null.</summary>
+        public static string LastPlayedClip(Animation animation) { return animation.m_LastPlayed; }
+
+        // ---- stored data ----
+
+        /// <summary>Forgets every PlayerPrefs value (a fresh install).</summary>
+        public static void ClearPlayerPrefs() { PlayerPrefs.DeleteAll(); }
     }
 }

@@ -63,6 +63,12 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every live object of the type, active or not, assets included.</summary>
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            return Array.FindAll(Object.LiveSnapshot(), o => type.IsInstanceOfType(o));
+        }
+
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(true); }
         public static void UnloadAsset(Object assetToUnload) { }
     }

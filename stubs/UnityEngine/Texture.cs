@@ -28,10 +28,26 @@ namespace UnityEngine
         ETC2_RGBA8 = 47
     }
 
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1
+    }
+
     public class Texture : Object
     {
         internal int m_Width;
         internal int m_Height;
+
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
 
         public virtual int width { get { return m_Width; } set { throw new NotSupportedException("Can't set the width of a texture."); } }
         public virtual int height { get { return m_Height; } set { throw new NotSupportedException("Can't set the height of a texture."); } }

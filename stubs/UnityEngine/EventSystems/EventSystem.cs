@@ -25,6 +25,8 @@ namespace UnityEngine.EventSystems
 
     public abstract class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake() { }
+
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
@@ -71,5 +73,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public bool dragging { get; set; }
         public GameObject pointerDrag { get; set; }
+        public Camera pressEventCamera { get; set; }
     }
 }

@@ -1,0 +1,129 @@
+// Stand-in for the Unity engine: Animation (legacy clips) and Animator (state machines). Nothing
+// moves: a clip or state that is played is over at once. Animation keeps the clip last played and
+// a state (speed, time) for every clip named; Animator keeps its parameters, triggers, layer
+// weights and the state last played on each layer. The controller's own transitions and the
+// animation events belong to the host part (Host.SetAnimatorState, Host.FireAnimationEvent).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Animation : Behaviour, IEnumerable
+    {
+        private readonly List<AnimationState> m_States = new List<AnimationState>();
+
+        // The name of the clip last played (read by the host part through Host.LastPlayedClip).
+        internal string m_LastPlayed;
+
+        /// <summary>The state of a clip by name (made on first use).</summary>
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState state = m_States.Find(s => s.name == name);
+                if (state == null)
+                {
+                    state = new AnimationState(name);
+                    m_States.Add(state);
+                }
+                return state;
+            }
+        }
+
+        public bool Play(string animation)
+        {
+            this[animation].normalizedTime = 1f;
+            m_LastPlayed = animation;
+            return true;
+        }
+
+        public bool isPlaying { get { return false; } }
+        public bool IsPlaying(string name) { return false; }
+
+        public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
+    }
+
+    public sealed class AnimationState
+    {
+        internal AnimationState(string name) { this.name = name; }
+
+        public string name { get; private set; }
+        public float speed { get; set; } = 1f;
+        public float normalizedTime { get; set; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string m_Name;
+
+        public int nameHash { get { return Animator.StringToHash(m_Name); } }
+        public float length { get { return 0f; } }
+        public float normalizedTime { get { return m_Name == null ? 0f : 1f; } }
+        public bool IsName(string name) { return m_Name == name; }
+    }
+
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+        private readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
+        private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
+        private static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
+
+        public float speed { get; set; } = 1f;
+
+        /// <summary>A number for a state or parameter name (FNV-1a of its characters).</summary>
+        public static int StringToHash(string name)
+        {
+            if (name == null) return 0;
+            uint h = 2166136261;
+            foreach (char c in name) h = (h ^ c) * 16777619;
+            lock (s_Names)
+            {
+                s_Names[(int)h] = name;
+            }
+            return (int)h;
+        }
+
+        public void Play(string stateName) { Play(stateName, 0); }
+        public void Play(string stateName, int layer) { m_States[layer < 0 ? 0 : layer] = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName, layer); }
+
+        public void Play(int stateNameHash)
+        {
+            string name;
+            lock (s_Names)
+            {
+                s_Names.TryGetValue(stateNameHash, out name);
+            }
+            if (name != null) Play(name, 0);
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            string name;
+            m_States.TryGetValue(layerIndex, out name);
+            return new AnimatorStateInfo { m_Name = name };
+        }
+
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        public void SetLayerWeight(int layerIndex, float weight) { m_LayerWeights[layerIndex] = weight; }
+
+        private T Get<T>(string name)
+        {
+            object value;
+            return m_Parameters.TryGetValue(name, out value) && value is T ? (T)value : default(T);
+        }
+
+        /// <summary>A trigger is a bool parameter that stays set until reset (or used by the host).</summary>
+        public void SetTrigger(string name) { m_Parameters[name] = true; }
+        public void ResetTrigger(string name) { m_Parameters[name] = false; }
+        public void SetBool(string name, bool value) { m_Parameters[name] = value; }
+        public bool GetBool(string name) { return Get<bool>(name); }
+        public void SetInteger(string name, int value) { m_Parameters[name] = value; }
+        public int GetInteger(string name) { return Get<int>(name); }
+
+        public void SetLookAtPosition(Vector3 lookAtPosition) { }
+        public void SetLookAtWeight(float weight) { }
+    }
+}

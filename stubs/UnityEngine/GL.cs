@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine: GL and Graphics, the low-level drawing calls. Nothing is drawn.
+namespace UnityEngine
+{
+    public static class GL
+    {
+        public const int QUADS = 7;
+
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void Vertex3(float x, float y, float z) { }
+        public static void TexCoord(Vector3 v) { }
+    }
+
+    public static class Graphics
+    {
+        public static void SetRenderTarget(RenderTexture rt) { }
+    }
+}
