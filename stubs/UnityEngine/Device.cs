@@ -34,7 +34,7 @@ namespace UnityEngine
 
     public static class Profiler
     {
-        public static uint GetMonoHeapSize() { return (uint)Math.Min(uint.MaxValue, GC.GetGCMemoryInfo().HeapSizeBytes); }
+        public static uint GetMonoHeapSize() { return (uint)Math.Min(uint.MaxValue, Math.Max(GC.GetGCMemoryInfo().HeapSizeBytes, GC.GetTotalMemory(false))); }
         public static uint GetMonoUsedSize() { return (uint)Math.Min(uint.MaxValue, GC.GetTotalMemory(false)); }
         public static uint usedHeapSize { get { return GetMonoUsedSize(); } }
 

@@ -10,6 +10,8 @@ namespace UnityEngine
         [SerializeField] private Shader m_Shader;
         private Dictionary<string, object> m_Properties = new Dictionary<string, object>();
 
+        private Material() { }
+
         public Material(Shader shader)
         {
             m_Shader = shader;
