@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine: Animation (legacy clips) and Animator (state machines). Nothing
 // moves: a clip or state that is played is over at once. Animation keeps the clip last played and
 // a state (speed, time) for every clip named; Animator keeps its parameters, triggers, layer
-// weights and the state last played on each layer. The controller's own transitions and the
-// animation events belong to the host part (Host.SetAnimatorState, Host.FireAnimationEvent).
+// weights and the state last played on each layer. The controller's transitions are the ones the
+// host part added (Host.AddAnimatorTransition): once a frame an enabled animator takes the first
+// one whose condition holds, using up its trigger. Animation events belong to the host part too
+// (Host.FireAnimationEvent).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -64,7 +66,17 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        private sealed class Transition
+        {
+            public string from;
+            public string condition;
+            public string to;
+            public int layer;
+        }
+
         private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+        private readonly HashSet<string> m_Triggers = new HashSet<string>();
+        private readonly List<Transition> m_Transitions = new List<Transition>();
         private readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
         private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
         private static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
@@ -115,9 +127,18 @@ namespace UnityEngine
             return m_Parameters.TryGetValue(name, out value) && value is T ? (T)value : default(T);
         }
 
-        /// <summary>A trigger is a bool parameter that stays set until reset (or used by the host).</summary>
-        public void SetTrigger(string name) { m_Parameters[name] = true; }
-        public void ResetTrigger(string name) { m_Parameters[name] = false; }
+        /// <summary>A trigger is a bool parameter that stays set until reset or used by a transition.</summary>
+        public void SetTrigger(string name)
+        {
+            m_Parameters[name] = true;
+            m_Triggers.Add(name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            m_Parameters[name] = false;
+            m_Triggers.Remove(name);
+        }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
@@ -125,5 +146,38 @@ namespace UnityEngine
 
         public void SetLookAtPosition(Vector3 lookAtPosition) { }
         public void SetLookAtWeight(float weight) { }
+
+        internal void AddTransition(string fromState, string condition, string toState, int layer)
+        {
+            m_Transitions.Add(new Transition { from = fromState, condition = condition, to = toState, layer = layer });
+        }
+
+        // One step of the controller: on each layer, the first transition from the current state
+        // (or from any state) whose parameter is set, or that has none (the state is over).
+        private void UpdateTransitions()
+        {
+            HashSet<int> moved = new HashSet<int>();
+            foreach (Transition t in m_Transitions)
+            {
+                if (moved.Contains(t.layer)) continue;
+                string current;
+                m_States.TryGetValue(t.layer, out current);
+                if (t.from != null && t.from != current) continue;
+                if (t.condition != null && !GetBool(t.condition)) continue;
+                if (t.condition != null && m_Triggers.Remove(t.condition)) m_Parameters[t.condition] = false;
+                m_States[t.layer] = t.to;
+                moved.Add(t.layer);
+            }
+        }
+
+        /// <summary>Runs the controllers of the enabled animators on active objects (Host.Step).</summary>
+        internal static void UpdateAll()
+        {
+            foreach (Object o in FindObjectsOfType(typeof(Animator)))
+            {
+                Animator a = (Animator)o;
+                if (a.enabled && a.m_Transitions.Count > 0) a.UpdateTransitions();
+            }
+        }
     }
 }

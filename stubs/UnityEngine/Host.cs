@@ -21,9 +21,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), levels asked
-        /// for with LoadLevel*Async are built, then Start
-        /// (before a script's first Update), Update, due Invoke calls, coroutines, LateUpdate,
-        /// pending Destroy calls, OnGUI and WaitForEndOfFrame coroutines run, in the engine's order.
+        /// for with LoadLevel*Async are built, then Start (before a script's first Update), Update,
+        /// due Invoke calls, coroutines, animator transitions, LateUpdate, pending Destroy calls,
+        /// OnGUI and WaitForEndOfFrame coroutines run, in the engine's order.
         /// </summary>
         public static void Step(float deltaTime = 1f / 60f)
         {
@@ -39,6 +39,7 @@ namespace UnityEngine
             }
             Scheduler.RunInvokes();
             Scheduler.RunCoroutines();
+            Animator.UpdateAll();
             foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
             {
                 if (mb.m_Started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
@@ -176,8 +177,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Moves the animator to a state, as its controller's transitions would.</summary>
+        /// <summary>Moves the animator to a state, as its controller would.</summary>
         public static void SetAnimatorState(Animator animator, string stateName, int layer = 0) { animator.Play(stateName, layer); }
+
+        /// <summary>
+        /// Adds a transition to the animator's controller: from a state (null: any state) to
+        /// another, when the bool or trigger parameter is set (null: as soon as the state is over,
+        /// the next frame). Transitions are tried in the order added, one step a frame.
+        /// </summary>
+        public static void AddAnimatorTransition(Animator animator, string fromState, string condition, string toState, int layer = 0)
+        {
+            animator.AddTransition(fromState, condition, toState, layer);
+        }
 
         /// <summary>The clip an Animation last played, or null.</summary>
         public static string LastPlayedClip(Animation animation) { return animation.m_LastPlayed; }
