@@ -15,6 +15,7 @@ namespace UnityEngine
         }
 
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
+        public void Call(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(); }
 

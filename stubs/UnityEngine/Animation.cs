@@ -13,6 +13,10 @@ namespace UnityEngine
     public sealed class Animation : Behaviour, IEnumerable
     {
         private readonly List<AnimationState> m_States = new List<AnimationState>();
+        [SerializeField] private AnimationClip m_Clip;
+
+        /// <summary>The default clip (set by the scene or prefab builder).</summary>
+        public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; } }
 
         // The name of the clip last played (read by the host part through Host.LastPlayedClip).
         internal string m_LastPlayed;

@@ -21,6 +21,18 @@ namespace UnityEngine
 
         public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
         public void Encapsulate(Bounds bounds) { Encapsulate(bounds.center - bounds.extents); Encapsulate(bounds.center + bounds.extents); }
+        /// <summary>The world-space box around this box given in t's local space.</summary>
+        internal Bounds TransformedBy(Transform t)
+        {
+            Vector3 lo = min, hi = max;
+            Bounds world = new Bounds(t.TransformPoint(lo), Vector3.zero);
+            for (int i = 1; i < 8; i++)
+            {
+                world.Encapsulate(t.TransformPoint(new Vector3((i & 1) == 0 ? lo.x : hi.x, (i & 2) == 0 ? lo.y : hi.y, (i & 4) == 0 ? lo.z : hi.z)));
+            }
+            return world;
+        }
+
         public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
         public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 

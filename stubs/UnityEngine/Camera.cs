@@ -73,6 +73,9 @@ namespace UnityEngine
             return new Vector2(halfHeight * aspect, halfHeight);
         }
 
+        /// <summary>Would render the camera's view now: nothing is drawn.</summary>
+        public void Render() { }
+
         /// <summary>Screen pixels (x, y) and the distance in front of the camera (z).</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {

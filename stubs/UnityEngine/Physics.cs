@@ -63,16 +63,7 @@ namespace UnityEngine
 
         public override Bounds bounds
         {
-            get
-            {
-                Bounds b = new Bounds(transform.TransformPoint(m_Center - m_Size * 0.5f), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                {
-                    Vector3 corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-                    b.Encapsulate(transform.TransformPoint(m_Center + Vector3.Scale(corner, m_Size)));
-                }
-                return b;
-            }
+            get { return new Bounds(m_Center, m_Size).TransformedBy(transform); }
         }
 
         // Slab test in the box's own space; the distance is measured back in world space.

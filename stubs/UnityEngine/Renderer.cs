@@ -11,6 +11,17 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
+        /// <summary>The world-space box around the object's mesh (a point when it has none).</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                MeshFilter filter = GetComponent<MeshFilter>();
+                if (filter == null || filter.mesh == null) return new Bounds(transform.position, Vector3.zero);
+                return filter.mesh.bounds.TransformedBy(transform);
+            }
+        }
+
         public Material sharedMaterial
         {
             get { return m_SharedMaterial; }
