@@ -118,6 +118,7 @@ namespace Interactivity
 			while (elapsed < timeout)
 			{
 				mSwingBarValue = Mathf.PingPong(elapsed * 2.0f / SwingBarPeriod, 1.0f);
+				FootballManager.GameTimerUI.SetTimeLeft(timeout - elapsed);
 				if (Time.timeScale > 0.0f && Util.GetInputDown())
 				{
 					int zone = Mathf.FloorToInt(Mathf.Abs(mSwingBarValue - 0.5f) / SwingZoneHalfWidth);

@@ -78,14 +78,16 @@ namespace Interactivity
 		}
 
 		/// <summary>
-		/// Waits up to timeout seconds of game time for a tap on a target; the target tapped, or
-		/// null, goes to chosen. Taps while the game is paused do not count.
+		/// Waits up to timeout seconds of game time for a tap on a target, counting down on the
+		/// canvas timer; the target tapped, or null, goes to chosen. Taps while the game is paused
+		/// do not count.
 		/// </summary>
 		protected IEnumerator WaitForTargetTap(float timeout, System.Action<NetTrigger> chosen)
 		{
 			float elapsed = 0.0f;
 			while (elapsed < timeout)
 			{
+				FootballManager.GameTimerUI.SetTimeLeft(timeout - elapsed);
 				if (Time.timeScale > 0.0f && Util.GetInputDown())
 				{
 					NetTrigger target = mTargets.GetTargetAt(Util.GetInputPosition(), InteractivityCamera);
