@@ -23,7 +23,7 @@ namespace Interactivity
 		public Transform GoalPosts;
 		public TrajectoryPredictor3D Predictor;
 
-		public float KickSpeed = 24.0f;
+		public float KickSpeed = 27.0f;
 		/// <summary>
 		/// Kick distance in yards, indexed by difficulty level.
 		/// </summary>
@@ -189,14 +189,14 @@ namespace Interactivity
 		}
 
 		/// <summary>
-		/// Velocity at KickSpeed on the high arc that reaches the point (no wind).
+		/// Velocity at KickSpeed on the flatter arc that reaches the point (no wind).
 		/// </summary>
 		Vector3 LaunchVelocity(Vector3 start, Vector3 point)
 		{
 			Vector3 flat = point - start;
 			float height = flat.y;
 			flat.y = 0.0f;
-			float angle = Util.GetLaunchAngle(KickSpeed, flat.magnitude, height, true);
+			float angle = Util.GetLowestLaunchAngle(KickSpeed, flat.magnitude, height);
 			return flat.normalized * (KickSpeed * Mathf.Cos(angle)) + Vector3.up * (KickSpeed * Mathf.Sin(angle));
 		}
 
