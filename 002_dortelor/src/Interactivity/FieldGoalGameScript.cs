@@ -44,8 +44,8 @@ namespace Interactivity
 
 		public event Action OnTapComplete;
 		/// <summary>
-		/// The swing bar appears. A listener (the field goal tutorial) gets the callback that starts
-		/// the needle; the play stays frozen until the callback runs.
+		/// The swing bar appears in a tutorial moment. A listener (the field goal tutorial) gets the
+		/// callback that starts the needle; the play stays frozen until the callback runs.
 		/// </summary>
 		public event Action<Action> OnSwingBarVisible;
 		public event Action OnSwingBarMissed;
@@ -99,7 +99,7 @@ namespace Interactivity
 			Vector3 crossbarCentre = GoalPosts.position + Vector3.up * FootballUtil.sFieldGoalCrossBarY;
 			ShowTargets(crossbarCentre + Vector3.up * FootballUtil.sFieldGoalCrossBarY * 0.5f, GoalPosts.right * FootballUtil.sFieldGoalPostX * 0.5f, Util.Tuning.FootballPassingGame.TargetMomentScale);
 
-			if (OnSwingBarVisible != null)
+			if (IsTutorial() && OnSwingBarVisible != null)
 			{
 				bool resumed = false;
 				TimeKeeperScript.Instance.SetTimeScale(0.0f, 0.0f);

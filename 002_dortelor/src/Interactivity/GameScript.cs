@@ -8,8 +8,8 @@ namespace Interactivity
 {
 	/// <summary>
 	/// Base of the mini-game that plays one moment of a match. The interactivity manager hands it
-	/// the moment (Setup), then starts it (Begin). A round is reset (OnReset tells listeners such
-	/// as the tutorials), played (PlayRound: show targets, take the player's input, have the
+	/// the moment (Setup), then starts it (Begin). A round is reset (in a tutorial moment OnReset
+	/// tells the tutorials, which then hook the round's events), played (PlayRound: show targets, take the player's input, have the
 	/// manager decide the result, play it out) and followed up (AfterRound); a tutorial may ask
 	/// for the round again (TutorialRepeatGameEvent). When the last round is over the manager is
 	/// told, and it hands the result to the match flow.
@@ -181,7 +181,7 @@ namespace Interactivity
 			mRound++;
 			mResult = false;
 			OnResetGame();
-			if (OnReset != null)
+			if (IsTutorial() && OnReset != null)
 			{
 				OnReset();
 			}

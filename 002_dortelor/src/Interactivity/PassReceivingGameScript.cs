@@ -25,8 +25,9 @@ namespace Interactivity
 		public event Action OnTapComplete;
 
 		/// <summary>
-		/// The targets are up. A listener (the catch tutorial) gets the callback that resumes the
-		/// play, and the target scale; the play stays frozen until the callback runs.
+		/// The targets are up in a tutorial moment. A listener (the catch tutorial) gets the callback
+		/// that resumes the play, and the target scale; the play stays frozen until the callback
+		/// runs.
 		/// </summary>
 		public event Action<Action, float> OnTargetVisible;
 
@@ -92,7 +93,7 @@ namespace Interactivity
 			ShowTargets(catchPoint, Receiver.transform.right * tuning.BonusTargetsSideOffset, passing.TargetMomentScale);
 			mTarget = mTargets.ShownTargets[0].gameObject;
 
-			if (OnTargetVisible != null)
+			if (IsTutorial() && OnTargetVisible != null)
 			{
 				bool resumed = false;
 				TimeKeeperScript.Instance.SetTimeScale(0.0f, 0.0f);
