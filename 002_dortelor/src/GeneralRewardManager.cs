@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using SportsData;
 
@@ -28,5 +29,13 @@ public class GeneralRewardManager
 	public void Add(GeneralReward reward)
 	{
 		_rewards.Add(reward);
+	}
+
+	/// <summary>
+	/// Drops the waiting rewards that match; returns how many.
+	/// </summary>
+	public int RemoveAll(Predicate<GeneralReward> match)
+	{
+		return _rewards.RemoveAll(match);
 	}
 }

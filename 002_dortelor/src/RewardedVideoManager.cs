@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using dalnevex.soccer;
+using dortelor.tech.ui;
 using SportsData;
 
 /// <summary>
-/// Rewards the player gets from rewarded videos and other third-party offers.
+/// Rewarded videos: plays a video from the first network that has one ready (the reward itself
+/// arrives from the server and is presented through GeneralRewardManager), and turns a video
+/// reward into the reward the rewards screen shows.
 /// </summary>
 public class RewardedVideoManager
 {
@@ -17,6 +21,46 @@ public class RewardedVideoManager
 				_instance = new RewardedVideoManager();
 			return _instance;
 		}
+	}
+
+	private IEnumerable<RewardedVideoProvider> Providers
+	{
+		get
+		{
+			yield return BBSponsorPay.Instance;
+			yield return BBTapjoy.Instance;
+		}
+	}
+
+	/// <summary>
+	/// Starts a video for rewardType when a network has one ready; otherwise asks the networks for
+	/// one and tells the player none is available now. onStarted gets whether a video started.
+	/// </summary>
+	public void ShowVideo(string rewardType, Action<bool> onStarted)
+	{
+		foreach (RewardedVideoProvider provider in Providers)
+		{
+			if (provider.VideoStatus == RewardedVideoProvider.VideoStates.Ready)
+			{
+				Analytics.AddEventDataString("Provider", provider.ProviderName);
+				Analytics.SendEventWithDefaults("client.rewardedvideo.start." + rewardType);
+				provider.StartVideo();
+				if (onStarted != null)
+					onStarted(true);
+				return;
+			}
+		}
+
+		foreach (RewardedVideoProvider provider in Providers)
+		{
+			provider.CheckVideoStatus(rewardType);
+		}
+
+		EventManager.Raise(new ShowMessageBoxEvent(new MessageBoxConfig(
+			"Message Boxes/NO_VIDEO_AVAILABLE_TITLE", "Message Boxes/NO_VIDEO_AVAILABLE_TEXT",
+			MessageBoxConfig.ButtonConfig.Accept, messageName: "DialogNoVideoAvailable").LocalizeText()));
+		if (onStarted != null)
+			onStarted(false);
 	}
 
 	/// <summary>

@@ -22,6 +22,20 @@ public abstract class RewardedVideoProvider
 	/// </summary>
 	public bool optimisticEnabled;
 
+	public string ProviderName
+	{
+		get { return GetRewardedVideoProviderName(); }
+	}
+
+	/// <summary>
+	/// Asks the network whether a video for rewardType can be shown; the answer arrives in
+	/// VideoStatus.
+	/// </summary>
+	public void CheckVideoStatus(string rewardType, string videoHash = "", string currencyAmount = "")
+	{
+		CheckVideoStatusImpl(rewardType, videoHash, currencyAmount);
+	}
+
 	protected abstract string GetRewardedVideoProviderName();
 
 	protected abstract void CheckVideoStatusImpl(string rewardType, string videoHash = "", string currencyAmount = "");
