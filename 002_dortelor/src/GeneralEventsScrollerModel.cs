@@ -1,9 +1,9 @@
-#if EVENTS
 using System.Collections.Generic;
 using dalnevex.soccer;
 using UnityEngine;
 using SportsData;
 
+#if EVENTS
 public enum GeneralRewardState
 {
     NA,
@@ -11,6 +11,7 @@ public enum GeneralRewardState
     Claimed,
     InProgress,
 }
+#endif
 
 public abstract class GeneralRewardBase : RewardBase
 {
@@ -115,4 +116,3 @@ public abstract class GeneralRewardBase : RewardBase
         return retVal;
     }
 }
-#endif

@@ -1,4 +1,3 @@
-using CommonCache;
 using UnityEngine;
 
 public class ScrollerItemViewModel<T> : ViewModelBase<T>

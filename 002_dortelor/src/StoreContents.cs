@@ -1,35 +1,6 @@
 using System.Collections.Generic;
 using SportsData;
-using SportsData.Localization;
-using SportsData.LocalizationKeys;
 using dalnevex.soccer;
-
-public interface IStoreContents {
-
-    string[] GetPremiumStoreIds ();
-
-    IAPStoreItem GetPremiumIAP (string itemId);
-
-    string[] GetSecondaryStoreIds();
-
-    IAPStoreItem GetSecondaryIAP (string itemId);
-
-    CardPackStoreItemDict GetNewCardPackStoreItems ();
-
-    List<CardPackJoinedData> GetCardPackStoreIds();
-
-    RewardBundleTypes GetRewardBundleTypeForCardPack (string itemId);
-
-    PurchasableItem GetPurchasableItem(string itemId);
-
-    PurchaseBonus GetPurchaseBonus();
-
-    IAPStoreDataDict GetEnergyBonus ();
-
-    string[] GetEnergyStoreIds ();
-
-    EnergyStoreItem GetEnergyStoreItem (string itemId);
-}
 
 public class StoreContents : IStoreContents {
     public StoreContents () {

@@ -1,5 +1,4 @@
 using dortelor.tech;
-using Party;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using dalnevex.soccer;
 using ClientInterfaces;
-using Hive.SkyWarsData.Runtime.Models.Tribe;
 using dortelor.tech.ObjectPool;
 using SportsData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
-using DI;
 
 public class UIScreen_Store : UIScreen
 {
