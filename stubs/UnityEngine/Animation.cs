@@ -1,9 +1,9 @@
 // Stand-in for the Unity engine: Animation (legacy clips) and Animator (state machines). Nothing
 // moves: a clip or state that is played is over at once. Animation keeps the clip last played and
 // a state (speed, time) for every clip named; Animator keeps its parameters, triggers, layer
-// weights and the state last played on each layer. The controller's transitions are the ones the
-// host part added (Host.AddAnimatorTransition): once a frame an enabled animator takes the first
-// one whose condition holds, using up its trigger. Animation events belong to the host part too
+// weights and the state last played on each layer. Its controller holds the transitions the host
+// part added (Host.AddAnimatorTransition): once a frame an enabled animator takes the first one
+// whose condition holds, using up its trigger. Animation events belong to the host part too
 // (Host.FireAnimationEvent).
 using System.Collections;
 using System.Collections.Generic;
@@ -68,9 +68,13 @@ namespace UnityEngine
         public bool IsName(string name) { return m_Name == name; }
     }
 
-    public class Animator : Behaviour
+    /// <summary>
+    /// An animator's controller: the transitions the host part added. Animators copied by
+    /// Instantiate share it, as they share the engine's controller asset.
+    /// </summary>
+    public sealed class RuntimeAnimatorController : Object
     {
-        private sealed class Transition
+        internal sealed class Transition
         {
             public string from;
             public string condition;
@@ -78,9 +82,14 @@ namespace UnityEngine
             public int layer;
         }
 
+        internal readonly List<Transition> m_Transitions = new List<Transition>();
+    }
+
+    public class Animator : Behaviour
+    {
+        [SerializeField] private RuntimeAnimatorController m_Controller;
         private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
         private readonly HashSet<string> m_Triggers = new HashSet<string>();
-        private readonly List<Transition> m_Transitions = new List<Transition>();
         private readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
         private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
         private static readonly Dictionary<int, string> s_Names = new Dictionary<int, string>();
@@ -143,6 +152,7 @@ namespace UnityEngine
             m_Parameters[name] = false;
             m_Triggers.Remove(name);
         }
+
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
@@ -153,20 +163,23 @@ namespace UnityEngine
 
         internal void AddTransition(string fromState, string condition, string toState, int layer)
         {
-            m_Transitions.Add(new Transition { from = fromState, condition = condition, to = toState, layer = layer });
+            if (m_Controller == null) m_Controller = new RuntimeAnimatorController();
+            m_Controller.m_Transitions.Add(new RuntimeAnimatorController.Transition { from = fromState, condition = condition, to = toState, layer = layer });
         }
 
         // One step of the controller: on each layer, the first transition from the current state
-        // (or from any state) whose parameter is set, or that has none (the state is over).
+        // (or from any state) whose parameter is set, or that has none (the state is over). One
+        // from any state without a parameter is the entry: taken while the layer has no state.
         private void UpdateTransitions()
         {
             HashSet<int> moved = new HashSet<int>();
-            foreach (Transition t in m_Transitions)
+            foreach (RuntimeAnimatorController.Transition t in m_Controller.m_Transitions)
             {
                 if (moved.Contains(t.layer)) continue;
                 string current;
                 m_States.TryGetValue(t.layer, out current);
                 if (t.from != null && t.from != current) continue;
+                if (t.from == null && t.condition == null && current != null) continue;
                 if (t.condition != null && !GetBool(t.condition)) continue;
                 if (t.condition != null && m_Triggers.Remove(t.condition)) m_Parameters[t.condition] = false;
                 m_States[t.layer] = t.to;
@@ -180,7 +193,7 @@ namespace UnityEngine
             foreach (Object o in FindObjectsOfType(typeof(Animator)))
             {
                 Animator a = (Animator)o;
-                if (a.enabled && a.m_Transitions.Count > 0) a.UpdateTransitions();
+                if (a.enabled && a.m_Controller != null) a.UpdateTransitions();
             }
         }
     }

@@ -183,7 +183,9 @@ namespace UnityEngine
         /// <summary>
         /// Adds a transition to the animator's controller: from a state (null: any state) to
         /// another, when the bool or trigger parameter is set (null: as soon as the state is over,
-        /// the next frame). Transitions are tried in the order added, one step a frame.
+        /// the next frame). From any state without a parameter gives the entry state, taken while
+        /// the layer has none. Transitions are tried in the order added, one step a frame; copies
+        /// made by Instantiate share the controller.
         /// </summary>
         public static void AddAnimatorTransition(Animator animator, string fromState, string condition, string toState, int layer = 0)
         {
