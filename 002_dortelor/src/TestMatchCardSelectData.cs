@@ -1,5 +1,4 @@
 using SportsData;
-using SportsData.Localization;
 using System.Collections;
 using UnityEngine;
 
