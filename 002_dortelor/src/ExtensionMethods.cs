@@ -76,19 +76,6 @@ public static class ExtensionMethods
 	}
 
 	/// <summary>
-	/// The component of type T on the object, added first when the object has none.
-	/// </summary>
-	public static T AddMissingComponent<T>(this GameObject gameObject) where T : Component
-	{
-		T component = gameObject.GetComponent<T>();
-		if (component == null)
-		{
-			component = gameObject.AddComponent<T>();
-		}
-		return component;
-	}
-
-	/// <summary>
 	/// True when the two values are at most tolerance apart.
 	/// </summary>
 	public static bool AlmostEquals(this float value, float other, float tolerance)

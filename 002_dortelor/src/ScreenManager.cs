@@ -41,6 +41,11 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 
 	private static readonly Scenes[] Overlays = { Scenes.TopMenu };
 
+	/// <summary>
+	/// Scenes of a match: after a match's rewards the game goes home, not back into the match.
+	/// </summary>
+	private static readonly Scenes[] MatchScenes = { Scenes.PreMatchFlow, Scenes.MatchFlow, Scenes.MatchFlowCardSelect };
+
 	private static IScreenManager _instance;
 
 	/// <summary>
@@ -479,14 +484,14 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 		ShowScreen(Scenes.KnockOut);
 	}
 
+	/// <summary>
+	/// The home screen, in the state it had. The home screen keeps no lineup selection, so
+	/// resetSelectedIndex has nothing to reset.
+	/// </summary>
 	public void GoHome(bool resetSelectedIndex = true, PreviousScreenBehaviour psBehaviour = PreviousScreenBehaviour.Reset)
 	{
 		ShowScreen<UIScreen_Main>("Default_In", "Default_Out", main =>
-		{
-			UIScreen_Main.SetupParams setupParams = new UIScreen_Main.SetupParams(UIScreen_Main.MainScreenState.Count);
-			setupParams.ResetSelectedIndex = resetSelectedIndex;
-			main.Setup(setupParams);
-		}, true, false, psBehaviour);
+			main.Setup(new UIScreen_Main.SetupParams(UIScreen_Main.MainScreenState.Count)), true, false, psBehaviour);
 	}
 
 	public void GoToPlayerInfo()
@@ -561,7 +566,7 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 					cb(GetScreen(_currentScreen));
 				}
 			}
-			else if (GetScreen(returnTo) != null)
+			else if (GetScreen(returnTo) != null && Array.IndexOf(MatchScenes, returnTo) < 0)
 			{
 				ShowScreen(returnTo, "Default_In", "Default_Out", cb, true, true, PreviousScreenBehaviour.NoAdd);
 			}

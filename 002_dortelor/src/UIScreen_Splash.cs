@@ -1,0 +1,32 @@
+using System.Collections;
+using dalnevex.soccer;
+using UnityEngine;
+
+/// <summary>
+/// The splash shown while the game starts over, as after the player logs in to Facebook (the
+/// game state may now be another account's): once it is up, after a short hold, the game reboots
+/// and loads the state again.
+/// </summary>
+public class UIScreen_Splash : UIScreen
+{
+	[SerializeField] private float holdSeconds = 0.5f;
+
+	public override void OnTransitionInComplete()
+	{
+		base.OnTransitionInComplete();
+		StartCoroutine(RebootAfterHold());
+	}
+
+	private IEnumerator RebootAfterHold()
+	{
+		yield return new WaitForSeconds(holdSeconds);
+		EventManager.Raise(new RebootEvent());
+	}
+
+	/// <summary>
+	/// Nothing to go back to while the game starts over.
+	/// </summary>
+	public override void BackButtonSelected()
+	{
+	}
+}
