@@ -36,7 +36,7 @@ public class BoostCardView : BaseCardView<SportsData.BoostData>
 
 	protected override void OnForceRefresh()
 	{
-		CommonUpate(GetItemData());
+		CommonUpate((SportsData.BoostData)GetItemData());
 	}
 
 	/// <summary>

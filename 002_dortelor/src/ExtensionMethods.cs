@@ -154,6 +154,14 @@ public static class ExtensionMethods
 	}
 
 	/// <summary>
+	/// The tuning colour as an engine colour.
+	/// </summary>
+	public static Color ToUnityColor(this ColorData color)
+	{
+		return ImageCombiner.ToUnityColor(color);
+	}
+
+	/// <summary>
 	/// The colour's red, green and blue as x, y and z.
 	/// </summary>
 	public static Vector3 ToVector(this Color color)

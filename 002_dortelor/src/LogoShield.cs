@@ -67,6 +67,6 @@ public class LogoShield : MonoBehaviour
 		Texture2D texture = shieldType == LogoShieldType.PLAYER
 			? TeamTextureWrangler.getLocalTeamTexture(team.textureId, team.paletteId, textures)
 			: TeamTextureWrangler.getTemporaryTeamTexture(team.textureId, team.paletteId, textures);
-		shieldGraphic.material.mainTexture = texture;
+		shieldGraphic.material.SetTexture("_MainTex", texture);
 	}
 }

@@ -5,6 +5,7 @@ using dortelor.tech;
 using System.Collections.Generic;
 using SportsData;
 using dalnevex.soccer;
+using ClientDisplay = SportsData.ClientDisplay;
 
 public class MysteryCardRewardView : GeneralRewardView
 {

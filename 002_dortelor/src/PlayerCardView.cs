@@ -20,6 +20,9 @@ public class PlayerCardView : BaseCardView<PlayerData>
 	[SerializeField] TextMeshProUGUI _statComparisonText = null;
 	[SerializeField] GameObject _ambientEffect = null;
 	[SerializeField] GameObject _explosiveEffect = null;
+	[SerializeField] GameObject _upgradeStat = null;
+	[SerializeField] CanvasGroup _mask = null;
+	[SerializeField] GradientImageVertexEffect[] StatGradients;
 	[SerializeField] GradientImageVertexEffect[] BGImageGradients;
 	[SerializeField] GradientImageVertexEffect[] FGImageGradients;
 	[SerializeField] GradientImageVertexEffect[] FGTopImageGradients;
@@ -37,9 +40,33 @@ public class PlayerCardView : BaseCardView<PlayerData>
 		return GetItemData() as PlayerData;
 	}
 
+	/// <summary>
+	/// The player as the given team's game state holds it now; the card's own data when that team
+	/// has no such player.
+	/// </summary>
+	public PlayerData GetPlayerData(TeamType teamType)
+	{
+		PlayerData shown = GetPlayerData();
+		if (shown == null || !Manager<GameStateManager>.Initialized)
+		{
+			return shown;
+		}
+		GameStateProxy team = GameStateManager.Instance.GetGameStateProxy(teamType);
+		PlayerData current = team != null ? team.players[shown._id] : null;
+		return current ?? shown;
+	}
+
 	public override void UpdateView()
 	{
 		base.UpdateView(GetItemData(), _initParams);
+	}
+
+	/// <summary>
+	/// Shows another item with the parameters the card was last shown with.
+	/// </summary>
+	public void UpdateView(InventoryItemData itemData)
+	{
+		base.UpdateView(itemData, _initParams);
 	}
 
 	protected override void OnUpdateView(PlayerData data, CardTypes.CardInitParams initParams)
@@ -79,7 +106,7 @@ public class PlayerCardView : BaseCardView<PlayerData>
 			return;
 		}
 
-		ClientDisplay.CardColors colors = GameStateManager.Instance.tuning.clientdisplay.CardsDict[InventoryItemType.PlayerCards].Colors[data.rank];
+		SportsData.ClientDisplay.CardColors colors = GameStateManager.Instance.tuning.clientdisplay.CardsDict[InventoryItemType.PlayerCards].Colors[data.rank];
 		SetLabelColor(_firstName, colors.NameColor);
 		SetLabelColor(_lastName, colors.NameColor);
 		SetLabelColor(_rankText, colors.RankColor);
@@ -134,6 +161,86 @@ public class PlayerCardView : BaseCardView<PlayerData>
 		SetLabel(_statComparisonText, delta > 0 ? "+" + delta : delta.ToString());
 	}
 
+	/// <summary>
+	/// Tints the skill stat (text and gradients) with one colour.
+	/// </summary>
+	public void SetStatColorGradient(Color color)
+	{
+		if (_skillText != null)
+		{
+			_skillText.color = color;
+		}
+		if (StatGradients != null)
+		{
+			foreach (GradientImageVertexEffect gradient in StatGradients)
+			{
+				if (gradient != null)
+				{
+					gradient.SetColours(color, color);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Shows or hides the badge of a stat raised by an upgrade.
+	/// </summary>
+	public void SetUpgradeStatActive(bool active)
+	{
+		if (_upgradeStat != null)
+		{
+			_upgradeStat.SetActive(active);
+		}
+	}
+
+	/// <summary>
+	/// Fades the dark mask over the card in over duration seconds.
+	/// </summary>
+	public void FadeMaskIn(float duration)
+	{
+		if (_mask != null)
+		{
+			_mask.TweenAlpha(this, 1f, duration);
+		}
+	}
+
+	/// <summary>
+	/// Fades the dark mask away over duration seconds.
+	/// </summary>
+	public void FadeMaskOut(float duration)
+	{
+		if (_mask != null)
+		{
+			_mask.TweenAlpha(this, 0f, duration);
+		}
+	}
+
+	/// <summary>
+	/// Starts the card's ambient effect.
+	/// </summary>
+	public void ApplyAmbientEffect()
+	{
+		if (_ambientEffect != null)
+		{
+			_ambientEffect.SetActive(true);
+			foreach (ParticleSystem particles in _ambientEffect.GetComponentsInChildren<ParticleSystem>(true))
+			{
+				particles.Play();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Shows or hides the card's ambient effect.
+	/// </summary>
+	public void SetEffectActive(bool active)
+	{
+		if (_ambientEffect != null)
+		{
+			_ambientEffect.SetActive(active);
+		}
+	}
+
 	public void PlayExplosiveEffect()
 	{
 		if (_explosiveEffect != null)
@@ -147,12 +254,16 @@ public class PlayerCardView : BaseCardView<PlayerData>
 	}
 
 	/// <summary>
-	/// Stops the card's ambient effects.
+	/// Stops the card's ambient effect.
 	/// </summary>
 	public void ReleaseCardEffect()
 	{
 		if (_ambientEffect != null)
 		{
+			foreach (ParticleSystem particles in _ambientEffect.GetComponentsInChildren<ParticleSystem>(true))
+			{
+				particles.Stop();
+			}
 			_ambientEffect.SetActive(false);
 		}
 	}

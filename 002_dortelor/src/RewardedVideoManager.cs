@@ -42,8 +42,8 @@ public class RewardedVideoManager
 		{
 			if (provider.VideoStatus == RewardedVideoProvider.VideoStates.Ready)
 			{
-				Analytics.AddEventDataString("Provider", provider.ProviderName);
-				Analytics.SendEventWithDefaults("client.rewardedvideo.start." + rewardType);
+				SportsData.Analytics.AddEventDataString("Provider", provider.ProviderName);
+				SportsData.Analytics.SendEventWithDefaults("client.rewardedvideo.start." + rewardType);
 				provider.StartVideo();
 				if (onStarted != null)
 					onStarted(true);

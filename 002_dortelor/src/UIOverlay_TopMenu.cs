@@ -120,6 +120,14 @@ public class UIOverlay_TopMenu : UIScreen, ICommonOverlayVisibility
 		RefreshCounters();
 	}
 
+	/// <summary>
+	/// Shows the balances as the game state has them now.
+	/// </summary>
+	public void SyncCurrencyDisplay()
+	{
+		RefreshCounters();
+	}
+
 	public override void OnTransitionInComplete()
 	{
 		base.OnTransitionInComplete();

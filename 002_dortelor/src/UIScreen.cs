@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using dalnevex.soccer;
+using SportsData;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +21,14 @@ public class UIScreen : MonoBehaviour
 	/// up instead of waiting for ScreenManager.
 	/// </summary>
 	public bool standAlone;
+
+	protected const string DEFAULT_TRANSITION_IN = "Default_In";
+	protected const string DEFAULT_TRANSITION_OUT = "Default_Out";
+
+	/// <summary>
+	/// The screen's Animation, which plays its transitions and other clips.
+	/// </summary>
+	protected Animation _animationComp;
 
 	private IModel _cachedModel;
 	private bool _initialized;
@@ -41,6 +51,7 @@ public class UIScreen : MonoBehaviour
 
 	protected virtual void Awake()
 	{
+		_animationComp = GetComponent<Animation>();
 	}
 
 	/// <summary>
@@ -115,17 +126,66 @@ public class UIScreen : MonoBehaviour
 
 	private IEnumerator PlayTransition(string clipName)
 	{
-		Animation anim = GetComponent<Animation>();
-		if (anim == null || string.IsNullOrEmpty(clipName))
+		if (_animationComp == null || string.IsNullOrEmpty(clipName))
 		{
 			yield break;
 		}
 
-		anim.Play(clipName);
-		while (anim.IsPlaying(clipName))
+		_animationComp.Play(clipName);
+		while (_animationComp.IsPlaying(clipName))
 		{
 			yield return null;
 		}
+	}
+
+	/// <summary>
+	/// Plays a clip of the screen's Animation.
+	/// </summary>
+	protected void PlayAnimation(string clipName)
+	{
+		if (_animationComp != null)
+		{
+			_animationComp.Play(clipName);
+		}
+	}
+
+	/// <summary>
+	/// The card view itself while it still exists and shows the item; else a new view of the
+	/// team's item with that id from the CardManager (as when the screen is set up again from a
+	/// kept model whose view has gone back to the pool).
+	/// </summary>
+	protected BaseCardViewProxy TryCreateCard(BaseCardViewProxy card, string itemId)
+	{
+		if (card != null && card.GetId() == itemId)
+		{
+			return card;
+		}
+
+		GameStateProxy user = GameStateManager.Instance.GetGameStateProxy(TeamType.User);
+		InventoryItemData item = user.players[itemId];
+		if (item == null)
+		{
+			item = user.boosts[itemId];
+		}
+		return item != null ? CardManager.Instance.GetCard(item, new CardTypes.CardInitParams(CardTypes.CardPrefabType.Large, CardTypes.CardSize.Medium)) : card;
+	}
+
+	/// <summary>
+	/// A colour of the tuning (r, g, b and optionally a, 0..255).
+	/// </summary>
+	protected static Color32 GetColor(List<byte> color)
+	{
+		ColorData colorData = new ColorData();
+		colorData.setFromArray(color);
+		return new Color32(colorData.R, colorData.G, colorData.B, colorData.A);
+	}
+
+	/// <summary>
+	/// The colour as rich text writes it: "RRGGBBAA".
+	/// </summary>
+	protected static string GetHexFromColor32(Color32 color)
+	{
+		return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", color.r, color.g, color.b, color.a);
 	}
 
 	protected virtual void OnPreTransitionIn()

@@ -100,7 +100,7 @@ public class UIScreen_DailyChallenges : UIScreen
 		}
 
 		RefreshSwapInfo();
-        scroller.Initialize(new ScrollerDataSource(dailyChallengePrefabList.ToArray()));
+        scroller.Initialize(new ScrollerDataSource(dailyChallengePrefabList.ToArray()), 0);
 
         StartCoroutine(UpdateTime());
     }

@@ -10,7 +10,6 @@ using SportsData.Util;
 using TMPro;
 using UnityEngine.EventSystems;
 using I2.Loc;
-using Debug = SportsData.Util.Debug;
 
 public class UIScreen_MultiPurchase : UIScreen
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using dortelor.tech.ObjectPool;
+using RandomExtensions = SportsData.RandomExtensions;
 using SportsData;
 using UnityEngine;
 

@@ -10,6 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Analytics = dalnevex.soccer.Analytics;
 
 public class UIScreen_Store : UIScreen
 {

@@ -10,7 +10,6 @@ using TMPro;
 using dalnevex.soccer;
 using dortelor.tech;
 
-using Scenes = global::Scenes;
 
 public class UIScreen_Upgrade : UIScreen
 {

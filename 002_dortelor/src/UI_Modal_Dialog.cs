@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The message dialog: a title, a text, an optional picture and the buttons registered on it,
-/// laid out in a row or a column. A button press plays its sound, closes the dialog after its
+/// The message dialog: a title, a text and the buttons registered on it, laid out in a row or a
+/// column. A button press plays its sound, closes the dialog after its
 /// delay and then runs its action; the button registered as the back button also takes the
 /// device back press.
 /// </summary>
@@ -28,17 +28,21 @@ public class UI_Modal_Dialog : UI_Custom_Modal_Dialog
 
 	[SerializeField] private TextMeshProUGUI titleLabel;
 	[SerializeField] private TextMeshProUGUI bodyLabel;
-	[SerializeField] private Image picture;
 	[SerializeField] private Transform horizontalButtonRoot;
 	[SerializeField] private Transform verticalButtonRoot;
 	[SerializeField] private Button buttonPrefab;
 
 	private readonly List<RegisteredButton> _buttons = new List<RegisteredButton>();
 	private RegisteredButton _backButton;
+	private Action _onClose;
 
-	public void Setup(string title, string body, Sprite image = null)
+	/// <summary>
+	/// onClose is called when the dialog closes, whichever button closed it.
+	/// </summary>
+	public void Setup(string title, string body, Action onClose = null)
 	{
 		ClearButtons();
+		_onClose = onClose;
 		if (titleLabel != null)
 		{
 			titleLabel.text = title;
@@ -47,13 +51,16 @@ public class UI_Modal_Dialog : UI_Custom_Modal_Dialog
 		{
 			bodyLabel.text = body;
 		}
-		if (picture != null)
+	}
+
+	public override void Close()
+	{
+		Action onClose = _onClose;
+		_onClose = null;
+		base.Close();
+		if (onClose != null)
 		{
-			picture.gameObject.SetActive(image != null);
-			if (image != null)
-			{
-				picture.sprite = image;
-			}
+			onClose();
 		}
 	}
 
