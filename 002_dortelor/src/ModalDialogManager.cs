@@ -62,7 +62,7 @@ public class ModalDialogManager : MonoBehaviour
 	#region Message boxes
 	/// <summary>
 	/// A message box as the config describes it; each button calls the config's callback with
-	/// the button pressed, the device back press with ListenForBackButton.
+	/// the button pressed, and the device back press closes it with ListenForBackButton.
 	/// </summary>
 	public void ShowMessageBox(MessageBoxConfig config)
 	{
@@ -94,14 +94,13 @@ public class ModalDialogManager : MonoBehaviour
 	private static void RegisterConfigButton(UI_Modal_Dialog dialog, MessageBoxConfig config, string label, MessageBoxConfig.Button button)
 	{
 		UI_Modal_Dialog.ButtonAlign align = config.buttonConfig == MessageBoxConfig.ButtonConfig.Triple ? UI_Modal_Dialog.ButtonAlign.AlignVertical : UI_Modal_Dialog.ButtonAlign.AlignHorizontal;
-		bool isBack = config.ListenForBackButton == button;
 		dialog.RegisterButton(label, align, () =>
 		{
 			if (config.callback != null)
 			{
 				config.callback(button);
 			}
-		}, null, 0f, "Button_Yes", isBack);
+		});
 	}
 
 	/// <summary>
@@ -267,7 +266,21 @@ public class ModalDialogManager : MonoBehaviour
 		{
 			return false;
 		}
-		return _dialogStack[0].shown.BackButtonSelected();
+
+		PendingDialog top = _dialogStack[0];
+		if (top.messageBox == null)
+		{
+			return top.shown.BackButtonSelected();
+		}
+
+		// A message box closes with the result its config names for the back press.
+		MessageBoxConfig config = top.messageBox;
+		top.shown.Close();
+		if (config.callback != null)
+		{
+			config.callback(config.ListenForBackButton);
+		}
+		return true;
 	}
 
 	/// <summary>

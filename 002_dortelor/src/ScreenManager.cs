@@ -275,18 +275,28 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 	}
 
 	/// <summary>
-	/// The scene whose screen is of the given type; None when no such screen is loaded.
+	/// The scene whose screen is of exactly the given type, else one whose screen derives from it;
+	/// None when no such screen is loaded.
 	/// </summary>
 	public Scenes GetScene(Type type)
 	{
+		Scenes derived = Scenes.None;
 		foreach (ScreenInfo info in _scenes.Values)
 		{
-			if (info.screen != null && type.IsInstanceOfType(info.screen))
+			if (info.screen == null)
+			{
+				continue;
+			}
+			if (info.screen.GetType() == type)
 			{
 				return info.scene;
 			}
+			if (derived == Scenes.None && type.IsInstanceOfType(info.screen))
+			{
+				derived = info.scene;
+			}
 		}
-		return Scenes.None;
+		return derived;
 	}
 
 	public hhDictionary<Scenes, ScreenInfo> GetScenes()
@@ -374,13 +384,10 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 				break;
 		}
 
-		// The leaving screen goes out first.
-		if (current != null && current.scene != next.scene && current.active)
+		// The leaving screen goes out first; a scene without a screen (the boot scene) stays.
+		if (current != null && current.screen != null && current.scene != next.scene && current.active)
 		{
-			if (current.screen != null)
-			{
-				yield return StartCoroutine(current.screen.TransitionOut(animTransitionOut));
-			}
+			yield return StartCoroutine(current.screen.TransitionOut(animTransitionOut));
 			current.root.SetActive(false);
 			current.active = false;
 			EventManager.Raise(new ScreenEvent.TransitionOutComplete() { id = current.scene });
@@ -446,12 +453,9 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 	public IEnumerator HideScreen(Scenes scene, string animTransitionOut = "Default_Out", Action onCompleteCB = null)
 	{
 		ScreenInfo info;
-		if (_scenes.TryGetValue(scene, out info) && info.active)
+		if (_scenes.TryGetValue(scene, out info) && info.screen != null && info.active)
 		{
-			if (info.screen != null)
-			{
-				yield return StartCoroutine(info.screen.TransitionOut(animTransitionOut));
-			}
+			yield return StartCoroutine(info.screen.TransitionOut(animTransitionOut));
 			info.root.SetActive(false);
 			info.active = false;
 			EventManager.Raise(new ScreenEvent.TransitionOutComplete() { id = scene });
