@@ -80,7 +80,7 @@ public class EnergySlotRewardView : MonoBehaviour, SlotAnimationEvent.SlotItem
 			// maxAmount is exclusive: with min 10 and max 50, a value of 50 falls outside the
 			// range.
 			ticketRanges[i].amountView.SetActive(energyType == EnergyType.TICKET && value >= ticketRanges[i].minAmount && value < ticketRanges[i].maxAmount || (ticketRanges[i].catchZero && value == 0));
-			energyRanges[i].amountView.SetActive(energyType == EnergyType.ENERGY && value >= ticketRanges[i].minAmount && value < ticketRanges[i].maxAmount || (ticketRanges[i].catchZero && value == 0));
+			energyRanges[i].amountView.SetActive(energyType == EnergyType.ENERGY && value >= energyRanges[i].minAmount && value < energyRanges[i].maxAmount || (energyRanges[i].catchZero && value == 0));
 		}
 	}
 

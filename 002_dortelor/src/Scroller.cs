@@ -595,7 +595,7 @@ public class Scroller : ScrollRect
                     else
                     if (vertical)
                     {
-                        progress = Mathf.Clamp(0f, Mathf.InverseLerp(viewRect.yMin, viewRect.yMax, itemRect.center.y) / (verticalAnchor * 2), 1);
+                        progress = Mathf.Clamp(Mathf.InverseLerp(viewRect.yMin, viewRect.yMax, itemRect.center.y) / (verticalAnchor * 2), 0, 1);
                     }
                     
                     

@@ -769,7 +769,7 @@ public class UIScreen_Store : UIScreen
                     InstantiateItemToScrollView<IAPUIEnergyPurchaseBonusInfoItem>(EnergyExtensionPurchaseBonusPrefab,
                         StoreIAPTabType.SecondaryCurrency,
                         secondaryCurrencyItemsHolder);
-                _premiumCurrencyItems.Add(energyInfoItem);
+                _standardCurrencyItems.Add(energyInfoItem);
             }
             else
             {

@@ -165,7 +165,6 @@ namespace dortelor.tech {
 					_antiAliasing = _defaultAntiAliasing;
 				}
 
-				_depthBufferPrecision = depthBufferPrecision;
 				_autoGenMips = autoGenMips;
 				_createHWTex = createHWTex;
 				_format = format;

@@ -224,8 +224,7 @@ namespace dortelor.tech.ObjectPool
             int toSpawn = expandAmount;
 
             while (toSpawn > 0) {
-                // When this grow reaches maxSize, ExpandPool still creates the object but returns
-                // false. The loop then ends without calling onPoolFilled for that step.
+                // A pool already at maxSize does not grow, which ends the loop.
                 if (ExpandPool(prefab, 1)) {
                     --toSpawn;
 
@@ -257,10 +256,8 @@ namespace dortelor.tech.ObjectPool
                         Profile.EndProfile();
                     }
                     rules.requestedPoolSize += expandAmount;
-                    // True only while the pool is still below maxSize after growing. With
-                    // requestedPoolSize 8 and maxSize 10, growing by 1 gives 9 and returns true;
-                    // the next grow gives 10 and returns false.
-                    expandedOk = rules.requestedPoolSize < rules.maxSize;
+                    // True when the pool grew, up to and including maxSize.
+                    expandedOk = rules.requestedPoolSize <= rules.maxSize;
                 } else {
                     global::Debug.Assert(false, "ObjectPool.ExpandPool Too Many Elements.  Can not expand pool " + prefab.name);
                 }

@@ -128,7 +128,7 @@ namespace dortelor.tech.ObjectTracker
 
             public override string ToString()
             {
-                return myFormat("{1,-32}{2,-32}{3,10:F0} kb", "id", type, name, sizeInBytes / 1024f);
+                return myFormat("{1,-32}{2,-32}{3,10:F0} kb", id, type, name, sizeInBytes / 1024f);
             }
 
             /// <summary>
