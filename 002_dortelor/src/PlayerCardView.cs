@@ -47,7 +47,7 @@ public class PlayerCardView : BaseCardView<PlayerData>
 	public PlayerData GetPlayerData(TeamType teamType)
 	{
 		PlayerData shown = GetPlayerData();
-		if (shown == null || !Manager<GameStateManager>.Initialized)
+		if (shown == null || string.IsNullOrEmpty(shown._id) || !Manager<GameStateManager>.Initialized)
 		{
 			return shown;
 		}

@@ -156,7 +156,7 @@ public class UIScreen : MonoBehaviour
 	/// </summary>
 	protected BaseCardViewProxy TryCreateCard(BaseCardViewProxy card, string itemId)
 	{
-		if (card != null && card.GetId() == itemId)
+		if ((card != null && card.GetId() == itemId) || string.IsNullOrEmpty(itemId))
 		{
 			return card;
 		}
