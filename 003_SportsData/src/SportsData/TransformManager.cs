@@ -98,7 +98,8 @@ namespace SportsData
         {
             if (transaction.Transforms.Count == 0)
             {
-                transaction.StartState = gameState.DeepCopy();
+                // A team not created yet starts from no state; the server makes the empty one.
+                transaction.StartState = gameState.IsEmpty() ? null : gameState.DeepCopy();
             }
 
             GameStateTransform transform = new GameStateTransform(method, apiParams, p);
