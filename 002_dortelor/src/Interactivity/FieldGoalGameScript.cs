@@ -23,7 +23,7 @@ namespace Interactivity
 		public Transform GoalPosts;
 		public TrajectoryPredictor3D Predictor;
 
-		public float KickSpeed = 24.0f;
+		public float KickSpeed = 27.0f;
 		/// <summary>
 		/// Kick distance in yards, indexed by difficulty level.
 		/// </summary>
@@ -44,8 +44,8 @@ namespace Interactivity
 
 		public event Action OnTapComplete;
 		/// <summary>
-		/// The swing bar appears. A listener (the field goal tutorial) gets the callback that starts
-		/// the needle; the play stays frozen until the callback runs.
+		/// The swing bar appears in a tutorial moment. A listener (the field goal tutorial) gets the
+		/// callback that starts the needle; the play stays frozen until the callback runs.
 		/// </summary>
 		public event Action<Action> OnSwingBarVisible;
 		public event Action OnSwingBarMissed;
@@ -99,7 +99,7 @@ namespace Interactivity
 			Vector3 crossbarCentre = GoalPosts.position + Vector3.up * FootballUtil.sFieldGoalCrossBarY;
 			ShowTargets(crossbarCentre + Vector3.up * FootballUtil.sFieldGoalCrossBarY * 0.5f, GoalPosts.right * FootballUtil.sFieldGoalPostX * 0.5f, Util.Tuning.FootballPassingGame.TargetMomentScale);
 
-			if (OnSwingBarVisible != null)
+			if (IsTutorial() && OnSwingBarVisible != null)
 			{
 				bool resumed = false;
 				TimeKeeperScript.Instance.SetTimeScale(0.0f, 0.0f);
@@ -189,14 +189,14 @@ namespace Interactivity
 		}
 
 		/// <summary>
-		/// Velocity at KickSpeed on the high arc that reaches the point (no wind).
+		/// Velocity at KickSpeed on the flatter arc that reaches the point (no wind).
 		/// </summary>
 		Vector3 LaunchVelocity(Vector3 start, Vector3 point)
 		{
 			Vector3 flat = point - start;
 			float height = flat.y;
 			flat.y = 0.0f;
-			float angle = Util.GetLaunchAngle(KickSpeed, flat.magnitude, height, true);
+			float angle = Util.GetLowestLaunchAngle(KickSpeed, flat.magnitude, height);
 			return flat.normalized * (KickSpeed * Mathf.Cos(angle)) + Vector3.up * (KickSpeed * Mathf.Sin(angle));
 		}
 
