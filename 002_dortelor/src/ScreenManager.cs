@@ -41,6 +41,11 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 
 	private static readonly Scenes[] Overlays = { Scenes.TopMenu };
 
+	/// <summary>
+	/// Scenes of a match: after a match's rewards the game goes home, not back into the match.
+	/// </summary>
+	private static readonly Scenes[] MatchScenes = { Scenes.PreMatchFlow, Scenes.MatchFlow, Scenes.MatchFlowCardSelect };
+
 	private static IScreenManager _instance;
 
 	/// <summary>
@@ -270,18 +275,28 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 	}
 
 	/// <summary>
-	/// The scene whose screen is of the given type; None when no such screen is loaded.
+	/// The scene whose screen is of exactly the given type, else one whose screen derives from it;
+	/// None when no such screen is loaded.
 	/// </summary>
 	public Scenes GetScene(Type type)
 	{
+		Scenes derived = Scenes.None;
 		foreach (ScreenInfo info in _scenes.Values)
 		{
-			if (info.screen != null && type.IsInstanceOfType(info.screen))
+			if (info.screen == null)
+			{
+				continue;
+			}
+			if (info.screen.GetType() == type)
 			{
 				return info.scene;
 			}
+			if (derived == Scenes.None && type.IsInstanceOfType(info.screen))
+			{
+				derived = info.scene;
+			}
 		}
-		return Scenes.None;
+		return derived;
 	}
 
 	public hhDictionary<Scenes, ScreenInfo> GetScenes()
@@ -369,13 +384,10 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 				break;
 		}
 
-		// The leaving screen goes out first.
-		if (current != null && current.scene != next.scene && current.active)
+		// The leaving screen goes out first; a scene without a screen (the boot scene) stays.
+		if (current != null && current.screen != null && current.scene != next.scene && current.active)
 		{
-			if (current.screen != null)
-			{
-				yield return StartCoroutine(current.screen.TransitionOut(animTransitionOut));
-			}
+			yield return StartCoroutine(current.screen.TransitionOut(animTransitionOut));
 			current.root.SetActive(false);
 			current.active = false;
 			EventManager.Raise(new ScreenEvent.TransitionOutComplete() { id = current.scene });
@@ -441,12 +453,9 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 	public IEnumerator HideScreen(Scenes scene, string animTransitionOut = "Default_Out", Action onCompleteCB = null)
 	{
 		ScreenInfo info;
-		if (_scenes.TryGetValue(scene, out info) && info.active)
+		if (_scenes.TryGetValue(scene, out info) && info.screen != null && info.active)
 		{
-			if (info.screen != null)
-			{
-				yield return StartCoroutine(info.screen.TransitionOut(animTransitionOut));
-			}
+			yield return StartCoroutine(info.screen.TransitionOut(animTransitionOut));
 			info.root.SetActive(false);
 			info.active = false;
 			EventManager.Raise(new ScreenEvent.TransitionOutComplete() { id = scene });
@@ -479,14 +488,14 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 		ShowScreen(Scenes.KnockOut);
 	}
 
+	/// <summary>
+	/// The home screen, in the state it had. The home screen keeps no lineup selection, so
+	/// resetSelectedIndex has nothing to reset.
+	/// </summary>
 	public void GoHome(bool resetSelectedIndex = true, PreviousScreenBehaviour psBehaviour = PreviousScreenBehaviour.Reset)
 	{
 		ShowScreen<UIScreen_Main>("Default_In", "Default_Out", main =>
-		{
-			UIScreen_Main.SetupParams setupParams = new UIScreen_Main.SetupParams(UIScreen_Main.MainScreenState.Count);
-			setupParams.ResetSelectedIndex = resetSelectedIndex;
-			main.Setup(setupParams);
-		}, true, false, psBehaviour);
+			main.Setup(new UIScreen_Main.SetupParams(UIScreen_Main.MainScreenState.Count)), true, false, psBehaviour);
 	}
 
 	public void GoToPlayerInfo()
@@ -561,7 +570,7 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 					cb(GetScreen(_currentScreen));
 				}
 			}
-			else if (GetScreen(returnTo) != null)
+			else if (GetScreen(returnTo) != null && Array.IndexOf(MatchScenes, returnTo) < 0)
 			{
 				ShowScreen(returnTo, "Default_In", "Default_Out", cb, true, true, PreviousScreenBehaviour.NoAdd);
 			}

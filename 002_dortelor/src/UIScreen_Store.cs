@@ -10,6 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Analytics = dalnevex.soccer.Analytics;
 
 public class UIScreen_Store : UIScreen
 {
@@ -768,7 +769,7 @@ public class UIScreen_Store : UIScreen
                     InstantiateItemToScrollView<IAPUIEnergyPurchaseBonusInfoItem>(EnergyExtensionPurchaseBonusPrefab,
                         StoreIAPTabType.SecondaryCurrency,
                         secondaryCurrencyItemsHolder);
-                _premiumCurrencyItems.Add(energyInfoItem);
+                _standardCurrencyItems.Add(energyInfoItem);
             }
             else
             {
