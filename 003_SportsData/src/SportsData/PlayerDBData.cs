@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using dortelor.tech;
-using JsonFx.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -151,7 +150,7 @@ namespace SportsData
     /// Every call parses a new PlayerData from ByID. Without apiParams the id is set to a fixed
     /// placeholder and no document id is created.
     /// </summary>
-    public PlayerData CreatePlayerInstance(string templateId, ApiParams apiParams)
+    public PlayerData CreatePlayerInstance(string templateId, ApiParams apiParams = null)
     {
       PlayerData data = JObject.Parse(ByID[templateId]).ToObject<PlayerData>(reader);
       if (apiParams != null)
