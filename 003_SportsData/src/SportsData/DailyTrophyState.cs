@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using dortelor.games.baseball;
 using dortelor.tech;
 
-using hg = dortelor.games.baseball;
 
 namespace SportsData
 {

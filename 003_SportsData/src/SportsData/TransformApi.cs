@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using P31RestKit;
 using SportsData.Util;
 using dortelor.tech;
 using System;
-using JsonFx.Json;
 using SportsData;
 
 namespace SportsData {
@@ -161,7 +159,7 @@ namespace SportsData {
       GeneralReward reward = apiParams.tuning.cardcatalog.GetCompletionReward(p.country);
       bool collectionComplete = true;
       foreach (CardCatalogPlayerData playerData in countryPlayers) {
-        if (!playerIds.Contains(playerData.templateId) && !reward.TemplateCardIDs.Contains(playerData.templateId)) {
+        if (!playerIds.Contains(playerData.templateId) && (reward.TemplateCardIDs == null || !reward.TemplateCardIDs.Contains(playerData.templateId))) {
           collectionComplete = false;
           break;
         }
@@ -274,7 +272,7 @@ namespace SportsData {
       else {
         string reason = string.Empty;
         string cup = string.Empty;
-        if (State == null && !State.GetIsCupComplete(State.CupKey)) {
+        if (State == null && State?.GetIsCupComplete(State.CupKey) != true) {
           reason += "No Cup Mode Game State Data & Cup Isn't Complete!";
         }
         else if (State == null) {
@@ -1237,6 +1235,9 @@ namespace SportsData {
       }
 
       StoreOfferState.OfferState offerState = doc.GetOfferData(p.offerKey);
+      if (offerState.generalRewardsSeed == null) {
+        throw new InvalidTransformationException(String.Format("Offer {0} has invalid tuning data!", p.offerKey));
+      }
       StoreOfferTuningData.OfferData data = storeOffers.OffersList[p.offerKey];
 
       CurrencyData currencyData = gameState.GetDocument<UserData>(apiParams).currency;
@@ -1269,10 +1270,6 @@ namespace SportsData {
         ActivateTreeOffer(p.offerKey, storeOffers, doc, ts, true);
       }
       offerState.lastTimeClaimed = time;
-
-      if (offerState.generalRewardsSeed == null) {
-        throw new InvalidTransformationException(String.Format("Offer {0} has invalid tuning data!", p.offerKey));
-      }
 
       if (string.IsNullOrEmpty(data.IAPStoreItem)) {
         GeneralReward.Apply(apiParams, gameState, rewarded);
@@ -1819,7 +1816,7 @@ namespace SportsData {
       TeamData opponentTeam = TeamInfo.CreateOpponentTeam(opponentApiParams, opponentGameState, userState, tuning.opponentdifficulty.Tunables.Difficulty.get(p.difficulty));
       GameStateProxy opponentState = new GameStateProxy(opponentGameState, opponentApiParams);
       opponentTeam.ValidateTeam(opponentGameState, true);
-      Debug.Log("Team Rating {0} {1}", p.difficulty.ToString(), (int)opponentTeam.CalculateTeamRating(opponentGameState));
+      Util.Debug.Log("Team Rating {0} {1}", p.difficulty.ToString(), (int)opponentTeam.CalculateTeamRating(opponentGameState));
 
       CreateMatchInputParams matchInputParams = new CreateMatchInputParams();
       matchInputParams.gameType = p.gameType;
@@ -1952,12 +1949,12 @@ namespace SportsData {
 
       CurrencyDict cost = Fusion.GetCostOfFusion(apiParams.tuning, fodderItems);
 
-      Debug.Log("Cost of Fusion is: {0} Standard" , cost[CurrencyType.Standard]);
+      Util.Debug.Log("Cost of Fusion is: {0} Standard" , cost[CurrencyType.Standard]);
 
       var userData = gameState.GetDocument<UserData>(apiParams);
       var currencyData = userData.currency;
       if (currencyData.balance.SufficientFunds(cost)) {
-        Debug.Log("We have sufficient funds for fusion, subtracting {0} Standard" , cost[CurrencyType.Standard]);
+        Util.Debug.Log("We have sufficient funds for fusion, subtracting {0} Standard" , cost[CurrencyType.Standard]);
 
         currencyData.SubtractFromBalance(gameState, apiParams, cost, analytics: CurrencyData.AnalyticsEventSink("Fuse", () => {     
           List<Analytics_CardData> cards = new List<Analytics_CardData>(); 
@@ -2026,7 +2023,7 @@ namespace SportsData {
       PlayerData playerA = state.GetTransformPlayerData(apiParams, request.playerA_Id);
       PlayerData playerB = state.GetTransformPlayerData(apiParams, request.playerB_Id);
       if (TeamInfo.CanSwapPlayers(teamData, playerB, playerA)) {
-        Debug.Log("Swapped {0} {1} {2} for {3} {4} {5}", playerA.lastName, playerA.teamSlot, playerA.role, playerB.lastName, playerB.teamSlot, playerB.role);
+        Util.Debug.Log("Swapped {0} {1} {2} for {3} {4} {5}", playerA.lastName, playerA.teamSlot, playerA.role, playerB.lastName, playerB.teamSlot, playerB.role);
         int indexB = listB.IndexOf(playerB._id);
         listA[listA.IndexOf(playerA._id)] = playerB._id;
         listB[indexB] = playerA._id;
@@ -2426,10 +2423,10 @@ namespace SportsData {
       BailOnFail(!Evolution.CanEvolvePlayer(basePlayer, fodderPlayer, gameState.GetDocument<TeamData>(null).lineup.players), "Evolution.CanEvolePlayer returns false", true);
       bool evoSuccess = false;
       CurrencyDict cost = Evolution.GetCostOfEvolution(apiParams.tuning.prices, basePlayer);
-      Debug.Log("Cost of evolution is: {0} Standard" , cost[CurrencyType.Standard]);
+      Util.Debug.Log("Cost of evolution is: {0} Standard" , cost[CurrencyType.Standard]);
       CurrencyData currencyData = gameState.GetDocument<UserData>(apiParams).currency;
       if (currencyData.balance.SufficientFunds(cost)) {
-        Debug.Log("We have sufficient funds for evolution, subtracting {0} Standard" , cost[CurrencyType.Standard]);     
+        Util.Debug.Log("We have sufficient funds for evolution, subtracting {0} Standard" , cost[CurrencyType.Standard]);     
 
         currencyData.SubtractFromBalance(gameState, apiParams, cost, analytics: CurrencyData.AnalyticsEventSink("Evolve", () => {
           Analytics_EventInfo eventData = new Analytics_EventInfo();
@@ -2950,7 +2947,7 @@ namespace SportsData {
 
           if (purchaseHistoryData.purchaseBonusesRedeemed.ContainsKey(bonusKey)) {
             int redemptions = purchaseHistoryData.purchaseBonusesRedeemed[bonusKey];
-            if (result.MaxRedemptions > 0 && redemptions == result.MaxRedemptions) {
+            if (result.MaxRedemptions > 0 && redemptions >= result.MaxRedemptions) {
               result = null;
               continue;
             }
@@ -2980,7 +2977,7 @@ namespace SportsData {
       MatchInputData matchInputData = gameState.GetDocument<MatchInputData>(apiParams);
       out_params.ScoreResults = InteractivityUtils.GetScoreResults(apiParams.tuning.matchflow, matchResultData);
 
-      if (matchInputData.gameType == GameType.INITIAL_TUTORIAL_GAME) {
+      if (matchInputData != null && matchInputData.gameType == GameType.INITIAL_TUTORIAL_GAME) {
         out_params.LadderRewards = new List<GeneralReward>();
         CupModeState cupMode = gameState.GetDocument<CupModeState>(apiParams);
         out_params.OpponentRecord = cupMode.UpdateCupModeProgress(apiParams, matchInputData, matchResultData, out out_params.CupMatchRewards);
@@ -3098,7 +3095,7 @@ namespace SportsData {
           List<PlayerData> playersData = gameState.GetTransformPlayerDataList(apiParams, teamData.lineup.players); //expensive!!
           out_params.EventBonus = teamData.CalculateTeamEventBonus(playersData);
 
-          TournamentMatchCostData matchCostData = tournamentState.TournamentSnapshotData.MatchCost;
+          MatchCostData matchCostData = tournamentState.TournamentSnapshotData.MatchCost;
           out_params.EnergyOverChargeMultiplier = matchInputData.useOverChargeEnergyCost ? matchCostData.pointMultiplierFromOverCharge : 1f;
           out_params.TournamentPoints = tournamentState.GetPointsForResult(apiParams, out_params);
 
