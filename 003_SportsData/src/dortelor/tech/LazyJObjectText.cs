@@ -6,7 +6,7 @@ using SportsData;
 namespace dortelor.tech
 {
 	/// <summary>
-	/// A typed view of a JObject's properties. Each entry is converted to T (with the tuning reader
+	/// A typed view of a JObject's properties (objects or JSON text). Each entry is converted to T (with the tuning reader
 	/// settings) the first time it is read and then kept, so changes to a returned entry show in
 	/// later reads until Flush. The JObject itself is never changed.
 	/// </summary>
@@ -79,6 +79,11 @@ namespace dortelor.tech
 			if (serializer == null)
 			{
 				serializer = JsonSerializer.Create(SerializerSettings.ReaderSettings);
+			}
+			if (token.Type == JTokenType.String)
+			{
+				// An entry kept as JSON text is parsed on first read.
+				token = JToken.Parse((string)token);
 			}
 			value = token.ToObject<T>(serializer);
 			parsed[key] = value;
