@@ -82,14 +82,11 @@ namespace dortelor.tech
 		}
 
 		/// <summary>
-		/// An int in [0, n); 0 when n is 0.
+		/// An int in [0, n); 0 when n is 0. A negative n gives an int in (n, 0]: callers pass
+		/// counts that can come out below zero (TeamInfo's generated opponent record).
 		/// </summary>
 		public int Next(int n)
 		{
-			if (n < 0)
-			{
-				throw new ArgumentOutOfRangeException("n", n, "n must not be negative");
-			}
 			return (int)(Sample() * n);
 		}
 
