@@ -111,8 +111,9 @@ namespace SportsData {
           // starting at day 3, 00:00.
           startTime = schedule.StartTime + new TimeSpan(duration.Ticks * recurringCount);
           // If the computed slot has already ended, moves on to the next one.
-          if (currentTime > (startTime + duration)) {
+          if (currentTime > (startTime + schedule.Duration)) {
             startTime += duration;
+            recurringCount++;
           }
         }
         if (startTime > (currentTime + startTimeWindow)) {
