@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using SportsData;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Card packs and currency: what the store screens run.
+    /// </summary>
+    public class Jobs1StoreTests
+    {
+        private static List<string> Describe(InventoryItemList items)
+        {
+            return items.GetAll<InventoryItemData>().Select(i =>
+                i is PlayerData p ? "P:" + p.templateId + ":" + p.rank :
+                i is BoostData b ? "B:" + b.TemplateId :
+                i is CurrencyItemData c ? "C:" + c._ctype + c._amount : i.GetType().Name).ToList();
+        }
+
+        /// <summary>
+        /// The user, team, players and boosts as saved.
+        /// </summary>
+        internal static string Docs(SportsDataFixture f)
+        {
+            return JsonConvert.SerializeObject(new object[] { f.Proxy.user, f.Proxy.userTeam, f.Proxy.players.All, f.Proxy.boosts.All });
+        }
+
+        [Fact]
+        public void PurchaseCardPackChargesThePriceAndAddsTheDrawnCards()
+        {
+            var f = new SportsDataFixture();
+            TeamData team = f.Proxy.userTeam;
+            InventoryItemList cards = f.Do(TransformApi.PurchaseCardPack, new TransformApi.PurchaseCardPackParams { cardPackType = "pack_basic" });
+
+            Assert.Equal(3, cards.Count());
+            Assert.Equal(500, f.Balance(CurrencyType.Standard) - cards.GetAll<CurrencyItemData>().Sum(c => c._amount));
+            foreach (PlayerData p in cards.GetAll<PlayerData>())
+            {
+                Assert.Contains(p._id, team.inventory.players);
+                Assert.Contains(p.rank, new[] { ItemRank.Bronze, ItemRank.Silver });
+            }
+            foreach (BoostData b in cards.GetAll<BoostData>())
+            {
+                Assert.Contains(b._id, team.inventory.boosts);
+            }
+        }
+
+        [Fact]
+        public void PurchaseCardPackWithTooLittleCurrencyRefusesAndChangesNothing()
+        {
+            var f = new SportsDataFixture();
+            string before = Docs(f);
+            // pack_premium costs 100 Premium; a new team has 50.
+            InventoryItemList cards = f.Do(TransformApi.PurchaseCardPack, new TransformApi.PurchaseCardPackParams { cardPackType = "pack_premium" });
+            Assert.Null(cards);
+            Assert.Equal(before, Docs(f));
+        }
+
+        [Fact]
+        public void TheSameSeedGivesTheSameCards()
+        {
+            var a = new SportsDataFixture(seed: 7);
+            var b = new SportsDataFixture(seed: 7);
+            var p = new TransformApi.PurchaseCardPackParams { cardPackType = "pack_basic" };
+            Assert.Equal(Describe(a.Do(TransformApi.PurchaseCardPack, p)), Describe(b.Do(TransformApi.PurchaseCardPack, p)));
+        }
+    }
+}

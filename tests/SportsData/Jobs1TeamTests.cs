@@ -1,0 +1,22 @@
+using System.Linq;
+using SportsData;
+using Xunit;
+
+namespace Tests
+{
+    public class Jobs1TeamTests
+    {
+        [Fact]
+        public void CreateNewTeamGivesSevenPlayersStartingCurrencyAndFullEnergy()
+        {
+            var f = new SportsDataFixture();
+            TeamData team = f.Proxy.userTeam;
+            Assert.Equal(7, team.lineup.players.Count);
+            Assert.Equal(f.State._id, team._id);
+            var players = f.Proxy.players[team.lineup.players];
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => (TeamSlotType)i), players.Select(p => p.teamSlot));
+            Assert.Equal(1000, f.Balance(CurrencyType.Standard));
+            Assert.Equal(50, f.Balance(CurrencyType.Premium));
+        }
+    }
+}
