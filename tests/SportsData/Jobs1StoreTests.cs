@@ -66,5 +66,48 @@ namespace Tests
             var p = new TransformApi.PurchaseCardPackParams { cardPackType = "pack_basic" };
             Assert.Equal(Describe(a.Do(TransformApi.PurchaseCardPack, p)), Describe(b.Do(TransformApi.PurchaseCardPack, p)));
         }
-    }
+    
+        private static TransformApi.PurchaseCurrencyParams Receipt(string bundle, IAPStoreItemType type, CurrencyType currency, string receiptId)
+        {
+            return new TransformApi.PurchaseCurrencyParams
+            {
+                BillingPlatform = "GooglePlay", StoreItemType = type, BundleID = bundle, CurrencyType = currency,
+                Receipt = "receipt-" + receiptId, ReceiptID = receiptId,
+            };
+        }
+
+        [Fact]
+        public void PurchaseCurrencyAddsTheItemAmountTheFirstPurchaseBonusOnceAndRecordsTheReceipt()
+        {
+            var f = new SportsDataFixture();
+            var first = f.Do(TransformApi.PurchaseCurrency, Receipt("iap.premium_small", IAPStoreItemType.IAP_PREMIUM_STORE_ITEM, CurrencyType.Premium, "r1"));
+            Assert.Equal(100, first.AmountPurchased);
+            Assert.Equal(150, f.Balance(CurrencyType.Premium));
+            // first_purchase: premium_small raises the energy cap by 2, once.
+            Assert.Equal(BonusRewardType.EnergyCap, first.PurchaseBonusReward.BonusRewardType);
+            Assert.Equal(12, f.Proxy.user.energy.GetEnergyMaxValue(f.Params.tuning));
+
+            var second = f.Do(TransformApi.PurchaseCurrency, Receipt("iap.premium_small", IAPStoreItemType.IAP_PREMIUM_STORE_ITEM, CurrencyType.Premium, "r2"));
+            Assert.Null(second.PurchaseBonusReward);
+            Assert.Null(TransformApi.GetActivePurchaseBonus(f.Params.tuning, f.Proxy.purchaseHistoryData));
+            Assert.Equal(250, f.Balance(CurrencyType.Premium));
+            Assert.Equal(new[] { "r1", "r2" }, f.Proxy.purchaseHistoryData.purchaseRecords["iap.premium_small"]);
+
+            Assert.True(f.Do(TransformApi.CheckSufficientFunds, new TransformApi.CheckSufficientFundsParams { price = new CurrencyDict { { CurrencyType.Premium, 250 } } }));
+            Assert.False(f.Do(TransformApi.CheckSufficientFunds, new TransformApi.CheckSufficientFundsParams { price = new CurrencyDict { { CurrencyType.Premium, 251 } } }));
+        }
+
+        [Fact]
+        public void PurchaseCurrencyOfABundleGrantsItsRewardWithoutTheBonus()
+        {
+            var f = new SportsDataFixture();
+            var result = f.Do(TransformApi.PurchaseCurrency, Receipt("iap.value_bundle", IAPStoreItemType.IAP_CARDPACK_STORE_ITEM, CurrencyType.Standard, "r1"));
+            Assert.Equal(3000, result.AmountPurchased);
+            Assert.Equal(4000, f.Balance(CurrencyType.Standard));
+            PlayerData card = Assert.Single(result.purchasedRewards.PlayerCards);
+            Assert.Equal("gold_qb_1", card.templateId);
+            Assert.Contains(card._id, f.Proxy.userTeam.inventory.players);
+            Assert.Null(result.PurchaseBonusReward);
+        }
+}
 }
