@@ -1,0 +1,45 @@
+using System.IO;
+using Newtonsoft.Json.Linq;
+using SportsData;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Tuning updates as TuningCache runs them: the server lists every section with its _rev,
+    /// Compare names the ones to fetch, LoadDocs takes the fetched documents.
+    /// </summary>
+    public class Jobs1TuningTests
+    {
+        private static JObject Section(string name)
+        {
+            return JObject.Parse(File.ReadAllText(Path.Combine(SportsDataTuningTests.TuningFolder(), name + ".json")));
+        }
+
+        [Fact]
+        public void CompareNamesChangedSectionsAndLoadDocsTakesTheServerDocuments()
+        {
+            var docInfo = new TuningDBDocInfo();
+            var tuning = new TuningData();
+            tuning.Load(SportsDataTuningTests.TuningFolder(), docInfo);
+
+            JObject teamnames = Section("teamnames");
+            teamnames["_rev"] = "2-server";
+            teamnames["Data"]["TeamNames"] = new JArray("Server Sharks");
+            var server = new JObject
+            {
+                ["prices"] = Section("prices"),
+                ["teamnames"] = teamnames,
+                ["unknownsection"] = new JObject { ["_id"] = "unknownsection", ["_rev"] = "1-x" },
+            };
+            Assert.Equal(new[] { "teamnames" }, docInfo.Compare(server));
+            // Nothing cached yet: every known section is fetched.
+            Assert.Equal(new[] { "prices", "teamnames" }, new TuningDBDocInfo().Compare(server));
+
+            Assert.True(tuning.LoadDocs(new JObject { ["teamnames"] = teamnames }, docInfo));
+            Assert.Equal(new[] { "Server Sharks" }, tuning.teamnames.TeamNames);
+            Assert.Equal("2-server", docInfo.GetDocInfo("teamnames")._rev);
+            Assert.Empty(docInfo.Compare(server));
+        }
+    }
+}
