@@ -136,12 +136,13 @@ namespace SportsData
             }
 
 		    int baseLevelPrev = basePlayer.GetLevel(levelsData);
-		    // This is the previous level minus the new level, so gains come out negative here.
+		    // The out arguments above come back swapped: basePlayer holds the new level and
+		    // finalSelectedPlayer the copy taken before, so gains come out positive here.
 		    int levelDelta = baseLevelPrev - finalSelectedPlayer.GetLevel(levelsData);
 
 		    ApplyLevelDeltaToSkills(basePlayer, levelDelta, genData);
 
-		    result.skillDelta = finalSelectedPlayer.GetRawSkillValue() - basePlayer.GetRawSkillValue();
+		    result.skillDelta = basePlayer.GetRawSkillValue() - finalSelectedPlayer.GetRawSkillValue();
 		    result.xpDelta = (basePlayer.xp - finalSelectedPlayer.xp);
 		    result.levelDelta = levelDelta;
 		    result.success = true;
