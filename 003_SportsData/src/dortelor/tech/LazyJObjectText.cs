@@ -6,7 +6,8 @@ using SportsData;
 namespace dortelor.tech
 {
 	/// <summary>
-	/// A typed view of a JObject's properties. Each entry is converted to T (with the tuning reader
+	/// A typed view of a JObject's properties. Each entry, an object or a string holding its JSON
+	/// text (as the player database keeps its pools), is converted to T (with the tuning reader
 	/// settings) the first time it is read and then kept, so changes to a returned entry show in
 	/// later reads until Flush. The JObject itself is never changed.
 	/// </summary>
@@ -79,6 +80,10 @@ namespace dortelor.tech
 			if (serializer == null)
 			{
 				serializer = JsonSerializer.Create(SerializerSettings.ReaderSettings);
+			}
+			if (token.Type == JTokenType.String)
+			{
+				token = JToken.Parse(token.Value<string>());
 			}
 			value = token.ToObject<T>(serializer);
 			parsed[key] = value;
