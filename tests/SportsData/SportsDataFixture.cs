@@ -76,6 +76,11 @@ namespace Tests
             Manager.DoTransform(transform, p);
         }
 
+        public R Do<R>(Func<ApiParams, GameStateData, R> transform)
+        {
+            return Manager.DoTransformWithResult(transform);
+        }
+
         public R Do<R, P>(Func<ApiParams, GameStateData, P, R> transform, P p) where P : TransformApi.IParams
         {
             return Manager.DoTransformWithResult(transform, p);
