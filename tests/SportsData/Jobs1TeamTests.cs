@@ -18,5 +18,16 @@ namespace Tests
             Assert.Equal(1000, f.Balance(CurrencyType.Standard));
             Assert.Equal(50, f.Balance(CurrencyType.Premium));
         }
-    }
+    
+        [Fact]
+        public void UpdateTeamNameTextureAndPaletteChangeTheTeam()
+        {
+            var f = new SportsDataFixture();
+            f.Do(TransformApi.UpdateTeamName, new TransformApi.UpdateTeamNameParams("River Hawks"));
+            f.Do(TransformApi.UpdateTeamTexture, new TransformApi.UpdateTeamTextureParams("tex_hoops"));
+            f.Do(TransformApi.UpdateTeamPalette, new TransformApi.UpdateTeamPaletteParams("pal_green"));
+            TeamData team = f.Proxy.userTeam;
+            Assert.Equal(("River Hawks", "tex_hoops", "pal_green"), (team.name, team.textureId, team.paletteId));
+        }
+}
 }
