@@ -6,7 +6,8 @@ using SportsData;
 namespace dortelor.tech
 {
 	/// <summary>
-	/// A typed view of a JObject's properties (objects or JSON text). Each entry is converted to T (with the tuning reader
+	/// A typed view of a JObject's properties. Each entry, an object or a string holding its JSON
+	/// text (as the player database keeps its pools), is converted to T (with the tuning reader
 	/// settings) the first time it is read and then kept, so changes to a returned entry show in
 	/// later reads until Flush. The JObject itself is never changed.
 	/// </summary>
@@ -82,8 +83,7 @@ namespace dortelor.tech
 			}
 			if (token.Type == JTokenType.String)
 			{
-				// An entry kept as JSON text is parsed on first read.
-				token = JToken.Parse((string)token);
+				token = JToken.Parse(token.Value<string>());
 			}
 			value = token.ToObject<T>(serializer);
 			parsed[key] = value;
