@@ -143,5 +143,21 @@ namespace Tests
             f.Do(TransformApi.__DebugAddToCurrency, new TransformApi.__DebugCurrencyParams() { StandardAmt = -f.Balance(CurrencyType.Standard) });
             Assert.Equal(TransformApi.RestartCupModeResultType.InsufficientFunds, f.Do(TransformApi.RestartCupMode, restart).Result);
         }
+
+        [Fact]
+        public void ARoundRobinMeetsEveryPairOnceAndAKnockoutTakesTheOpponentsInTurn()
+        {
+            var teams = Enumerable.Range(0, 5).Select(i => new CupModeTeam() { name = "t" + i }).ToList();
+            var league = new RoundRobinState(teams);
+            var pairs = Enumerable.Range(0, 5).SelectMany(round => league.GetMatchups(round))
+                .Select(m => string.Join("-", m.teams.Select(t => t.name == "" ? "user" : t.name).OrderBy(n => n))).ToList();
+            // Six competitors: three matches a round over five rounds, each of the 15 pairs once.
+            Assert.Equal(15, pairs.Count);
+            Assert.Equal(15, pairs.Distinct().Count());
+            Assert.All(Enumerable.Range(0, 5), round => Assert.Single(league.GetMatchups(round), m => m.ContainsUser()));
+
+            var knockout = new KnockoutState(teams);
+            Assert.Equal(new[] { "t0", "t1", "t2" }, Enumerable.Range(0, 3).Select(round => Assert.Single(knockout.GetMatchups(round)).GetOpponent().name));
+        }
     }
 }

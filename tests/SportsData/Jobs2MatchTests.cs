@@ -77,6 +77,10 @@ namespace Tests
             Assert.Equal(1, team.record.GamesPlayed);
             Assert.Equal(1, team.record[result.ScoreResults.MatchResult]);
             Assert.Equal(result.ScoreResults.PlayerGoals, team.record.GoalsScored);
+            Assert.Equal(1, team.recentRecord[result.ScoreResults.MatchResult]);
+            Assert.Equal(1, f.Proxy.GetDocument<AchievementStatTracker>().GetValue(AchievementStat.GP, "Record", "QUICK_MATCH", "Amateur"));
+            // The first match played earns the first ladder reward, and a post-match reward.
+            Assert.Equal("1 match played", Assert.Single(result.LadderRewards).Title);
             Assert.NotNull(result.PostMatchRewards);
             Assert.Null(f.State.GetDocument<MatchInputData>(f.Params));
         }
