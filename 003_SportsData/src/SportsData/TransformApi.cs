@@ -991,8 +991,6 @@ namespace SportsData {
         throw new InvalidTransformationException(String.Format("Failed CreatePreSimData - Not enough energy - needed: {0} have: {1}", energyToCharge.ToString(),localEnergyLevel.ToString()));
       }
 
-      userEnergy.DecrementEnergyLevel(gameState._id, apiParams, energyToCharge, (long)apiParams.time);
-
       if (matchInfo.currencyCost != null) {
         if (!gameState.GetDocument<UserData>(apiParams).currency.balance.SufficientFunds(matchInfo.currencyCost)) {
           var need = matchInfo.currencyCost;
@@ -1003,6 +1001,7 @@ namespace SportsData {
         currencyData.SubtractFromBalance(gameState, apiParams, matchInfo.currencyCost, analytics: CurrencyData.AnalyticsEventSink("PlayMatch"));
       }
 
+      userEnergy.DecrementEnergyLevel(gameState._id, apiParams, energyToCharge, (long)apiParams.time);
       return true;
     }
 
