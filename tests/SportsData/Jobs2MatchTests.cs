@@ -101,6 +101,13 @@ namespace Tests
             Assert.Null(f.State.GetDocument<MatchResultData>(f.Params));
             Assert.Throws<Exception>(() => f.Do(TransformApi.WriteMatchResults, new TransformApi.WriteMatchResultsParams()));
 
+            // A trophy match short of its entry fee is refused without charging anything.
+            f.Do(TransformApi.__DebugAddToCurrency, new TransformApi.__DebugCurrencyParams() { StandardAmt = 10 - f.Balance(CurrencyType.Standard) });
+            int energy = GameEnergy(f);
+            Assert.False(f.Do(TransformApi.CreateMatchInput, new TransformApi.CreateMatchInputParams() { matchID = "m", gameType = GameType.DAILY_TROPHY, difficulty = "Amateur" }));
+            Assert.Equal(energy, GameEnergy(f));
+            Assert.Equal(10, f.Balance(CurrencyType.Standard));
+
             // A cup match needs an active cup.
             Assert.Throws<InvalidTransformationException>(() => f.Do(TransformApi.CreateMatchInput,
                 new TransformApi.CreateMatchInputParams() { matchID = "m", gameType = GameType.CUP_MODE, difficulty = "Amateur" }));
