@@ -163,12 +163,11 @@ namespace Tests
         {
             InteractivityTunables t = SportsDataFixture.Tuning.interactivitytunables.Tunables;
             var none = new System.Collections.Generic.List<CardProperties>();
-            // Higher tier [1, 20] maps to 55..75; 6 is 5/19 of the way in, 60.26, plus 10 for a
-            // success target.
-            Assert.Equal(70, InteractivityUtils.GetTargetProbability(t, TargetTypes.SUCCESS, 6, ItemRank.Bronze, none, null));
-            // Lower tier [-20, -1] is measured from its top: -5 is 4/19 in, 45 toward 25 gives 40.8,
-            // less 10 for a failure target, plus 2 for a max-level card.
-            Assert.Equal(33, InteractivityUtils.GetTargetProbability(t, TargetTypes.FAILURE, -5, ItemRank.Bronze,
+            // Higher tier [1, 2] maps to 55..65: 2 is its top, 65, plus 10 for a success target.
+            Assert.Equal(75, InteractivityUtils.GetTargetProbability(t, TargetTypes.SUCCESS, 2, ItemRank.Bronze, none, null));
+            // Lower tier [-2, -1] is measured from its top: -2 is all the way in, 45 toward 35 gives
+            // 35, less 10 for a failure target, plus 2 for a max-level card.
+            Assert.Equal(27, InteractivityUtils.GetTargetProbability(t, TargetTypes.FAILURE, -2, ItemRank.Bronze,
                 new System.Collections.Generic.List<CardProperties> { CardProperties.MaxLevel }, null));
             // The tutorial override picks the tier and the point in it.
             var forced = new MatchInputData.MomentOverrideData() { DeltaTier = "Higher2", PercentIntoTier = 1f };
