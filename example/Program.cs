@@ -9,6 +9,12 @@ public static class Program
     public static void Main(string[] args)
     {
         Debug.Initialize(Debug.Platform.Editor, new BasicFormatter(), new BasicFilter(), new BasicFormatter(), "Example", true);
+        if (args.Length > 0 && args[0] == "sportsdata")
+        {
+            SportsDataExample.Run();
+            Debug.Dispose();
+            return;
+        }
 
         for (int frame = 0; frame < 3; frame++)
         {
