@@ -45,6 +45,16 @@ namespace Tests
             {
                 Assert.Contains(b._id, team.inventory.boosts);
             }
+
+            // pack_premium: 5 cards of Silver and up, boosts or energy, for 100 Premium.
+            f.Do(TransformApi.__DebugAddToCurrency, new TransformApi.__DebugCurrencyParams { PremiumAmt = 60 });
+            InventoryItemList premium = SportsDataFixture.At(SportsDataFixture.Start, () => f.Do(TransformApi.PurchaseCardPack, new TransformApi.PurchaseCardPackParams { cardPackType = "pack_premium" }));
+            Assert.Equal(5, premium.Count());
+            Assert.Equal(10, f.Balance(CurrencyType.Premium));
+            Assert.All(premium.GetAll<PlayerData>(), p => Assert.True(p.rank >= ItemRank.Silver));
+            int energy = premium.GetAll<EnergyItemData>().Sum(e => e._amount);
+            Assert.True(energy > 0);
+            Assert.Equal(10 + energy, f.Proxy.user.energy.GetCurrentEnergyData(f.Params.tuning, SportsDataFixture.Start.Ticks).energyLevel);
         }
 
         [Fact]

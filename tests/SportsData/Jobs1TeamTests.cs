@@ -17,6 +17,9 @@ namespace Tests
             Assert.Equal(Enumerable.Range(0, 7).Select(i => (TeamSlotType)i), players.Select(p => p.teamSlot));
             Assert.Equal(1000, f.Balance(CurrencyType.Standard));
             Assert.Equal(50, f.Balance(CurrencyType.Premium));
+            long t = SportsDataFixture.Start.Ticks;
+            Assert.True(f.Proxy.user.GetEnergyByType(EnergyType.GameEnergy).GetCurrentEnergyData(f.Params.tuning, t).IsLevelFull());
+            Assert.Equal(5, f.Proxy.user.GetEnergyByType(EnergyType.EventEnergy).GetCurrentEnergyData(f.Params.tuning, t).energyLevel);
         }
     
         [Fact]

@@ -66,6 +66,14 @@ namespace Tests
             }
         }
 
+        public static R At<R>(DateTime time, Func<R> work)
+        {
+            using (new ServerTime.FreezeGun(time))
+            {
+                return work();
+            }
+        }
+
         public void Do(Action<ApiParams, GameStateData> transform)
         {
             Manager.DoTransform(transform);
