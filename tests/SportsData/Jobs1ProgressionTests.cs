@@ -7,7 +7,7 @@ namespace Tests
 {
     /// <summary>
     /// Training (Fuse), evolving, swapping and selling cards, as the upgrade screens run them.
-    /// Bronze players start at level 0 with 20 skill; 10 growth over 5 levels, 3 more when evolved.
+    /// Bronze players start at level 0 and grow over 5 levels, 3 more when evolved.
     /// </summary>
     public class Jobs1ProgressionTests
     {
@@ -38,6 +38,8 @@ namespace Tests
 
             PlayerLevelsData levels = f.Params.tuning.playerlevels;
             PlayerCardGenData bronze = f.Params.tuning.cardpacks.Cards.Player[ItemRank.Bronze];
+            double skillPerLevel = qb.growthData.totalPotentialSkillGrowth / bronze.TotalPotentialLevels;
+            double skillBefore = qb.GetRawSkillValue();
             PlayerData preview;
             Fusion.PreviewXPAddition(levels, bronze, f.Proxy, qb, fodder, fuse.fodderBoostIDs, out preview);
             Assert.Equal(150, preview.xp);
@@ -50,8 +52,8 @@ namespace Tests
             Assert.Equal(100, result.itemXP[boost]);
             Assert.Equal(150, result.xpDelta);
             Assert.Equal(1, result.levelDelta);
-            Assert.Equal(2, result.skillDelta, 6);
-            Assert.Equal(22, qb.GetRawSkillValue(), 6);
+            Assert.Equal(skillPerLevel, result.skillDelta, 6);
+            Assert.Equal(skillBefore + skillPerLevel, qb.GetRawSkillValue(), 6);
             Assert.Equal(1, qb.GetLevel(levels));
             // 10 + 10 for the players, 20 for the boost.
             Assert.Equal(960, f.Balance(CurrencyType.Standard));
