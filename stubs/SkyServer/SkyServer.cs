@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SportsData;
 
 namespace Sky.Server
 {
@@ -27,9 +28,9 @@ namespace Sky.Server
         /// Judges a submitted transaction. It receives the transaction JSON as the client sent it, with "StartState"
         /// set to the team's stored state (null for a new team), and answers in the shape of SportsData's
         /// ExecTransaction: {"valid": bool, "state": resulting full state, "faildescription", "error"}.
-        /// The default, AcceptTransaction, accepts and applies the client's ResultState.
+        /// The default, Replay, is SportsData's own validator (ExecTransaction) over the shipped tuning.
         /// </summary>
-        public Func<JObject, JObject> ValidateTransaction = AcceptTransaction;
+        public Func<JObject, JObject> ValidateTransaction;
 
         /// <summary>
         /// How long an events poll is held open when the team has no events.
@@ -65,14 +66,17 @@ namespace Sky.Server
         private readonly Dictionary<string, Install> installs = new Dictionary<string, Install>();
         private readonly Dictionary<string, JObject> teams = new Dictionary<string, JObject>();
         private readonly SortedDictionary<string, JObject> tuningDocs = new SortedDictionary<string, JObject>(StringComparer.Ordinal);
+        private readonly object transactionGate = new object();
         private readonly Random random = new Random();
         private JObject tuningSignature;
+        private TuningData tuning;
         private HttpListener listener;
         private CancellationTokenSource stopping;
 
         public SkyServer(string tuningFolder)
         {
             this.tuningFolder = tuningFolder;
+            ValidateTransaction = Replay;
         }
 
         #region Host
@@ -369,6 +373,10 @@ namespace Sky.Server
                 ["BaseSHA1"] = Sha1(content.ToString()),
                 ["DiffSHA1"] = Sha1(revisions.ToString()),
             };
+
+            // The same sections as SportsData's types, for replaying transactions.
+            tuning = new TuningData();
+            tuning.Load(tuningFolder, new TuningDBDocInfo());
         }
 
         private static string Sha1(string text)
@@ -439,8 +447,9 @@ namespace Sky.Server
         #region Game state
 
         /// <summary>
-        /// Runs ValidateTransaction on Data.Transaction; a valid one stores the resulting state for the team and
-        /// links the team to the install. An invalid one answers Error 800 (sync) with Title and Message.
+        /// Runs ValidateTransaction on Data.Transaction; a valid one stores the resulting state for the team (with a
+        /// private code when it has none yet) and links the team to the install. An invalid one answers Error 800
+        /// (sync) with Title and Message. One transaction is judged at a time, each from the state the last left.
         /// </summary>
         private JObject SubmitTransaction(Install install, JObject data)
         {
@@ -456,79 +465,83 @@ namespace Sky.Server
                 throw new SkyError(400, "Bad request", "The transaction names no team.");
             }
 
-            JObject stored;
-            lock (gate)
+            lock (transactionGate)
             {
-                teams.TryGetValue(teamId, out stored);
-            }
-            transaction["StartState"] = stored != null ? stored.DeepClone() : JValue.CreateNull();
-
-            JObject verdict = ValidateTransaction(transaction);
-            if (verdict == null || verdict["error"] != null)
-            {
-                throw new SkyError(500, "Transaction failed", verdict != null ? (string)verdict["error"] : "No verdict.");
-            }
-
-            var reply = new JObject { ["TransactionID"] = transaction["id"]?.DeepClone() };
-            if ((bool?)verdict["valid"] ?? false)
-            {
-                var state = verdict["state"] as JObject;
-                if (state == null)
-                {
-                    throw new SkyError(500, "Transaction failed", "The verdict holds no state.");
-                }
+                JObject stored;
                 lock (gate)
                 {
-                    teams[teamId] = state;
-                    install.TeamID = teamId;
+                    teams.TryGetValue(teamId, out stored);
                 }
-                reply["Error"] = 0;
-                reply["Valid"] = true;
-                string privateCode = (string)state["user"]?["privateCode"];
-                if (!string.IsNullOrEmpty(privateCode))
-                {
-                    reply["PrivateCode"] = privateCode;
-                }
-            }
-            else
-            {
-                reply["Error"] = 800;
-                reply["Valid"] = false;
-                reply["Title"] = "Sync error";
-                reply["Message"] = (string)verdict["faildescription"] ?? "The transaction did not validate: " + (string)verdict["validation_result"];
-            }
-            return reply;
-        }
+                transaction["StartState"] = stored != null ? stored.DeepClone() : JValue.CreateNull();
 
-        /// <summary>
-        /// The default verdict: valid, with the client's ResultState laid over the stored state. ResultState holds
-        /// only the documents that changed, so players and boosts are merged by id and other documents replaced.
-        /// </summary>
-        public static JObject AcceptTransaction(JObject transaction)
-        {
-            var start = transaction["StartState"] as JObject;
-            var state = start != null ? (JObject)start.DeepClone() : new JObject();
-            foreach (var property in ((JObject)transaction["ResultState"]).Properties())
-            {
-                var items = property.Value as JObject;
-                var have = state[property.Name] as JObject;
-                if ((property.Name == "players" || property.Name == "boosts") && items != null && have != null)
+                JObject verdict = ValidateTransaction(transaction);
+                if (verdict == null)
                 {
-                    foreach (var item in items.Properties())
+                    throw new SkyError(500, "Transaction failed", "No verdict.");
+                }
+
+                var reply = new JObject { ["TransactionID"] = transaction["id"]?.DeepClone() };
+                var state = verdict["state"] as JObject;
+                if (((bool?)verdict["valid"] ?? false) && state != null)
+                {
+                    var user = state["user"] as JObject;
+                    lock (gate)
                     {
-                        have[item.Name] = item.Value.DeepClone();
+                        if (user != null && string.IsNullOrEmpty((string)user["privateCode"]))
+                        {
+                            user["privateCode"] = NewPrivateCode();
+                        }
+                        teams[teamId] = state;
+                        install.TeamID = teamId;
+                    }
+                    reply["Error"] = 0;
+                    reply["Valid"] = true;
+                    if (user != null)
+                    {
+                        reply["PrivateCode"] = user["privateCode"].DeepClone();
                     }
                 }
                 else
                 {
-                    state[property.Name] = property.Value.DeepClone();
+                    reply["Error"] = 800;
+                    reply["Valid"] = false;
+                    reply["Title"] = "Sync error";
+                    reply["Message"] = (string)verdict["faildescription"] ?? (string)verdict["error"]
+                        ?? "The transaction did not validate: " + (string)verdict["validation_result"];
                 }
+                return reply;
             }
-            return new JObject
+        }
+
+        /// <summary>
+        /// The default verdict: SportsData's ExecTransaction replays the transforms on StartState with the shipped
+        /// tuning and compares the outcome with the client's ResultState.
+        /// </summary>
+        private JObject Replay(JObject transaction)
+        {
+            var output = new MemoryStream();
+            using (var reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(transaction.ToString(Formatting.None)))))
+            using (var writer = new StreamWriter(output))
             {
-                ["valid"] = true,
-                ["state"] = state,
-            };
+                ExecTransaction.AcceptCallback(reader, writer, tuning);
+                writer.Flush();
+                return ParseObject(Encoding.UTF8.GetString(output.ToArray()));
+            }
+        }
+
+        /// <summary>
+        /// A random 7-digit code no stored team holds. Called under gate.
+        /// </summary>
+        private string NewPrivateCode()
+        {
+            var taken = new HashSet<string>(teams.Values.Select(t => (string)t["user"]?["privateCode"]));
+            string code;
+            do
+            {
+                code = random.Next(1000000, 10000000).ToString();
+            }
+            while (taken.Contains(code));
+            return code;
         }
 
         /// <summary>
