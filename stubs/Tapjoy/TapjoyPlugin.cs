@@ -21,6 +21,13 @@ public class TapjoyPlugin : MonoBehaviour
 			connectCallSucceeded();
 	}
 
+	/// <summary>
+	/// Shows Tapjoy's offer wall; the idle service has no offers, so nothing appears.
+	/// </summary>
+	public static void ShowOffers()
+	{
+	}
+
 	public static void AppPause()
 	{
 		IsPaused = true;

@@ -47,6 +47,11 @@ namespace dalnevex.soccer
 		private GameStateProxy _userProxy;
 		private GameStateProxy _opponentProxy;
 		private TransformManager _transformManager;
+
+		/// <summary>
+		/// Records the transforms SendCurrentTransactionToServer sends; models that run transforms of their own use it.
+		/// </summary>
+		public TransformManager TransformManager { get { return _transformManager; } }
 		private TransactionManager _transactionManager = new TransactionManager();
 
 		/// <summary>

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised by ScreenManager once the loaded scenes are bound to their screens.
+/// </summary>
+public class ScreenLoadComplete : EventManager.BaseEvent
+{
+}
