@@ -1,5 +1,5 @@
 // Replacement of the BestHTTP library over System.Net.Http.HttpClient: one request, sent on the thread pool, its
-// callback delivered by HTTPManager.OnUpdate.
+// callback delivered by HTTPManager.OnUpdate (which HTTPUpdateDelegator runs each frame).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -41,6 +41,7 @@ namespace BestHTTP
 
         public HTTPRequest Send()
         {
+            HTTPUpdateDelegator.CheckInstance();
             Task.Run(Run);
             return this;
         }
