@@ -1,7 +1,13 @@
-// The start: plays the Unity engine's part for the game's code in a plain console process.
-// For now it sets up logging, steps a few frames of the engine stand-in and logs a line at each
-// level, so the output shows the formatted lines.
+// The start: plays the Unity engine's part for the game's code in a plain console process. It
+// starts the game server's stand-in, loads the boot scene (the game's own boot, ManagerBehaviour and
+// MainBootstrap, registers the install, loads the tuning and creates the team), steps frames and
+// prints what happened. "sportsdata" runs the rules library on its own.
+using System;
+using System.Linq;
+using dalnevex.soccer;
 using PelveVio;
+using Sky;
+using SportsData;
 using UnityEngine;
 
 public static class Program
@@ -16,14 +22,27 @@ public static class Program
             return;
         }
 
-        for (int frame = 0; frame < 3; frame++)
+        using (GameHost host = new GameHost())
         {
-            Host.Step();
-        }
+            if (!GameHost.StepUntil(() => GameHost.BootComplete))
+            {
+                Console.WriteLine("the boot did not complete");
+                return;
+            }
+            GameStateManager game = Manager<GameStateManager>.Instance;
+            Console.WriteLine("install id: " + SkyClient.installationID);
+            Console.WriteLine("tuning sections loaded: " + TuningDBDocInfo.sections.Keys.Count(k => TuningCache.Instance.tuningDBDocInfo.GetDocInfo(k) != null));
+            UserData user = game.GetGameStateProxy().user;
+            Console.WriteLine("new team: " + game.GetLocalTeamId() + ", balances " + string.Join(", ", user.currency.balance.Select(kv => kv.Key + "=" + kv.Value)));
 
-        Debug.Log("stepped " + Time.frameCount + " frames, game time " + Time.time.ToString("F3") + "s");
-        Debug.LogWarning("a warning line", "Net");
-        Debug.LogError("an error line");
+            bool answered = false;
+            bool valid = false;
+            int error = -1;
+            game.DoTransform(TransformApi.IncrementGamesCount);
+            game.SendCurrentTransactionToServer("Example", true, (e, v, id) => { answered = true; error = e; valid = v; });
+            GameHost.StepUntil(() => answered);
+            Console.WriteLine("transaction verdict: " + (answered ? (valid ? "valid" : "invalid") + " (error " + error + ")" : "no answer"));
+        }
         Debug.Dispose();
     }
 }
