@@ -112,6 +112,14 @@ public class MainBootstrap : MonoBehaviour
 		yield return StartCoroutine(gameStateManager.LoadGameState());
 		EndEvent("LoadGameState");
 
+		// The game proper: its scenes beside the boot scene, then the home screen.
+		if (Manager<GameStateManager>.Initialized)
+		{
+			yield return StartCoroutine(ScreenManager.Instance.LoadMain(null));
+			ScreenManager.Instance.SetupComplete();
+			ScreenManager.Instance.ShowInitialScreen();
+		}
+
 		isRestarting = false;
 		BootComplete = Manager<GameStateManager>.Initialized;
 	}
