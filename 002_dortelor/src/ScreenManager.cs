@@ -9,8 +9,8 @@ using UnityEngine;
 /// <summary>
 /// Navigation hub of the boot scene. Loads the game's scenes next to the boot scene, binds each
 /// scene's root object "Root_" + scene name and the UIScreen on it, then shows one screen at a
-/// time: the screen going out plays its "out" transition and is deactivated, the screen coming in
-/// is set up, activated and plays its "in" transition. Overlays (the top menu) are shown over
+/// time: the screen coming in is activated and set up, the screen going out plays its "out"
+/// transition and is deactivated, then the screen coming in plays its "in" transition. Overlays (the top menu) are shown over
 /// the current screen. Screens left for another are kept in a history that Back returns through.
 /// </summary>
 public class ScreenManager : MonoBehaviour, IScreenManager
@@ -384,18 +384,9 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 				break;
 		}
 
-		// The leaving screen goes out first; a scene without a screen (the boot scene) stays.
-		if (current != null && current.screen != null && current.scene != next.scene && current.active)
-		{
-			yield return StartCoroutine(current.screen.TransitionOut(animTransitionOut));
-			current.root.SetActive(false);
-			current.active = false;
-			EventManager.Raise(new ScreenEvent.TransitionOutComplete() { id = current.scene });
-		}
-
+		next.root.SetActive(true);
 		if (waitOnInitialize && !next.screen.IsInitialized)
 		{
-			next.root.SetActive(true);
 			yield return StartCoroutine(next.screen.Initialize());
 		}
 
@@ -408,11 +399,21 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 			next.screen.Setup(next.screen.CachedModel, next.screen.CachedModel != null);
 		}
 
+		// The leaving screen goes out once the next one is set up (which may take over what it
+		// shows, as a docked card); a scene without a screen (the boot scene) stays.
+		bool leftScreen = current != null && current.screen != null && current.scene != next.scene;
+		if (leftScreen && current.active)
+		{
+			yield return StartCoroutine(current.screen.TransitionOut(animTransitionOut));
+			current.root.SetActive(false);
+			current.active = false;
+			EventManager.Raise(new ScreenEvent.TransitionOutComplete() { id = current.scene });
+		}
+
 		_previousScene = leaving;
 		_currentScreen = next.scene;
 		_navigation.Add(next.screen.GetDisplayName());
 
-		next.root.SetActive(true);
 		next.active = true;
 		UpdateCommonOverlays(next.scene);
 		EventManager.Raise(new ScreenEvent.TransitionInStart() { id = next.scene });
@@ -421,12 +422,11 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 			OnSceneChange(next.scene);
 		}
 
-		yield return StartCoroutine(next.screen.TransitionIn(animTransitionIn));
-
-		if (current != null && current.screen != null && current.scene != next.scene)
+		if (leftScreen)
 		{
-			current.screen.OnPreviousScreenTransitionedOut();
+			next.screen.OnPreviousScreenTransitionedOut();
 		}
+		yield return StartCoroutine(next.screen.TransitionIn(animTransitionIn));
 
 		_nextScene = Scenes.None;
 		_inTransition = false;

@@ -219,7 +219,8 @@ public class UIScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called on the screen that was shown before this one once it has gone.
+	/// Called on the screen coming in once the screen shown before it has gone, before its "in"
+	/// transition.
 	/// </summary>
 	public virtual void OnPreviousScreenTransitionedOut()
 	{
