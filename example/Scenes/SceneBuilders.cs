@@ -7,5 +7,9 @@ public static class SceneBuilders
     public static void RegisterAll()
     {
         Host.RegisterScene("Boot", BootScene.Build);
+        Host.RegisterScene("PlayMode", PlayModeScene.Build);
+        Host.RegisterScene("TopMenu", TopMenuScene.Build);
+        Host.RegisterScene("Upgrade", UpgradeScene.Build);
+        Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
     }
 }

@@ -1,0 +1,25 @@
+// The top menu overlay ("TopMenu"): Root_TopMenu holds UIOverlay_TopMenu with its back button,
+// title and the currency and energy counters.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class TopMenuScene
+{
+    public static void Build()
+    {
+        GameObject root = SceneBuild.UI(null, "Root_TopMenu");
+        root.SetActive(false);
+        UIOverlay_TopMenu menu = root.AddComponent<UIOverlay_TopMenu>();
+        SceneBuild.Set(menu, "backButton", SceneBuild.UI<Button>(root, "Back"));
+        SceneBuild.Set(menu, "titleLabel", SceneBuild.UI<TextMeshProUGUI>(root, "Title"));
+        GameObject currency = SceneBuild.UI(root, "Currency");
+        SceneBuild.Set(menu, "currencyGroup", currency);
+        SceneBuild.Set(menu, "premiumLabel", SceneBuild.UI<TextMeshProUGUI>(currency, "Premium"));
+        SceneBuild.Set(menu, "standardLabel", SceneBuild.UI<TextMeshProUGUI>(currency, "Standard"));
+        GameObject energy = SceneBuild.UI(root, "Energy");
+        SceneBuild.Set(menu, "energyGroup", energy);
+        SceneBuild.Set(menu, "energyLabel", SceneBuild.UI<TextMeshProUGUI>(energy, "Value"));
+        root.SetActive(true);
+    }
+}
