@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using dalnevex.soccer;
+using SportsData;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// The upgrade screen opened by the game's ScreenManager after the boot, driven through its
+    /// cards and buttons.
+    /// </summary>
+    public class UpgradeTests
+    {
+        internal static T Find<T>(string path) where T : Component
+        {
+            return GameObject.Find(path).GetComponent<T>();
+        }
+
+        internal static void WaitFor(Scenes scene)
+        {
+            Assert.True(GameBoot.StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition, 5));
+        }
+
+        private static GameStateProxy User
+        {
+            get { return Manager<GameStateManager>.Instance.GetGameStateProxy(TeamType.User); }
+        }
+
+        private static CardScroller Scroller
+        {
+            get { return Find<CardScroller>("Root_Upgrade/CardScroller"); }
+        }
+
+        /// <summary>
+        /// Opens the upgrade screen from the home screen with the player's card in the given mode.
+        /// </summary>
+        private static void Open(string playerId, UpgradeScreenType type)
+        {
+            WaitFor(Scenes.PlayMode);
+            ScreenManager.Instance.ShowScreen<UIScreen_Upgrade>("Default_In", "Default_Out", screen =>
+                screen.Setup(new UIScreen_Upgrade.SetupParams { ScreenType = type, PlayerId = playerId }));
+            WaitFor(Scenes.Upgrade);
+        }
+
+        /// <summary>
+        /// The shown scroller entry of the item (scrolled into view).
+        /// </summary>
+        private static CardProxy Entry(InventoryItemData item)
+        {
+            Scroller.ScrollToIndex(Scroller.GetCardIndex(item), true);
+            return Scroller.DisplayedItems.Cast<CardProxy>().First(e => e.GetDockedCard().GetItemData() == item);
+        }
+
+        private static string Label(string path)
+        {
+            return Find<TextMeshProUGUI>(path).text;
+        }
+
+        private static void Confirm()
+        {
+            Find<Button>("Root_Upgrade/Confirm").onClick.Invoke();
+        }
+
+        private static List<string> DialogNames()
+        {
+            return ModalDialogManager.Instance.Dialogs.Select(d => d.name).ToList();
+        }
+
+        [Fact]
+        public void TrainPicksFodderUpToTheLimitFusesAndShowsTheResults()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                for (int i = 0; i < 21; i++)
+                {
+                    boot.Game.DoTransform(TransformApi.__DebugCreateBronzePlayer);
+                }
+                PlayerData basePlayer = User.players[User.userTeam.lineup.players[0]];
+                Open(basePlayer._id, UpgradeScreenType.Train);
+
+                // A long press picks every card of that rank, up to the tuning's limit (20).
+                Entry(Scroller.GetItemList()[0]).OnLongPress();
+                Assert.Equal(20, Scroller.SelectedItems.Count);
+                Assert.Equal("200", Label("Root_Upgrade/Confirm/Cost/Label"));
+                Entry(Scroller.GetItemList().First(i => !Scroller.SelectedItems.Contains(i))).OnClick();
+                Assert.Equal(20, Scroller.SelectedItems.Count);
+                Assert.Contains("DialogCardLimitReached", DialogNames());
+
+                Confirm();
+                WaitFor(Scenes.PlayerResults);
+                Assert.Equal(500, (int)User.players[basePlayer._id].xp);
+                Assert.Equal(800, User.user.currency.balance[CurrencyType.Standard]);
+                Assert.Equal(8, User.players.All.Count);
+                Assert.Equal("+500", Label("Root_PlayerResults/XpGain"));
+
+                Find<Button>("Root_PlayerResults/Continue").onClick.Invoke();
+                WaitFor(Scenes.Upgrade);
+                Assert.Single(Scroller.GetItemList());
+            }
+        }
+    }
+}
