@@ -38,6 +38,7 @@ public class UIScreen_Main : UIScreen
 	[SerializeField] private Transform swapCardTarget;
 
 	private MainScreenState _state = MainScreenState.CupMatch;
+	private PlayerCardView _swapCardView;
 
 	protected override void OnSetup(IModel model, bool cachedModel)
 	{
@@ -56,6 +57,7 @@ public class UIScreen_Main : UIScreen
 		{
 			setupParams.SwapCardView.transform.SetParent(swapCardTarget, false);
 		}
+		_swapCardView = setupParams.SwapCardView;
 
 		if (setupParams.OnSetupCB != null)
 		{
@@ -71,6 +73,14 @@ public class UIScreen_Main : UIScreen
 	public override void OnTransitionInComplete()
 	{
 		base.OnTransitionInComplete();
+		// The swapped-in card has flown into the lineup: its view goes back to the manager and the
+		// input the swap held off comes back.
+		if (_swapCardView != null)
+		{
+			CardManager.Instance.ReturnCard(_swapCardView);
+			_swapCardView = null;
+			ScreenManager.Instance.ToggleGlobalInput(true);
+		}
 		if (teamInfo != null)
 		{
 			teamInfo.OnTransitionInComplete();
