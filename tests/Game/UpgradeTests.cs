@@ -102,5 +102,92 @@ namespace Tests.Game
                 Assert.Single(Scroller.GetItemList());
             }
         }
+
+        private static PlayerData NewPlayer(GameStateManager game, string templateId)
+        {
+            return game.DoTransformWithResult(TransformApi.__DebugCreateAndReturnPlayer, new TransformApi.CreatePlayerByTemplateIdParams { TemplateId = templateId }).playerCard;
+        }
+
+        [Fact]
+        public void CombineEvolvesTheCardWithItsPickedTwin()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                PlayerData basePlayer = User.players[User.userTeam.lineup.players[0]];
+                PlayerData twin = NewPlayer(boot.Game, basePlayer.templateId);
+                Open(basePlayer._id, UpgradeScreenType.Combine);
+                Assert.Equal(new InventoryItemData[] { twin }, Scroller.SelectedItems);
+                Assert.Equal("200", Label("Root_Upgrade/Confirm/Cost/Label"));
+
+                Confirm();
+                WaitFor(Scenes.PlayerResults);
+                Assert.NotEqual(EvolutionState.Normal, User.players[basePlayer._id].evolutionState);
+                Assert.Null(User.players[twin._id]);
+                Assert.Equal(800, User.user.currency.balance[CurrencyType.Standard]);
+            }
+        }
+
+        [Fact]
+        public void SwapPutsThePickedBenchPlayerIntoTheLineup()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                PlayerData lineupPlayer = User.players[User.userTeam.lineup.players[0]];
+                PlayerData bench = NewPlayer(boot.Game, lineupPlayer.templateId);
+                Open(lineupPlayer._id, UpgradeScreenType.Swap);
+                Entry(bench).OnClick();
+                Confirm();
+                WaitFor(Scenes.PlayMode);
+                Assert.Contains(bench._id, User.userTeam.lineup.players);
+                Assert.DoesNotContain(lineupPlayer._id, User.userTeam.lineup.players);
+                Assert.True(ScreenManager.Instance.IsGlobalInputEnabled());
+            }
+        }
+
+        [Fact]
+        public void TrainWithTooLittleCurrencyShowsTheBucksDialogAndKeepsThePicks()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                // Six Legend cards cost 1200 to fuse; the team has 1000.
+                for (int i = 0; i < 7; i++)
+                {
+                    boot.Game.DoTransform(TransformApi.__DebugCreatePlayer, new TransformApi.CreatePlayerParams { role = PlayerRole.QB, rank = ItemRank.Legend });
+                }
+                PlayerData basePlayer = User.players.All.First(p => p.rank == ItemRank.Legend);
+                Open(basePlayer._id, UpgradeScreenType.Train);
+                foreach (InventoryItemData item in Scroller.GetItemList())
+                {
+                    Entry(item).OnClick();
+                }
+                Assert.Equal("1200", Label("Root_Upgrade/Confirm/Cost/Label"));
+                Confirm();
+                Assert.Contains("DialogNotEnoughBucks", DialogNames());
+                Assert.Equal(Scenes.Upgrade, ScreenManager.Instance.CurrentScreen);
+                Assert.Equal(6, Scroller.SelectedItems.Count);
+                Assert.Equal(1000, User.user.currency.balance[CurrencyType.Standard]);
+            }
+        }
+
+        [Fact]
+        public void NoMorePicksOnceTheCardWouldReachItsMaxLevel()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                for (int i = 0; i < 6; i++)
+                {
+                    boot.Game.DoTransform(TransformApi.__DebugCreatePlayer, new TransformApi.CreatePlayerParams { role = PlayerRole.QB, rank = ItemRank.Legend });
+                }
+                PlayerData basePlayer = User.players[User.userTeam.lineup.players[0]];
+                Open(basePlayer._id, UpgradeScreenType.Train);
+                foreach (InventoryItemData item in Scroller.GetItemList())
+                {
+                    Entry(item).OnClick();
+                }
+                // Five Legend cards (200 xp each) take a Bronze card to its last level (1000 xp).
+                Assert.Equal(5, Scroller.SelectedItems.Count);
+                Assert.Contains("DialogCardLimitReached", DialogNames());
+            }
+        }
     }
 }
