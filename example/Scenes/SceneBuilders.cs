@@ -11,5 +11,6 @@ public static class SceneBuilders
         Host.RegisterScene("TopMenu", TopMenuScene.Build);
         Host.RegisterScene("Upgrade", UpgradeScene.Build);
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
+        Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
     }
 }
