@@ -153,7 +153,7 @@ namespace Sky
             param._id = e._id;
 
             Manager<GameStateManager>.Instance.DoTransform<TransformApi.VideoRemoveParams>(
-                (apiParams, gameState, p) => { TransformApi.RemoveVideoRequest(apiParams, gameState, param); },
+                TransformApi.RemoveVideoRequest,
                 param);
         }
         /// <summary>
@@ -184,7 +184,7 @@ namespace Sky
                 param.Vendor = Unibiller.BillingPlatform.ToString();
 
                 Manager<GameStateManager>.Instance.DoTransform<TransformApi.GiveThirdPartyRewardParams>(
-                   (apiParams, gameState, p) => { TransformApi.GiveThirdPartyReward(apiParams, gameState, param); },
+                   TransformApi.GiveThirdPartyReward,
                    param);
             }
         }
