@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
@@ -118,8 +119,9 @@ namespace SportsData
 
         /// <summary>
         /// Hands the transforms made since the last send to sender, with the documents they
-        /// changed. Queued while an earlier send waits for its answer: the transforms stay for the
-        /// next send. Disabled when there is nothing to send.
+        /// changed; when the sender gets no answer (valid false) they are kept for the next send.
+        /// Queued while an earlier send waits for its answer: the transforms stay for the next
+        /// send. Disabled when there is nothing to send.
         /// </summary>
         public SendResult SendTransaction(Action<TransactionData, Action<bool, JObject>> sender)
         {
@@ -139,13 +141,27 @@ namespace SportsData
             transaction.TuningSignature = apiParams.tuningSignature;
             transaction.ResultState = GameStateData.GetStrippedDirtyGameState(gameState, apiParams);
             TransactionData sending = transaction.DeepCopy();
+            TransactionData sent = transaction;
+            HashSet<Document> sentDirtyDocs = new HashSet<Document>(apiParams.dirtyDocs, apiParams.dirtyDocs.Comparer);
+            List<string> sentIds = new List<string>(apiParams.ids);
 
             transaction = new TransactionData(apiParams, SportsDataLibHash);
             apiParams.ids.Clear();
             apiParams.dirtyDocs.Clear();
 
             sendInProgress = true;
-            sender(sending, (valid, response) => { sendInProgress = false; });
+            sender(sending, (valid, response) =>
+            {
+                sendInProgress = false;
+                if (!valid)
+                {
+                    // No answer: the sent transforms go back in front of those made since, so the next send carries them.
+                    transaction.StartState = sent.StartState;
+                    transaction.Transforms.InsertRange(0, sent.Transforms);
+                    apiParams.dirtyDocs.UnionWith(sentDirtyDocs);
+                    apiParams.ids.InsertRange(0, sentIds);
+                }
+            });
             return SendResult.SendOk;
         }
     }
