@@ -39,16 +39,24 @@ public sealed class GameHost : IDisposable
     }
 
     /// <summary>
-    /// Drops the boot scene of an earlier run (kept across loads by ManagerBehaviour, which tears its
-    /// managers down) and loads a new one.
+    /// Drops the boot scene of an earlier run and loads a new one.
     /// </summary>
     public static void LoadBootScene()
+    {
+        DropBootScene();
+        Application.LoadLevel("Boot");
+    }
+
+    /// <summary>
+    /// The boot scene is kept across loads (DontDestroyOnLoad); destroying it makes ManagerBehaviour
+    /// tear its managers down.
+    /// </summary>
+    private static void DropBootScene()
     {
         foreach (ManagerBehaviour boot in UnityEngine.Object.FindObjectsOfType<ManagerBehaviour>())
         {
             UnityEngine.Object.DestroyImmediate(boot.transform.root.gameObject);
         }
-        Application.LoadLevel("Boot");
     }
 
     /// <summary>
@@ -90,8 +98,12 @@ public sealed class GameHost : IDisposable
         throw new DirectoryNotFoundException("003_SportsData/tuning not found above " + AppContext.BaseDirectory);
     }
 
+    /// <summary>
+    /// Ends the game (drops the boot scene) and stops the server.
+    /// </summary>
     public void Dispose()
     {
+        DropBootScene();
         Server.Stop();
     }
 }
