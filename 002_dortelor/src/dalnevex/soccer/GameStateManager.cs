@@ -211,7 +211,13 @@ namespace dalnevex.soccer
 			_apiParams.tuning = tuning;
 			_apiParams.tuningSignature = TuningCache.Instance.tuningSignature;
 			_transformManager = new TransformManager(_gameState, _apiParams);
-			_userProxy = new GameStateProxy(_gameState, _apiParams);
+			// The screens read the state through the proxy; its own parameters keep those reads
+			// (and reward previews) out of the transaction, which only the transforms mark.
+			ApiParams viewParams = new ApiParams();
+			viewParams.tuning = tuning;
+			viewParams.tuningSignature = _apiParams.tuningSignature;
+			viewParams.consumeIds = false;
+			_userProxy = new GameStateProxy(_gameState, viewParams);
 		}
 
 		#endregion
