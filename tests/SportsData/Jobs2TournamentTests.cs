@@ -66,7 +66,7 @@ namespace Tests
 
             // Before the finalize time the tournament cannot be finalized; after it, the place
             // reward is paid and the state archived.
-            var finalize = new TransformApi.FinalizeTournamentParams() { TournamentName = "daily_cup", TournamentUID = state.UID, PlaceRewardKey = "participant" };
+            var finalize = new TransformApi.FinalizeTournamentParams() { TournamentName = "daily_cup", TournamentUID = state.UID, PlaceRewardKey = "11+" };
             SportsDataFixture.At(state.TournamentInstanceData.EndTime, () =>
                 Assert.Throws<InvalidTransformationException>(() => f.Do(TransformApi.FinalizeTournament, finalize)));
             SportsDataFixture.At(state.FinalizeSpanTicks.DateTime, () => f.Do(TransformApi.FinalizeTournament, finalize));
