@@ -505,13 +505,24 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 
 	public void GoToSelectedTournamentRewards(ITournamentManager tournamentManager, bool jumpToCurrentTier = true, UIScreen_TournamentRewardsList.TournamentRewardsType type = default(UIScreen_TournamentRewardsList.TournamentRewardsType))
 	{
-		ShowScreen<UIScreen_TournamentRewardsList>("Default_In", "Default_Out", screen =>
+		Action show = () => ShowScreen<UIScreen_TournamentRewardsList>("Default_In", "Default_Out", screen =>
 		{
 			UIScreen_TournamentRewardsList.SetupParams setupParams = new UIScreen_TournamentRewardsList.SetupParams(tournamentManager);
 			setupParams.JumpToCurrentTier = jumpToCurrentTier;
 			setupParams.RewardsType = type;
 			screen.Setup(setupParams);
 		});
+
+		// The player's tier comes from the player's place, which the server holds.
+		Tournament tournament = tournamentManager.SelectedTournament as Tournament;
+		if (jumpToCurrentTier && type == UIScreen_TournamentRewardsList.TournamentRewardsType.LeaderboadRewards && tournament != null)
+		{
+			StartCoroutine(tournament.UpdateRewardTier(show));
+		}
+		else
+		{
+			show();
+		}
 	}
 
 	public void GoToSelectedTournament(ITournamentManager tournamentManager, PreviousScreenBehaviour prevBehaviour = PreviousScreenBehaviour.Add)

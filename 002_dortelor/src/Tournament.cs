@@ -1,4 +1,7 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using dalnevex.soccer;
 using SportsData;
 
@@ -7,6 +10,11 @@ using SportsData;
 /// </summary>
 public class Tournament : ITournament
 {
+	/// <summary>
+	/// The player's place in each tournament (by key) as the server last gave it.
+	/// </summary>
+	private static readonly Dictionary<string, int> _places = new Dictionary<string, int>();
+
 	private readonly string _key;
 
 	public Tournament(string key)
@@ -30,13 +38,32 @@ public class Tournament : ITournament
 	}
 
 	/// <summary>
-	/// The player's place tier is the leaderboard's, which the game state does not hold, so with
-	/// currentTierOnly the list is empty.
+	/// Asks the server for the player's place in the tournament (its reward tier), then calls done.
+	/// </summary>
+	public IEnumerator UpdateRewardTier(Action done)
+	{
+		yield return SkyApiSports.GetRewardTier(Manager<GameStateManager>.Instance.GetLocalTeamId(), _key, (error, response) =>
+		{
+			if (error == 0)
+			{
+				_places[_key] = (int)response["Rank"];
+			}
+		});
+		if (done != null)
+		{
+			done();
+		}
+	}
+
+	/// <summary>
+	/// With currentTierOnly, the tier of the player's place as the server last gave it
+	/// (UpdateRewardTier): the one with the highest first place not below it; empty while unknown.
 	/// </summary>
 	public List<GeneralRewardBase> GetRewardTierRewards(bool currentTierOnly)
 	{
 		List<GeneralRewardBase> rewards = new List<GeneralRewardBase>();
-		if (currentTierOnly)
+		int place = 0;
+		if (currentTierOnly && !_places.TryGetValue(_key, out place))
 		{
 			return rewards;
 		}
@@ -48,6 +75,10 @@ public class Tournament : ITournament
 			reward.RewardTierKey = tier.Key;
 			reward.MinTier = FirstPlace(tier.Key);
 			rewards.Add(reward);
+		}
+		if (currentTierOnly)
+		{
+			return rewards.Where(r => r.MinTier <= place).OrderByDescending(r => r.MinTier).Take(1).ToList();
 		}
 		return rewards;
 	}
