@@ -574,6 +574,18 @@ namespace Sky.Server
             }
         }
 
+        /// <summary>
+        /// Stores a copy of the state as the team's, as an accepted transaction would (the host's
+        /// way to put other teams on the server).
+        /// </summary>
+        public void PutTeamState(string teamId, JObject state)
+        {
+            lock (gate)
+            {
+                teams[teamId] = (JObject)state.DeepClone();
+            }
+        }
+
         #endregion
     }
 }
