@@ -12,5 +12,6 @@ public static class SceneBuilders
         Host.RegisterScene("Upgrade", UpgradeScene.Build);
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
         Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
+        Host.RegisterScene("TournamentRewardsList", TournamentRewardsListScene.Build);
     }
 }
