@@ -38,7 +38,8 @@ namespace SportsData
 
         /// <summary>
         /// The transforms change gameState. apiParams carries the tuning; it is set up here to
-        /// make new document ids (recorded for the server) and to mark changed documents.
+        /// make new document ids (recorded for the server); the documents a transform reads are
+        /// marked while it runs (as the server marks them replaying it), not reads in between.
         /// </summary>
         public TransformManager(GameStateData gameState, ApiParams apiParams)
         {
@@ -46,7 +47,7 @@ namespace SportsData
             this.apiParams = apiParams;
             apiParams.consumeIds = false;
             apiParams.addToDocIds = true;
-            apiParams.markDirtyDocs = true;
+            apiParams.markDirtyDocs = false;
             transaction = new TransactionData(apiParams, SportsDataLibHash);
         }
 
@@ -109,7 +110,16 @@ namespace SportsData
             apiParams.time = transform.clientTime;
             gameState.transformStateUID = apiParams.time;
 
-            object result = run();
+            apiParams.markDirtyDocs = true;
+            object result;
+            try
+            {
+                result = run();
+            }
+            finally
+            {
+                apiParams.markDirtyDocs = false;
+            }
 
             transform.Sequence = ++gameState.sequence;
             transform.UpdateApiSnapshot(apiParams.dirtyDocs, apiParams.ids);
