@@ -31,9 +31,9 @@ public class PurchaseStoreItem : MonoBehaviour
 		if (amountLabel != null)
 		{
 			int amount = 0;
-			if (itemTuning.Currency != null)
+			if (itemTuning.Reward != null && itemTuning.Reward.Currency != null)
 			{
-				itemTuning.Currency.TryGetValue(currencyType, out amount);
+				itemTuning.Reward.Currency.TryGetValue(currencyType, out amount);
 			}
 			amountLabel.text = amount.ToString();
 		}

@@ -27,9 +27,9 @@ public class StoreContents : IStoreContents {
         IAPStoreItem itemData = gamestate.tuning.prices.IAPStoreItems[itemKey];
 
         string atlasName, spriteName;
-        // The cash reward amount picks the icon, so a larger pack can show a bigger sprite. Image
+        // The premium reward amount picks the icon, so a larger pack can show a bigger sprite. Image
         // and Atlas are written onto the object taken from the shared catalog.
-        gamestate.tuning.clientdisplay.GetCurrencyVisual (CurrencyType.Cash, itemData.Reward.Currency[CurrencyType.Cash], out atlasName, out spriteName);
+        gamestate.tuning.clientdisplay.GetCurrencyVisual (CurrencyType.Premium, itemData.Reward.Currency[CurrencyType.Premium], out atlasName, out spriteName);
         itemData.Image = spriteName;
         itemData.Atlas = atlasName;
         return itemData;

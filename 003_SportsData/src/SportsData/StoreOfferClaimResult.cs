@@ -1,7 +1,8 @@
 namespace SportsData
 {
 	/// <summary>
-	/// Whether a store offer can be claimed now. Ok, eOk and Success are names callers use for OK.
+	/// Whether a store offer can be claimed now. Ok and eOk are names callers use for OK; Success
+	/// (the deep link that activates an offer) is the result ActivateStoreOffer accepts, OK_Unstarted.
 	/// </summary>
 	public enum StoreOfferClaimResult
 	{
@@ -17,6 +18,6 @@ namespace SportsData
 
 		Ok = OK,
 		eOk = OK,
-		Success = OK,
+		Success = OK_Unstarted,
 	}
 }
