@@ -40,6 +40,7 @@ public class UIOverlay_TopMenu : UIScreen, ICommonOverlayVisibility
 	[SerializeField] private TextMeshProUGUI standardLabel;
 	[SerializeField] private TextMeshProUGUI energyLabel;
 	[SerializeField] private List<Scenes> hideList = new List<Scenes>();
+	[SerializeField] private StoreOfferTopMenuViewModel offerButton;
 
 	private readonly Dictionary<EnergyType, int> _pendingEnergy = new Dictionary<EnergyType, int>();
 	private bool _energyAnimationsEnabled = true;
@@ -185,10 +186,17 @@ public class UIOverlay_TopMenu : UIScreen, ICommonOverlayVisibility
 	}
 
 	#region ICommonOverlayVisibility
+	/// <summary>
+	/// Shown over a screen, the offer button takes the first one-time offer running now.
+	/// </summary>
 	public void SetVisible(Scenes scene)
 	{
 		_visible = !GetIsHidden(scene);
 		gameObject.SetActive(_visible);
+		if (_visible && offerButton != null)
+		{
+			offerButton.Setup(InterfaceInjector.GetInterface<ClientInterfaces.IStoreOfferModel>().GetActiveOffers(false).Find(offer => !offer.IsOfferRepeating()));
+		}
 	}
 
 	public bool GetVisible()
