@@ -107,6 +107,8 @@ public class MainBootstrap : MonoBehaviour
 		StartEvent("LoadTuning");
 		yield return StartCoroutine(gameStateManager.LoadTuning());
 		EndEvent("LoadTuning");
+		// The app store's products are the tuning's store items.
+		PurchaseManager.Instance.InitializeUnibill();
 
 		StartEvent("LoadGameState");
 		yield return StartCoroutine(gameStateManager.LoadGameState());

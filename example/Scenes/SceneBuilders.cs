@@ -11,5 +11,10 @@ public static class SceneBuilders
         Host.RegisterScene("TopMenu", TopMenuScene.Build);
         Host.RegisterScene("Upgrade", UpgradeScene.Build);
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
+        Host.RegisterScene("Store", StoreScene.Build);
+        Host.RegisterScene("GeneralRewards", GeneralRewardsScene.Build);
+        Host.RegisterScene("SlotMachine", SlotMachineScene.Build);
+        Host.RegisterScene("MultiPurchase", MultiPurchaseScene.Build);
+        Host.RegisterScene("Splash", SplashScene.Build);
     }
 }

@@ -1,0 +1,13 @@
+// The Facebook like dialog prefab (ModalDialog_FacebookLike): the like button (OnClickLikeButton).
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class FacebookLikeDialogPrefab
+{
+    public static ModalDialog_FacebookLike Build()
+    {
+        GameObject root = SceneBuild.UIPrefab("UI/ModalDialog_FacebookLike");
+        SceneBuild.UI<Button>(root, "Like");
+        return root.AddComponent<ModalDialog_FacebookLike>();
+    }
+}
