@@ -1,0 +1,89 @@
+using System.Linq;
+using dalnevex.soccer;
+using SportsData;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// The store screen and buying card packs with the game's currency.
+    /// </summary>
+    public class StoreTests
+    {
+        private static bool TabShown(UIScreen_Store store, StoreIAPTabType tab)
+        {
+            return StoreKit.Find<Transform>(store, "Scroller_" + tab).gameObject.activeSelf
+                && StoreKit.Find<Transform>(StoreKit.Find<Transform>(store, "Tab_" + tab), "ToggleBG").gameObject.activeSelf;
+        }
+
+        [Fact]
+        public void StoreOpensOnTheAskedTabWithTheTuningsItemsAndTabsSwitch()
+        {
+            using (StoreKit.Boot())
+            {
+                UIScreen_Store store = StoreKit.OpenStore(StoreIAPTabType.SecondaryCurrency);
+                Assert.Equal(Scenes.Store, StoreKit.Current);
+                Assert.True(TabShown(store, StoreIAPTabType.SecondaryCurrency));
+                Assert.False(TabShown(store, StoreIAPTabType.CardPacks));
+
+                // Premium: the two packs of the billing platform's store, the video and offer wall tiles.
+                Transform premium = StoreKit.Find<Transform>(StoreKit.Find<Transform>(store, "Scroller_PremiumCurrency"), "Content");
+                Assert.Equal(new[] { "100", "550" }, premium.GetComponentsInChildren<PurchaseStoreItem>(true).Select(i => StoreKit.Find<TMPro.TextMeshProUGUI>(i, "Amount").text));
+                Assert.Single(premium.GetComponentsInChildren<IAPUIRewardedVideoItem>(true));
+                Assert.Single(premium.GetComponentsInChildren<IAPUIOfferWallItem>(true));
+                Assert.Equal("iap.standard_small", store.GetComponentsInChildren<IAPUICurrencyItem>(true).Single(i => i.TabType == StoreIAPTabType.SecondaryCurrency).item.LocalId);
+                // Energy: bought, by video, and the slot machine bundle.
+                Assert.Equal(2, store.GetComponentsInChildren<IAPUIEnergyPurchase>(true).Length);
+                Assert.Single(store.GetComponentsInChildren<IAPUIEnergyVideoItem>(true));
+                Assert.Single(store.GetComponentsInChildren<IAPUIEnergyBundlePurchase>(true));
+                // Card packs: one tile a group of the tuning's pack order.
+                Assert.Equal(new[] { "Store Items/PACKS_TITLE", "Store Items/PACK_MEGA_TITLE" }, store.GetComponentsInChildren<JoinedCardPack>(true).Select(p => StoreKit.Find<TMPro.TextMeshProUGUI>(p, "Title").text));
+
+                StoreKit.Click(store, "Tab_CardPacks");
+                Assert.True(TabShown(store, StoreIAPTabType.CardPacks));
+                Assert.False(TabShown(store, StoreIAPTabType.SecondaryCurrency));
+            }
+        }
+
+        [Fact]
+        public void BuyingACardPackPaysWithTheGameCurrencyAddsTheCardsTellsTheServerAndShowsTheReward()
+        {
+            using (GameBoot boot = StoreKit.Boot())
+            {
+                UIScreen_Store store = StoreKit.OpenStore(StoreIAPTabType.CardPacks);
+                JoinedCardPack packs = store.GetComponentsInChildren<JoinedCardPack>(true).First();
+                int players = StoreKit.User.userTeam.inventory.players.Count;
+
+                StoreKit.Click(packs, "Pack0");
+
+                // 500 paid; a pack may hold a currency card of 50..150.
+                int balance = StoreKit.Balance(CurrencyType.Standard);
+                Assert.InRange(balance, 500, 650);
+                Assert.Equal(Scenes.GeneralRewards, StoreKit.Current);
+                UIScreen_GeneralRewards rewards = ScreenManager.Instance.GetScreen<UIScreen_GeneralRewards>();
+                Assert.StartsWith("Rewards/REWARD_", StoreKit.Find<TMPro.TextMeshProUGUI>(rewards, "Title").text);
+                Assert.True(StoreKit.Find<Transform>(StoreKit.Find<Transform>(rewards, "Spot0"), "Regular").gameObject.activeInHierarchy);
+                Assert.True(StoreKit.User.userTeam.inventory.players.Count > players);
+                string teamId = boot.Game.GetLocalTeamId();
+                Assert.True(GameBoot.StepUntil(() => boot.Server.GetTeamState(teamId)["user"]["currency"]["balance"].ToObject<System.Collections.Generic.Dictionary<CurrencyType, int>>()[CurrencyType.Standard] == balance, 10));
+
+                StoreKit.Click(rewards, "Continue");
+                Assert.Equal(Scenes.Store, StoreKit.Current);
+            }
+        }
+
+        [Fact]
+        public void DuringTheFirstPlayTutorialTheStoreShowsOnlyTheFirstCardPackAndNoOffers()
+        {
+            using (StoreKit.Boot(tutorialDone: false))
+            {
+                EventManager.Raise(new SwrveDeeplinkEvent { EventString = "activate_store_offer|offer_daily_coins" });
+                UIScreen_Store store = StoreKit.OpenStore(StoreIAPTabType.CardPacks);
+                JoinedCardPack pack = Assert.Single(store.GetComponentsInChildren<JoinedCardPack>(true));
+                Assert.Equal("SingleCard", pack.transform.parent.name);
+                Assert.Empty(store.GetComponentsInChildren<StoreOfferViewModel>());
+            }
+        }
+    }
+}
