@@ -13,5 +13,10 @@ public static class SceneBuilders
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
         Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
         Host.RegisterScene("TournamentRewardsList", TournamentRewardsListScene.Build);
+        Host.RegisterScene("Store", StoreScene.Build);
+        Host.RegisterScene("GeneralRewards", GeneralRewardsScene.Build);
+        Host.RegisterScene("SlotMachine", SlotMachineScene.Build);
+        Host.RegisterScene("MultiPurchase", MultiPurchaseScene.Build);
+        Host.RegisterScene("Splash", SplashScene.Build);
     }
 }
