@@ -93,13 +93,16 @@ namespace Tests.Game
             using (GameBoot boot = new GameBoot())
             {
                 Complete(0, 1, 2);
-                foreach (DailyChallengeUIItem row in Open())
-                {
-                    RowButton(row, "Claim").onClick.Invoke();
-                }
-                Assert.True(GameBoot.StepUntil(() => !ScreenManager.Instance.IsInTransition, 5));
-                ScreenManager.Instance.GoHome();
                 DailyChallengeUIItem[] rows = Open();
+                for (int i = 0; i < rows.Length; i++)
+                {
+                    // Each claim shows its reward; continuing comes back to the rebuilt list.
+                    RowButton(rows.First(row => RowButton(row, "Claim").gameObject.activeSelf), "Claim").onClick.Invoke();
+                    UpgradeTests.WaitFor(Scenes.GeneralRewards);
+                    UpgradeTests.Find<Button>("Root_GeneralRewards/Continue").onClick.Invoke();
+                    UpgradeTests.WaitFor(Scenes.DailyChallenges);
+                    rows = GameObject.Find("Root_DailyChallenges/Scroller").GetComponentsInChildren<DailyChallengeUIItem>();
+                }
                 Assert.True(Child("AllCompleteCover").activeSelf);
                 Assert.False(Child("SwapInfo").activeSelf);
                 Assert.Equal("Daily Challenges/DAILY_CHALLENGE_NEW_CHALLENGES_TIMER", Label("TimeLeftLabel"));
