@@ -99,7 +99,7 @@ public class GeneralRewardScrollerDataSource<T> : IScrollerDataSource where T : 
     {
 		ScrollerViewModelItem<T> rewardData = _dataItems[index];
 		ScrollItemBehavior newScrollItem = GetNextViewItem(rewardData);
-		return newScrollItem.GetComponent<ScrollItemBehavior>() as ScrollItemBehavior; 
+		return newScrollItem != null ? newScrollItem.GetComponent<ScrollItemBehavior>() : null;
     }
     
 	/// <summary>
