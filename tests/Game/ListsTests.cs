@@ -78,6 +78,18 @@ namespace Tests.Game
                 Assert.Equal(new[] { GeneralRewardState.Claimed, GeneralRewardState.InProgress }, rows.Select(r => r.State));
                 Assert.Equal(1, scroller.HighlightedIndex);
                 Assert.Contains("20", UpgradeTests.Find<TextMeshProUGUI>("Root_TournamentRewardsList/MilestonePoints/Text").text);
+
+                // A row's tap reaches the list's listeners; leaving the screen clears the rows.
+                GeneralRewardsScrollerViewModel list = UpgradeTests.Find<GeneralRewardsScrollerViewModel>("Root_TournamentRewardsList/RewardsScrollerVM");
+                GeneralRewardBase selected = null;
+                list.OnItemSelectedEvent += reward => selected = reward;
+                ScrollerItemViewModel<GeneralRewardBase> first = scroller.DisplayedItems.First(item => item.GetComponent<ScrollerItemViewModel<GeneralRewardBase>>().Model == rows[0]).GetComponent<ScrollerItemViewModel<GeneralRewardBase>>();
+                first.OnItemSelected();
+                Assert.Same(rows[0], selected);
+                ScreenManager.Instance.GoHome();
+                UpgradeTests.WaitFor(Scenes.PlayMode);
+                Assert.Null(first.Model);
+                Assert.Empty(scroller.DisplayedItems);
             }
         }
     }
