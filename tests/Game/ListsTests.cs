@@ -64,6 +64,27 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void ARewardShownBeforeItIsWonLeavesTheTransactionAlone()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                UpgradeTests.WaitFor(Scenes.PlayMode);
+                LadderReward first = Game.tuning.tournament.TournamentDict["daily_cup"].Snapshot.PlaceRewards["1"];
+                TournamentReward reward = new TournamentReward("Daily Cup", first);
+                Assert.Equal(50, reward.Rewards.Currency[CurrencyType.Premium]);
+                Assert.Single(reward.Rewards.PlayerCards);
+                Assert.Equal(0, reward.CalculatePrefabIndex());
+
+                // The next transaction creates a player with the id it recorded, as the server's replay does.
+                Game.DoTransform(TransformApi.__DebugCreateBronzePlayer);
+                bool answered = false, valid = false;
+                Game.SendCurrentTransactionToServer("Test", true, (error, v, id) => { answered = true; valid = v; });
+                Assert.True(GameBoot.StepUntil(() => answered));
+                Assert.True(valid);
+            }
+        }
+
+        [Fact]
         public void MilestoneRewardsByPointsJumpToTheFirstUnclaimed()
         {
             using (GameBoot boot = new GameBoot())

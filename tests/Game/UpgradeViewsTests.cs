@@ -110,6 +110,20 @@ namespace Tests.Game
             }
         }
 
+        [Fact]
+        public void CollectedCardsCountEachNewPlayerOnce()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                Assert.Equal(7, CardCatalogHelper.GetNumOfCollectedCards());
+                foreach (string template in new[] { "gold_qb_1", "gold_qb_1", "bronze_qb_1" })
+                {
+                    boot.Game.DoTransformWithResult(TransformApi.__DebugCreateAndReturnPlayer, new TransformApi.CreatePlayerByTemplateIdParams { TemplateId = template });
+                }
+                Assert.Equal(8, CardCatalogHelper.GetNumOfCollectedCards());
+            }
+        }
+
         private static Color32 Color32(List<byte> rgb)
         {
             return new Color32(rgb[0], rgb[1], rgb[2], 255);
