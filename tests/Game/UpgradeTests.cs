@@ -128,6 +128,22 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void CombineFromTheBenchCardKeepsTheLineupCard()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                PlayerData lineupPlayer = User.players[User.userTeam.lineup.players[0]];
+                PlayerData bench = NewPlayer(boot.Game, lineupPlayer.templateId);
+                Open(bench._id, UpgradeScreenType.Combine);
+                Confirm();
+                WaitFor(Scenes.PlayerResults);
+                Assert.NotEqual(EvolutionState.Normal, User.players[lineupPlayer._id].evolutionState);
+                Assert.Null(User.players[bench._id]);
+                Assert.Contains(lineupPlayer._id, User.userTeam.lineup.players);
+            }
+        }
+
+        [Fact]
         public void SwapPutsThePickedBenchPlayerIntoTheLineup()
         {
             using (GameBoot boot = new GameBoot())
