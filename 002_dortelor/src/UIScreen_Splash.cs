@@ -17,9 +17,18 @@ public class UIScreen_Splash : UIScreen
 		StartCoroutine(RebootAfterHold());
 	}
 
+	/// <summary>
+	/// What was changed before (a login reward, say) goes to the server first, so the state loaded
+	/// again has it.
+	/// </summary>
 	private IEnumerator RebootAfterHold()
 	{
+		bool sent = !Manager<GameStateManager>.Instance.SendCurrentTransactionToServer("Reboot", true, (error, valid, id) => sent = true);
 		yield return new WaitForSeconds(holdSeconds);
+		while (!sent)
+		{
+			yield return null;
+		}
 		EventManager.Raise(new RebootEvent());
 	}
 
