@@ -59,6 +59,7 @@ public static class MultiPurchaseScene
 
         CardScroller scroller = SceneBuild.UI<CardScroller>(root, "CardScroller");
         scroller.vertical = false;
+        scroller.OnHighlightItem = new UnityEvent();
         scroller.GetComponent<RectTransform>().sizeDelta = new Vector2(1200f, 400f);
         SceneBuild.Set(scroller, "cardProxyPrefab", CardProxyPrefab.Build());
         SceneBuild.Set(screen, "_CardScroller", scroller);

@@ -1,5 +1,5 @@
 // The top menu overlay ("TopMenu"): Root_TopMenu holds UIOverlay_TopMenu with its back button,
-// title and the currency and energy counters.
+// title, the currency and energy counters and the store offer button with its countdown.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,6 +20,10 @@ public static class TopMenuScene
         GameObject energy = SceneBuild.UI(root, "Energy");
         SceneBuild.Set(menu, "energyGroup", energy);
         SceneBuild.Set(menu, "energyLabel", SceneBuild.UI<TextMeshProUGUI>(energy, "Value"));
+        StoreOfferTopMenuViewModel offer = SceneBuild.UI<StoreOfferTopMenuViewModel>(root, "Offer");
+        SceneBuild.Set(offer, "RemainingTime", SceneBuild.UI<TextMeshProUGUI>(offer.gameObject, "RemainingTime"));
+        offer.gameObject.AddComponent<Button>().onClick.AddListener(offer.OnClick);
+        SceneBuild.Set(menu, "offerButton", offer);
         root.SetActive(true);
     }
 }
