@@ -15,6 +15,8 @@ namespace Tests.Game
     {
         public static GameBoot Boot(bool tutorialDone = true)
         {
+            // Rewards another test left waiting (the manager is static) are not this game's.
+            GeneralRewardManager.Instance.Rewards.Clear();
             GameBoot boot = new GameBoot();
             Settle();
             if (tutorialDone)

@@ -74,6 +74,28 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void ATeamOverItsCardLimitIsToldToMakeRoomAndBuysNothing()
+        {
+            using (GameBoot boot = StoreKit.Boot())
+            {
+                boot.Game.DoTransform(TransformApi.__DebugAddToCurrency, new TransformApi.__DebugCurrencyParams { StandardAmt = 3000 });
+                while (StoreKit.User.userTeam.GetTotalCardCount() <= StoreKit.User.tuning.clientdisplay.MaximumCards)
+                {
+                    boot.Game.DoTransformWithResult(TransformApi.PurchaseCardPack, new TransformApi.PurchaseCardPackParams { cardPackType = "pack_mega" });
+                }
+                int standard = StoreKit.Balance(CurrencyType.Standard);
+                int cards = StoreKit.User.userTeam.GetTotalCardCount();
+
+                UIScreen_Store store = StoreKit.OpenStore(StoreIAPTabType.CardPacks);
+                StoreKit.Click(store.GetComponentsInChildren<JoinedCardPack>(true).First(), "Pack0");
+                Assert.Equal("DialogCardLimitExceeded", StoreKit.Dialog);
+                Assert.Equal(standard, StoreKit.Balance(CurrencyType.Standard));
+                Assert.Equal(cards, StoreKit.User.userTeam.GetTotalCardCount());
+                Assert.False(PurchaseManager.Instance.TranscationPending);
+            }
+        }
+
+        [Fact]
         public void DuringTheFirstPlayTutorialTheStoreShowsOnlyTheFirstCardPackAndNoOffers()
         {
             using (StoreKit.Boot(tutorialDone: false))
