@@ -1,7 +1,8 @@
 // The start: plays the Unity engine's part for the game's code in a plain console process. It
 // starts the game server's stand-in, loads the boot scene (the game's own boot, ManagerBehaviour and
 // MainBootstrap, registers the install, loads the tuning and creates the team), steps frames and
-// prints what happened. "sportsdata" runs the rules library on its own.
+// prints what happened; then it opens the store and buys a card pack. "sportsdata" runs the rules
+// library on its own.
 using System;
 using System.Linq;
 using dalnevex.soccer;
@@ -42,6 +43,30 @@ public static class Program
             game.SendCurrentTransactionToServer("Example", true, (e, v, id) => { answered = true; error = e; valid = v; });
             GameHost.StepUntil(() => answered);
             Console.WriteLine("transaction verdict: " + (answered ? (valid ? "valid" : "invalid") + " (error " + error + ")" : "no answer"));
+
+            // The store, opened by the game's ScreenManager; a card pack bought with the game's
+            // currency by pressing the pack's button.
+            GameHost.StepUntil(() => !ScreenManager.Instance.IsInTransition);
+            ScreenManager.Instance.GoToStore(StoreIAPTabType.CardPacks);
+            GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.Store && !ScreenManager.Instance.IsInTransition);
+            JoinedCardPack pack = ScreenManager.Instance.GetScreen<UIScreen_Store>().GetComponentInChildren<JoinedCardPack>();
+            GameStateProxy team = game.GetGameStateProxy();
+            var players = team.userTeam.inventory.players.ToList();
+            var boosts = team.userTeam.inventory.boosts.ToList();
+            pack.GetComponentsInChildren<UnityEngine.UI.Button>().First().onClick.Invoke();
+            GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.GeneralRewards && !ScreenManager.Instance.IsInTransition);
+            Console.WriteLine("store: bought a card pack, now on the " + ScreenManager.Instance.CurrentScreen + " screen; cards received:");
+            foreach (string id in team.userTeam.inventory.players.Except(players))
+            {
+                PlayerData card = team.players[id];
+                Console.WriteLine("  player " + card.firstName + " " + card.lastName + ", " + card.rank + " " + card.role + ", skill " + card.GetSkillValue());
+            }
+            foreach (string id in team.userTeam.inventory.boosts.Except(boosts))
+            {
+                BoostData card = team.boosts[id];
+                Console.WriteLine("  boost " + card.TemplateId + ", " + card.ItemRank);
+            }
+            Console.WriteLine("new balances: " + string.Join(", ", team.user.currency.balance.Select(kv => kv.Key + "=" + kv.Value)));
         }
         Debug.Dispose();
     }
