@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine: Time. Game time advances only through Host.Step.
-using System.Diagnostics;
+// Stand-in for the Unity engine: Time. Game time advances only through Host.Step; so does the
+// real time since startup, which moves with each frame's unscaled time.
 
 namespace UnityEngine
 {
     public static class Time
     {
-        private static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         private static float s_TimeScale = 1f;
 
         public static float time { get; private set; }
@@ -17,7 +16,7 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+        public static float realtimeSinceStartup { get { return unscaledTime; } }
 
         public static float timeScale
         {
