@@ -256,7 +256,8 @@ namespace dalnevex.soccer
 		#endregion
 
 		/// <summary>
-		/// The opponent of the next match; its proxy is read with GetGameStateProxy(TeamType.Opponent).
+		/// The opponent of the next match; its proxy is read with GetGameStateProxy(TeamType.Opponent),
+		/// and the team's state keeps it (OpponentTeamState) for the match's rolls.
 		/// </summary>
 		public void SetOpponentState(GameStateData opponentState, JObject matchmakingMatchData)
 		{
@@ -264,6 +265,8 @@ namespace dalnevex.soccer
 			apiParams.tuning = tuning;
 			_opponentProxy = opponentState != null ? new GameStateProxy(opponentState, apiParams) : null;
 			MatchmakingMatchData = matchmakingMatchData;
+			if (opponentState != null)
+				DoTransform(TransformApi.SetOpponentTeamState, new TransformApi.SetOpponentTeamStateParams(TeamTemplate.FromGameState(opponentState), matchmakingMatchData));
 		}
 
 		public int GetDataVersion()
