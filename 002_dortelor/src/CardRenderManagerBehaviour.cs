@@ -62,11 +62,20 @@ public class CardRenderManagerBehaviour : MonoBehaviour
 	public Camera RenderCamera;
 	public Transform ModelSpot;
 
+	/// <summary>
+	/// The SD sizes of the pictures (Mini, Small, Large) the texture manager is made with.
+	/// </summary>
+	public TextureManager.TextureDim[] PictureSizesSD;
+
 	Dictionary<string, Picture> mPictures = new Dictionary<string, Picture>();
 
 	void Awake()
 	{
 		instance = this;
+		if (!TextureManager.ValidInstance)
+		{
+			TextureManager.Create(new TextureManager.InitParams(PictureSizesSD));
+		}
 	}
 
 	void OnDestroy()
