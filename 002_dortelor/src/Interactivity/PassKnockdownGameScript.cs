@@ -11,7 +11,8 @@ namespace Interactivity
 	/// target; the swipe picks the target once it has covered the whole way from the defender to
 	/// it on screen (sideways movement does not count). No swipe before the ball arrives misses.
 	/// When the moment succeeded the defender knocks the ball down; else the receiver catches it.
-	/// The throw leaves the hand on the quarterback's throw clip event ("launchMoment").
+	/// The quarterback winds up and throws; the ball leaves the hand on the throw clip event
+	/// ("launchMoment").
 	/// </summary>
 	public class PassKnockdownGameScript : FootballGameScript
 	{
@@ -67,6 +68,7 @@ namespace Interactivity
 			bool launched = false;
 			BallLaunchedEventHandler onLaunch = (Vector3 direction, float speed) => { launched = true; };
 			Quarterback.BallLaunchedEvent += onLaunch;
+			Quarterback.StopToThrow();
 			float flightTime = Quarterback.PassTo(catchPoint, tuning.BallSpeed);
 			while (!launched)
 			{

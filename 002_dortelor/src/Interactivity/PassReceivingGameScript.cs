@@ -109,7 +109,7 @@ namespace Interactivity
 			NetTrigger chosen = null;
 			if (Moment == MatchFlowData.Moment.Pass)
 			{
-				yield return StartCoroutine(WaitForThrowSwipe(passing.SwipeTimeOutTime, catchPoint, (NetTrigger t) => { chosen = t; }));
+				yield return StartCoroutine(WaitForThrowSwipe(Util.Tuning.GeneralTuning.SwipeTimeOutTime, catchPoint, (NetTrigger t) => { chosen = t; }));
 			}
 			else
 			{
@@ -186,14 +186,16 @@ namespace Interactivity
 		}
 
 		/// <summary>
-		/// The quarterback throws at aim; the ball leaves the hand on the throw clip's
-		/// "launchMoment" event, and the wait lasts until the flight is over.
+		/// The quarterback winds up (a swipe has wound him up already) and throws at aim; the ball
+		/// leaves the hand on the throw clip's "launchMoment" event, and the wait lasts until the
+		/// flight is over.
 		/// </summary>
 		IEnumerator Throw(Vector3 aim, float speed)
 		{
 			bool launched = false;
 			BallLaunchedEventHandler onLaunch = (Vector3 direction, float launchSpeed) => { launched = true; };
 			Quarterback.BallLaunchedEvent += onLaunch;
+			Quarterback.StopToThrow();
 			float flightTime = Quarterback.PassTo(aim, speed);
 			while (!launched)
 			{
