@@ -23,6 +23,16 @@ namespace Interactivity
 		/// </summary>
 		public GameActorScript Player;
 
+		/// <summary>
+		/// The targets are up in a tutorial moment. A listener (the pass knockdown tutorial) gets the
+		/// callback that resumes the play; the play stays frozen until it runs.
+		/// </summary>
+		public event System.Action<System.Action> OnTargetVisible;
+		/// <summary>
+		/// The swipe reached a target.
+		/// </summary>
+		public event System.Action<BallSwipeDirection> OnSwipeComplete;
+
 		Vector3 mQuarterbackStart;
 		Vector3 mReceiverStart;
 		Vector3 mPlayerStart;
@@ -83,6 +93,18 @@ namespace Interactivity
 			Vector3 actPoint = TrajectoryPredictor3D.PositionAt(ball.transform.position, ball.Velocity, Vector3.down * Util.Gravity, actTime);
 			ShowTargets(actPoint, Receiver.transform.right * tuning.LineXSpacing, tuning.TargetMomentScale);
 
+			if (IsTutorial() && OnTargetVisible != null)
+			{
+				bool resumed = false;
+				TimeKeeperScript.Instance.SetTimeScale(0.0f, 0.0f);
+				OnTargetVisible(() => { resumed = true; });
+				while (!resumed)
+				{
+					yield return null;
+				}
+				TimeKeeperScript.Instance.SetTimeScale(1.0f, 0.0f);
+			}
+
 			FootballManager.SetPauseAllowed(true);
 			NetTrigger chosen = null;
 			float elapsed = 0.0f;
@@ -94,6 +116,10 @@ namespace Interactivity
 				}
 				elapsed += Time.deltaTime;
 				yield return null;
+			}
+			if (chosen != null && OnSwipeComplete != null)
+			{
+				OnSwipeComplete(BallSwipeDirection.LowLeft);
 			}
 
 			yield return StartCoroutine(ResolveTarget(chosen));

@@ -74,9 +74,17 @@ namespace Interactivity
             TutorialRegister();
         }
 
-        private void TutorialRegister() { }
+        private void TutorialRegister()
+        {
+            GameScript.OnTargetVisible += Tutorial_Begin;
+            GameScript.OnSwipeComplete += Tutorial_End;
+        }
 
-        private void TutorialUnregister() { }
+        private void TutorialUnregister()
+        {
+            GameScript.OnTargetVisible -= Tutorial_Begin;
+            GameScript.OnSwipeComplete -= Tutorial_End;
+        }
 
         protected bool OnIsSwipeAcceptable(BallSwipeDirection predictedResult)
         {
