@@ -13,6 +13,7 @@ public static class BootScene
         root.AddComponent<ManagerBehaviour>();
         root.AddComponent<SkyClient>();
         root.AddComponent<ScreenManager>();
+        SceneBuild.Child<Camera>(root, "Camera");
         ModalDialogManager dialogs = root.AddComponent<ModalDialogManager>();
         SceneBuild.Set(dialogs, "messageDialogPrefab", ModalDialogPrefab.Build());
         SceneBuild.Set(dialogs, "dialogRoot", SceneBuild.Child(root, "Dialogs").transform);

@@ -1,5 +1,6 @@
 // The player card prefab (PlayerCardView): name, rank and skill labels, the stat comparison badge,
-// the effects, the mask and the selection glow, each gradient list with one placeholder image.
+// the effects, the mask and the selection glow, each gradient list with one placeholder image, and
+// the skill stat the match's card select and battle find ("Text/StatA", animated).
 using dalnevex.soccer;
 using TMPro;
 using UnityEngine;
@@ -16,6 +17,7 @@ public static class PlayerCardPrefab
         SceneBuild.Set(card, "_lastName", SceneBuild.UI<TextMeshProUGUI>(root, "LastName"));
         SceneBuild.Set(card, "_rankText", SceneBuild.UI<TextMeshProUGUI>(root, "Rank"));
         SceneBuild.Set(card, "_skillText", SceneBuild.UI<TextMeshProUGUI>(root, "Skill"));
+        SceneBuild.UI<Animator>(SceneBuild.UI(root, "Text"), "StatA");
         GameObject comparison = SceneBuild.UI(root, "StatComparison");
         SceneBuild.Set(card, "_statComparison", comparison);
         SceneBuild.Set(card, "_statComparisonText", SceneBuild.UI<TextMeshProUGUI>(comparison, "Value"));

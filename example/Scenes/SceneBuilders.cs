@@ -12,5 +12,7 @@ public static class SceneBuilders
         Host.RegisterScene("Upgrade", UpgradeScene.Build);
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
         Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
+        Host.RegisterScene("Interactivity", InteractivityScene.Build);
+        Host.RegisterScene("Stadium_Day", StadiumDayScene.Build);
     }
 }
