@@ -18,5 +18,7 @@ public static class SceneBuilders
         Host.RegisterScene("SlotMachine", SlotMachineScene.Build);
         Host.RegisterScene("MultiPurchase", MultiPurchaseScene.Build);
         Host.RegisterScene("Splash", SplashScene.Build);
+        Host.RegisterScene("Interactivity", InteractivityScene.Build);
+        Host.RegisterScene("Stadium_Day", StadiumDayScene.Build);
     }
 }

@@ -11,7 +11,8 @@ namespace Interactivity
 	/// target; the swipe picks the target once it has covered the whole way from the defender to
 	/// it on screen (sideways movement does not count). No swipe before the ball arrives misses.
 	/// When the moment succeeded the defender knocks the ball down; else the receiver catches it.
-	/// The throw leaves the hand on the quarterback's throw clip event ("launchMoment").
+	/// The quarterback winds up and throws; the ball leaves the hand on the throw clip event
+	/// ("launchMoment").
 	/// </summary>
 	public class PassKnockdownGameScript : FootballGameScript
 	{
@@ -21,6 +22,16 @@ namespace Interactivity
 		/// The user's defender.
 		/// </summary>
 		public GameActorScript Player;
+
+		/// <summary>
+		/// The targets are up in a tutorial moment. A listener (the pass knockdown tutorial) gets the
+		/// callback that resumes the play; the play stays frozen until it runs.
+		/// </summary>
+		public event System.Action<System.Action> OnTargetVisible;
+		/// <summary>
+		/// The swipe reached a target.
+		/// </summary>
+		public event System.Action<BallSwipeDirection> OnSwipeComplete;
 
 		Vector3 mQuarterbackStart;
 		Vector3 mReceiverStart;
@@ -67,6 +78,7 @@ namespace Interactivity
 			bool launched = false;
 			BallLaunchedEventHandler onLaunch = (Vector3 direction, float speed) => { launched = true; };
 			Quarterback.BallLaunchedEvent += onLaunch;
+			Quarterback.StopToThrow();
 			float flightTime = Quarterback.PassTo(catchPoint, tuning.BallSpeed);
 			while (!launched)
 			{
@@ -81,6 +93,18 @@ namespace Interactivity
 			Vector3 actPoint = TrajectoryPredictor3D.PositionAt(ball.transform.position, ball.Velocity, Vector3.down * Util.Gravity, actTime);
 			ShowTargets(actPoint, Receiver.transform.right * tuning.LineXSpacing, tuning.TargetMomentScale);
 
+			if (IsTutorial() && OnTargetVisible != null)
+			{
+				bool resumed = false;
+				TimeKeeperScript.Instance.SetTimeScale(0.0f, 0.0f);
+				OnTargetVisible(() => { resumed = true; });
+				while (!resumed)
+				{
+					yield return null;
+				}
+				TimeKeeperScript.Instance.SetTimeScale(1.0f, 0.0f);
+			}
+
 			FootballManager.SetPauseAllowed(true);
 			NetTrigger chosen = null;
 			float elapsed = 0.0f;
@@ -92,6 +116,10 @@ namespace Interactivity
 				}
 				elapsed += Time.deltaTime;
 				yield return null;
+			}
+			if (chosen != null && OnSwipeComplete != null)
+			{
+				OnSwipeComplete(BallSwipeDirection.LowLeft);
 			}
 
 			yield return StartCoroutine(ResolveTarget(chosen));
