@@ -182,6 +182,15 @@ namespace Tests.Game
                 Assert.Equal(Scenes.Upgrade, ScreenManager.Instance.CurrentScreen);
                 Assert.Equal(6, Scroller.SelectedItems.Count);
                 Assert.Equal(1000, User.user.currency.balance[CurrencyType.Standard]);
+
+                // Yes goes to the store; coming back, the card and its picks are as they were.
+                StoreKit.AnswerDialog("Yes");
+                WaitFor(Scenes.Store);
+                Assert.True(ScreenManager.Instance.TransitionToPreviousScreen());
+                WaitFor(Scenes.Upgrade);
+                Assert.Equal(6, Scroller.SelectedItems.Count);
+                Assert.Equal("1200", Label("Root_Upgrade/Confirm/Cost/Label"));
+                Assert.Equal(basePlayer._id, Find<CardProxy>("Root_Upgrade/CardProxy").GetDockedCard().GetId());
             }
         }
 
