@@ -17,6 +17,10 @@ namespace Tests.Game
             using (StoreKit.Boot())
             {
                 HHFacebook.Instance().ClearPlayerPrefs();
+                HHFacebook.Instance().ShowLikeDialog();
+                Assert.Equal("ModalDialog_FacebookLike", StoreKit.Dialog);
+                Assert.True(HHFacebook.Instance().IsLikeDialogShown());
+                ModalDialogManager.Instance.Dialogs[0].shown.Close();
                 FacebookButtonWidget button = (FacebookButtonWidget)Object.Instantiate(FacebookButtonPrefab.Build());
                 button.gameObject.SetActive(true);
                 button.RefreshButtonState();
