@@ -12,6 +12,12 @@ public static class SceneBuilders
         Host.RegisterScene("Upgrade", UpgradeScene.Build);
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
         Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
+        Host.RegisterScene("TournamentRewardsList", TournamentRewardsListScene.Build);
+        Host.RegisterScene("Store", StoreScene.Build);
+        Host.RegisterScene("GeneralRewards", GeneralRewardsScene.Build);
+        Host.RegisterScene("SlotMachine", SlotMachineScene.Build);
+        Host.RegisterScene("MultiPurchase", MultiPurchaseScene.Build);
+        Host.RegisterScene("Splash", SplashScene.Build);
         Host.RegisterScene("Interactivity", InteractivityScene.Build);
         Host.RegisterScene("Stadium_Day", StadiumDayScene.Build);
     }
