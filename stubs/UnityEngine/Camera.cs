@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine: Camera. It keeps its settings and does the projection math
 // between world and screen (perspective or orthographic, over its viewport rect on the screen the
-// host part set); nothing is rendered.
+// host part set); nothing is rendered, but each frame every enabled camera sends the scripts on
+// its object OnPreRender and OnPostRender, as the engine does around drawing.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum CameraClearFlags
@@ -75,6 +78,30 @@ namespace UnityEngine
 
         /// <summary>Would render the camera's view now: nothing is drawn.</summary>
         public void Render() { }
+
+        /// <summary>The frame's rendering: the enabled cameras by depth, each one's scripts told before and after.</summary>
+        internal static void RenderAll()
+        {
+            List<Camera> cameras = new List<Camera>();
+            foreach (Object o in FindObjectsOfType(typeof(Camera)))
+            {
+                if (((Camera)o).isActiveAndEnabled) cameras.Add((Camera)o);
+            }
+            cameras.Sort((a, b) => a.m_Depth.CompareTo(b.m_Depth));
+            foreach (Camera c in cameras)
+            {
+                SendToScripts(c, "OnPreRender");
+                SendToScripts(c, "OnPostRender");
+            }
+        }
+
+        private static void SendToScripts(Camera c, string message)
+        {
+            foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>())
+            {
+                if (mb.isActiveAndEnabled) Messages.Call(mb, message);
+            }
+        }
 
         /// <summary>Screen pixels (x, y) and the distance in front of the camera (z).</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -23,7 +23,8 @@ namespace UnityEngine
         /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), levels asked
         /// for with LoadLevel*Async are built, then Start (before a script's first Update), Update,
         /// due Invoke calls, coroutines, animator transitions, LateUpdate, pending Destroy calls,
-        /// OnGUI and WaitForEndOfFrame coroutines run, in the engine's order.
+        /// the cameras' OnPreRender/OnPostRender, OnGUI and WaitForEndOfFrame coroutines run, in
+        /// the engine's order.
         /// </summary>
         public static void Step(float deltaTime = 1f / 60f)
         {
@@ -45,6 +46,7 @@ namespace UnityEngine
                 if (mb.m_Started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
             }
             FlushDestroys();
+            Camera.RenderAll();
 
             GUI.BeginFrame();
             foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())

@@ -35,12 +35,15 @@ namespace UnityEngine
         }
 
         public void SetFloat(string propertyName, float value) { m_Properties[propertyName] = value; }
+        public float GetFloat(string propertyName) { return Get<float>(propertyName); }
         public void SetColor(string propertyName, Color color) { m_Properties[propertyName] = color; }
         public Color GetColor(string propertyName) { return Get<Color>(propertyName); }
         public void SetVector(string propertyName, Vector4 vector) { m_Properties[propertyName] = vector; }
         public Vector4 GetVector(string propertyName) { return Get<Vector4>(propertyName); }
         public void SetMatrix(string propertyName, Matrix4x4 matrix) { m_Properties[propertyName] = matrix; }
+        public Matrix4x4 GetMatrix(string propertyName) { return Get<Matrix4x4>(propertyName); }
         public void SetTexture(string propertyName, Texture texture) { m_Properties[propertyName] = texture; }
+        public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName); }
 
         /// <summary>Would make this material's pass current for GL drawing: nothing to do.</summary>
         public bool SetPass(int pass) { return true; }
@@ -75,5 +78,17 @@ namespace UnityEngine
         public static void SetGlobalTexture(string propertyName, Texture tex) { s_Globals[propertyName] = tex; }
         public static void EnableKeyword(string keyword) { s_Keywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { s_Keywords.Remove(keyword); }
+        public static bool IsKeywordEnabled(string keyword) { return s_Keywords.Contains(keyword); }
+
+        private static T GetGlobal<T>(string propertyName)
+        {
+            object value;
+            return s_Globals.TryGetValue(propertyName, out value) && value is T ? (T)value : default(T);
+        }
+
+        public static float GetGlobalFloat(string propertyName) { return GetGlobal<float>(propertyName); }
+        public static Color GetGlobalColor(string propertyName) { return GetGlobal<Color>(propertyName); }
+        public static Vector4 GetGlobalVector(string propertyName) { return GetGlobal<Vector4>(propertyName); }
+        public static Texture GetGlobalTexture(string propertyName) { return GetGlobal<Texture>(propertyName); }
     }
 }
