@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// Objects a test puts in the scene (as a scene or prefab would hold them), destroyed after the
+    /// test.
+    /// </summary>
+    public abstract class TechScene : IDisposable
+    {
+        private readonly List<Object> _made = new List<Object>();
+
+        protected GameObject Make(string name, GameObject parent = null)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            else _made.Add(go);
+            return go;
+        }
+
+        /// <summary>A component with its serialized fields set before its Awake, as a scene loads it.</summary>
+        protected T Scripted<T>(GameObject go, Action<T> fields) where T : Component
+        {
+            bool active = go.activeSelf;
+            go.SetActive(false);
+            T c = go.AddComponent<T>();
+            fields(c);
+            go.SetActive(active);
+            return c;
+        }
+
+        protected GameObject Prefab(string name)
+        {
+            var go = new GameObject(name);
+            Host.RegisterResource("Tests/" + name, go);
+            _made.Add(go);
+            return go;
+        }
+
+        protected static void SetField(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
+                .SetValue(target, value);
+        }
+
+        protected static void Step(int frames = 1, float dt = 1f / 60f)
+        {
+            for (int i = 0; i < frames; i++) Host.Step(dt);
+        }
+
+        public virtual void Dispose()
+        {
+            foreach (Object o in _made)
+            {
+                if (o != null) Object.Destroy(o);
+            }
+            Host.Step();
+        }
+    }
+}
