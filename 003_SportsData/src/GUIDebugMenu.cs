@@ -102,6 +102,15 @@ public class GUIDebugMenu : MonoBehaviour {
 
 	// GUI system method for the debug menu.
 	private void OnGUI() {
+		if (!GetVisible()) {
+			return;
+		}
+		// The toggle button sits top left, the root's toolbar to its right, and the open submenu
+		// below the toolbar.
+		OnGUIToggleButton(0.0f, 0.0f);
+		if (GetExpanded() && !mRoot.OnGUI(0.0f, DisplaySettings.guiMenuToggleButtonWidth) && null != GetActiveSubmenu()) {
+			GetActiveSubmenu().OnGUI(GetDefaultElementHeight() + DisplaySettings.guiScrollBarThicknessHint, 0.0f);
+		}
 	}
 
 	//---------------------------------------------------------------------------------
