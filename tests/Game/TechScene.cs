@@ -7,7 +7,7 @@ namespace Tests.Game
 {
     /// <summary>
     /// Objects a test puts in the scene (as a scene or prefab would hold them), destroyed after the
-    /// test.
+    /// test, when the screen gets its first size back.
     /// </summary>
     public abstract class TechScene : IDisposable
     {
@@ -34,16 +34,9 @@ namespace Tests.Game
 
         protected GameObject Prefab(string name)
         {
-            var go = new GameObject(name);
-            Host.RegisterResource("Tests/" + name, go);
+            var go = SceneBuild.Prefab("Tests/" + name);
             _made.Add(go);
             return go;
-        }
-
-        protected static void SetField(object target, string field, object value)
-        {
-            target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
-                .SetValue(target, value);
         }
 
         protected static void Step(int frames = 1, float dt = 1f / 60f)
@@ -57,6 +50,7 @@ namespace Tests.Game
             {
                 if (o != null) Object.Destroy(o);
             }
+            Host.SetScreenSize(1024, 768);
             Host.Step();
         }
     }

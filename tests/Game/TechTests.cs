@@ -191,7 +191,7 @@ namespace Tests.Game
             Host.SetScreenSize(2000, 1080);
             var camera = Make("Camera");
             var boot = Make("Boot");
-            Scripted<TargetFrameRate>(boot, t => SetField(t, "camera", camera.AddComponent<Camera>()));
+            Scripted<TargetFrameRate>(boot, t => SceneBuild.Set(t, "camera", camera.AddComponent<Camera>()));
             Assert.Equal(1000, Screen.width);
             Assert.Equal(540, Screen.height);
             Assert.Equal(2000, PlatformSettings.GetNativeWidth());
