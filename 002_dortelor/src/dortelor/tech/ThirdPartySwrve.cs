@@ -55,8 +55,12 @@ namespace dortelor.tech
 			}
 		}
 
+        /// <summary>
+        /// Drops the refresh listener Initialize registered, so a reboot's Initialize does not add a second one.
+        /// </summary>
         public static void Terminate()
         {
+            EventManager.RemoveListener<ForceSwrveRefreshUserResourcesAndCampaigns>(OnForceSwrveRefreshUserResourcesAndCampaigns);
         }
 
         public static void OnApplicationPause()
