@@ -46,11 +46,15 @@ namespace UnityEngine
         public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
         public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, Text(message)); }
 
-        // Lines and rays are drawn in the editor's scene view only; the stand-in draws nothing.
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
+        // Lines and rays are drawn in the editor's scene view only; the stand-in draws nothing and
+        // keeps the last line (Host.LastDebugLine).
+        internal static Vector3 s_LineStart, s_LineEnd;
+        internal static Color s_LineColor;
+
+        public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { s_LineStart = start; s_LineEnd = end; s_LineColor = color; }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { DrawLine(start, end, color); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { DrawLine(start, end, color); }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }

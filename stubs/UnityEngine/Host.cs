@@ -194,6 +194,14 @@ namespace UnityEngine
             animator.AddTransition(fromState, condition, toState, layer);
         }
 
+        /// <summary>The last line Debug.DrawLine drew, as the editor's scene view would show it.</summary>
+        public static Color LastDebugLine(out Vector3 start, out Vector3 end)
+        {
+            start = Debug.s_LineStart;
+            end = Debug.s_LineEnd;
+            return Debug.s_LineColor;
+        }
+
         /// <summary>The clip an Animation last played, or null.</summary>
         public static string LastPlayedClip(Animation animation) { return animation.m_LastPlayed; }
 
