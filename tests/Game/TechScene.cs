@@ -13,9 +13,9 @@ namespace Tests.Game
     {
         private readonly List<Object> _made = new List<Object>();
 
-        protected GameObject Make(string name, GameObject parent = null)
+        protected GameObject Make(string name, GameObject parent = null, params Type[] components)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, components);
             if (parent != null) go.transform.SetParent(parent.transform, false);
             else _made.Add(go);
             return go;
