@@ -11,19 +11,11 @@ namespace Tests.Game
     /// The SDK wrappers as ThirdPartyManager starts them once the booted game knows its team, on the
     /// SDKs' stand-ins (there and idle).
     /// </summary>
-    public class SdkTests : IClassFixture<SdkTests.Booted>
+    public class SdkTests : IClassFixture<BootedGame>
     {
-        /// <summary>One boot for the class (an xunit fixture has one constructor).</summary>
-        public sealed class Booted : System.IDisposable
-        {
-            public readonly GameBoot Boot = new GameBoot();
-            public Booted() { GameBoot.Step(2); }      // the SDKs' objects get their Start
-            public void Dispose() { Boot.Dispose(); }
-        }
-
         private readonly GameBoot _boot;
 
-        public SdkTests(Booted booted)
+        public SdkTests(BootedGame booted)
         {
             _boot = booted.Boot;
         }

@@ -54,4 +54,23 @@ namespace Tests.Game
             Host.Step();
         }
     }
+
+    /// <summary>
+    /// One booted game for a test class (an xunit class fixture has one constructor), stepped two
+    /// frames more so that the objects the boot made have had their Start.
+    /// </summary>
+    public sealed class BootedGame : IDisposable
+    {
+        public readonly GameBoot Boot = new GameBoot();
+
+        public BootedGame()
+        {
+            GameBoot.Step(2);
+        }
+
+        public void Dispose()
+        {
+            Boot.Dispose();
+        }
+    }
 }
