@@ -183,6 +183,8 @@ namespace Tests.Game
             Assert.Equal("English", PlatformSettings.GetLanguage());
             Assert.False(PlatformSettings.GetProxySettings().enabled);
             Assert.Equal(SystemInfo.deviceUniqueIdentifier, PlatformSettings.DeviceIDs["android_uid"]);
+            Host.SetScreenSize(1024, 768);
+            PlatformSettings.SetDefaultScreenDim(1f, null);
         }
 
         [Fact]
