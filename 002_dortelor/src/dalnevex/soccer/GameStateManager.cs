@@ -218,6 +218,9 @@ namespace dalnevex.soccer
 			viewParams.tuningSignature = _apiParams.tuningSignature;
 			viewParams.consumeIds = false;
 			_userProxy = new GameStateProxy(_gameState, viewParams);
+			// Until a match sets one, the opponent is an empty team's state (the server's
+			// matchmaker builds opponents with its match flow context).
+			_opponentProxy = new GameStateProxy(GameStateData.CreateEmpty(), viewParams);
 		}
 
 		#endregion
