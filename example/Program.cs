@@ -1,8 +1,8 @@
 // The start: plays the Unity engine's part for the game's code in a plain console process. It
 // starts the game server's stand-in, loads the boot scene (the game's own boot, ManagerBehaviour and
 // MainBootstrap, registers the install, loads the tuning and creates the team), steps frames and
-// prints what happened; then it opens the store and buys a card pack. "sportsdata" runs the rules
-// library on its own.
+// prints what happened; then it opens the store and buys a card pack, and plays a match.
+// "sportsdata" runs the rules library on its own.
 using System;
 using System.Linq;
 using dalnevex.soccer;
@@ -67,6 +67,24 @@ public static class Program
                 Console.WriteLine("  boost " + card.TemplateId + ", " + card.ItemRank);
             }
             Console.WriteLine("new balances: " + string.Join(", ", team.user.currency.balance.Select(kv => kv.Key + "=" + kv.Value)));
+
+            // A match: the opponent from the server's matchmaker, one card a moment, and the moments
+            // played through the mini-games with scripted input (MatchPlay).
+            MatchPlay match = new MatchPlay();
+            if (match.PlayMatch())
+            {
+                int score, opponentScore;
+                MatchFlowBehaviour.Instance.GetScores(out score, out opponentScore);
+                MatchResultData played = team.GetDocument<MatchResultData>();
+                Console.WriteLine("match against " + MatchFlowBehaviour.Instance.GetTeam(TeamType.Opponent).userTeam.name + ": " + string.Join(", ", played.MomentState.Select((won, i) => match.Moments[i] + (won ? " made" : " missed"))));
+                Console.WriteLine("score " + score + " - " + opponentScore + ", " + MatchFlowBehaviour.Instance.GetMatchResult() + "; record " + team.userTeam.record);
+                GameHost.StepUntil(() => host.Server.GetTeamState(game.GetLocalTeamId()).SelectToken("team.record.GamesPlayed") != null);
+                Console.WriteLine("the server's record of the team: " + host.Server.GetTeamState(game.GetLocalTeamId()).SelectToken("team.record").ToString(Newtonsoft.Json.Formatting.None));
+            }
+            else
+            {
+                Console.WriteLine("the match did not play to its end");
+            }
         }
         Debug.Dispose();
     }

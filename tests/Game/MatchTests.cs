@@ -18,6 +18,7 @@ namespace Tests.Game
                 int energy = MatchFixture.Energy();
                 int cards = MatchFixture.User.userTeam.GetTotalCardCount();
                 Assert.True(f.Match.PlayMatch());
+                Assert.True(f.Match.Ended);
 
                 // Each moment scored as the match flow tuning says for its result.
                 MatchResultData played = MatchFixture.User.GetDocument<MatchResultData>();
@@ -39,7 +40,8 @@ namespace Tests.Game
 
                 // The server took the transaction: its copy of the team has the record and the cards.
                 string team = MatchFixture.Game.GetLocalTeamId();
-                Assert.True(GameBoot.StepUntil(() => (int?)f.Boot.Server.GetTeamState(team).SelectToken("team.record." + result + "s") == 1, 10));
+                string field = result == MatchResult.Win ? "Wins" : result == MatchResult.Loss ? "Losses" : "Draws";
+                Assert.True(GameBoot.StepUntil(() => (int?)f.Boot.Server.GetTeamState(team).SelectToken("team.record." + field) == 1, 10));
                 Assert.Equal(MatchFixture.User.players.All.Count, ((JObject)f.Boot.Server.GetTeamState(team)["players"]).Count);
             }
         }
