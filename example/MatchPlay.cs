@@ -31,8 +31,8 @@ public sealed class MatchPlay
     };
 
     /// <summary>
-    /// The player's play: true takes the first target of every moment in time, false lets the time
-    /// run out.
+    /// The player's play: true takes a target in every moment in time (the first one, or for the
+    /// pass the one nearest where the swipe ends), false lets the time run out.
     /// </summary>
     public bool PickTargets = true;
     public IMatchmaker Matchmaker;
@@ -82,12 +82,15 @@ public sealed class MatchPlay
     /// <summary>
     /// Asks the server for an opponent (a local one when it has none) and readies the match: the
     /// interactivity, the teams, the match input, the match flow state and the players' models.
-    /// False when the match input could not be made (not enough energy).
+    /// False when no opponent came or the match input could not be made (not enough energy).
     /// </summary>
     public bool Prepare(GameType gameType = GameType.QUICK_MATCH, string difficulty = "Amateur")
     {
         Matchmaker = ServerMatchmaker.Start(Game.GetLocalTeamId(), 1, gameType, null);
-        GameHost.StepUntil(() => Matchmaker.IsComplete());
+        if (!GameHost.StepUntil(() => Matchmaker.IsComplete()))
+        {
+            return false;
+        }
 
         MatchFlowBehaviour flow = LoadInteractivity();
         flow.SetupMatchTeams(Matchmaker.GetMatches()[0], Matchmaker.GetMatchmakerData());
@@ -119,8 +122,9 @@ public sealed class MatchPlay
     }
 
     /// <summary>
-    /// Deals the moments their cards: the first lineup player the moment's rules take against the
-    /// opponent's player of the same slot, each on a card select moment. swap runs between the
+    /// Deals the moments their cards (after clearing an earlier deal): the first lineup player the
+    /// moment's rules take against the opponent's player of the same slot, each on a card select
+    /// moment. swap runs between the
     /// deal and the lock (CardSelectMoment.SwapCards). The locked cards make the moment states and
     /// go into the match input (MatchCardSelectData.UpdateMatchInputData).
     /// </summary>
@@ -135,6 +139,7 @@ public sealed class MatchPlay
         {
             MatchFlowData.MomentRule rule = data.GetMatchFlowData().MomentRules[Moments[i]];
             int slot = players.FindIndex(p => rule.ValidPlayerRoles.Contains(p.role));
+            cards[i].Cleanup();
             Run(cards[i].Init(opponents[slot], players[slot], Moments[i], i * 3600 / RegulationMoments, cardParams, p => { }, () => { }));
         }
         if (swap != null)
