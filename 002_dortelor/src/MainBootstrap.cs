@@ -107,10 +107,20 @@ public class MainBootstrap : MonoBehaviour
 		StartEvent("LoadTuning");
 		yield return StartCoroutine(gameStateManager.LoadTuning());
 		EndEvent("LoadTuning");
+		// The app store's products are the tuning's store items.
+		PurchaseManager.Instance.InitializeUnibill();
 
 		StartEvent("LoadGameState");
 		yield return StartCoroutine(gameStateManager.LoadGameState());
 		EndEvent("LoadGameState");
+
+		// The game proper: its scenes beside the boot scene, then the home screen.
+		if (Manager<GameStateManager>.Initialized)
+		{
+			yield return StartCoroutine(ScreenManager.Instance.LoadMain(null));
+			ScreenManager.Instance.SetupComplete();
+			ScreenManager.Instance.ShowInitialScreen();
+		}
 
 		isRestarting = false;
 		BootComplete = Manager<GameStateManager>.Initialized;

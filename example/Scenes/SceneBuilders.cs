@@ -7,5 +7,16 @@ public static class SceneBuilders
     public static void RegisterAll()
     {
         Host.RegisterScene("Boot", BootScene.Build);
+        Host.RegisterScene("PlayMode", PlayModeScene.Build);
+        Host.RegisterScene("TopMenu", TopMenuScene.Build);
+        Host.RegisterScene("Upgrade", UpgradeScene.Build);
+        Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
+        Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
+        Host.RegisterScene("TournamentRewardsList", TournamentRewardsListScene.Build);
+        Host.RegisterScene("Store", StoreScene.Build);
+        Host.RegisterScene("GeneralRewards", GeneralRewardsScene.Build);
+        Host.RegisterScene("SlotMachine", SlotMachineScene.Build);
+        Host.RegisterScene("MultiPurchase", MultiPurchaseScene.Build);
+        Host.RegisterScene("Splash", SplashScene.Build);
     }
 }
