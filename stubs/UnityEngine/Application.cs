@@ -125,7 +125,8 @@ namespace UnityEngine
 
         private static string Folder(string name)
         {
-            string path = Path.Combine(Path.GetTempPath(), "unity-standin", name);
+            // One folder a process, so that runs side by side keep apart (PlayerPrefs live in memory too).
+            string path = Path.Combine(Path.GetTempPath(), "unity-standin", Environment.ProcessId.ToString(), name);
             Directory.CreateDirectory(path);
             return path;
         }
