@@ -23,7 +23,8 @@ namespace UnityEngine
         /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), levels asked
         /// for with LoadLevel*Async are built, then Start (before a script's first Update), Update,
         /// due Invoke calls, coroutines, animator transitions, LateUpdate, pending Destroy calls,
-        /// OnGUI and WaitForEndOfFrame coroutines run, in the engine's order.
+        /// the cameras' OnPreRender/OnPostRender, OnGUI and WaitForEndOfFrame coroutines run, in
+        /// the engine's order.
         /// </summary>
         public static void Step(float deltaTime = 1f / 60f)
         {
@@ -45,6 +46,7 @@ namespace UnityEngine
                 if (mb.m_Started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
             }
             FlushDestroys();
+            Camera.RenderAll();
 
             GUI.BeginFrame();
             foreach (MonoBehaviour mb in Messages.s_Behaviours.ToArray())
@@ -190,6 +192,14 @@ namespace UnityEngine
         public static void AddAnimatorTransition(Animator animator, string fromState, string condition, string toState, int layer = 0)
         {
             animator.AddTransition(fromState, condition, toState, layer);
+        }
+
+        /// <summary>The last line Debug.DrawLine drew, as the editor's scene view would show it.</summary>
+        public static Color LastDebugLine(out Vector3 start, out Vector3 end)
+        {
+            start = Debug.s_LineStart;
+            end = Debug.s_LineEnd;
+            return Debug.s_LineColor;
         }
 
         /// <summary>The clip an Animation last played, or null.</summary>
