@@ -2,7 +2,6 @@
 // shipped tuning, make a new team and buy a card pack through TransformApi, then print the cards.
 // Run: dotnet run --project example -- sportsdata
 using System;
-using System.IO;
 using SportsData;
 
 public static class SportsDataExample
@@ -10,7 +9,7 @@ public static class SportsDataExample
     public static void Run()
     {
         TuningData tuning = new TuningData();
-        tuning.Load(FindTuningFolder(), new TuningDBDocInfo());
+        tuning.Load(GameHost.TuningFolder(), new TuningDBDocInfo());
 
         // One player's state; every change to it is a transform run through the TransformManager,
         // which records it for the game server.
@@ -39,16 +38,5 @@ public static class SportsDataExample
             else if (currency != null)
                 Console.WriteLine("  " + currency._amount + " " + currency._ctype + " currency");
         }
-    }
-
-    private static string FindTuningFolder()
-    {
-        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            string folder = Path.Combine(dir.FullName, "003_SportsData", "tuning");
-            if (Directory.Exists(folder))
-                return folder;
-        }
-        throw new DirectoryNotFoundException("003_SportsData/tuning not found above " + AppContext.BaseDirectory);
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using SportsData;
 using Xunit;
@@ -11,23 +10,10 @@ namespace Tests
     /// </summary>
     public class SportsDataTuningTests
     {
-        internal static string TuningFolder()
-        {
-            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                string folder = Path.Combine(dir.FullName, "003_SportsData", "tuning");
-                if (Directory.Exists(folder))
-                {
-                    return folder;
-                }
-            }
-            throw new DirectoryNotFoundException("003_SportsData/tuning not found above " + AppContext.BaseDirectory);
-        }
-
         [Fact]
         public void TuningDataLoadFillsEverySectionAndLazyTuningDataReadsTheSameFolder()
         {
-            string folder = TuningFolder();
+            string folder = GameHost.TuningFolder();
             TuningDBDocInfo docInfo = new TuningDBDocInfo();
             TuningData tuning = new TuningData();
             Assert.True(tuning.Load(folder, docInfo));

@@ -12,16 +12,10 @@ public class BreadcrumbItemBehaviour : MonoBehaviour
 
 	private int _index;
 	private Action<int> _onSelected;
-	private bool _highlighted;
 
 	public int Index
 	{
 		get { return _index; }
-	}
-
-	public bool Highlighted
-	{
-		get { return _highlighted; }
 	}
 
 	/// <summary>
@@ -35,7 +29,6 @@ public class BreadcrumbItemBehaviour : MonoBehaviour
 
 	public void Refresh(bool highlighted, bool instant)
 	{
-		_highlighted = highlighted;
 		if (highlight != null)
 		{
 			highlight.SetActive(highlighted);

@@ -9,11 +9,6 @@ public class TimerUIScript : MonoBehaviour
 
 	float mTimeLeft;
 
-	public float TimeLeft
-	{
-		get { return mTimeLeft; }
-	}
-
 	public void SetTimeLeft(float seconds)
 	{
 		mTimeLeft = Mathf.Max(seconds, 0.0f);

@@ -32,7 +32,6 @@ public class UIScreen_PreMatchFlow : UIScreen
 	}
 
 	[SerializeField] private TeamInfoWidgetBehaviour userTeamWidget;
-	[SerializeField] private TeamInfoWidgetBehaviour opponentTeamWidget;
 
 	protected override void OnSetup(IModel model, bool cachedModel)
 	{

@@ -50,7 +50,7 @@ namespace Tests
         {
             // Only LazyTuningData reads this section.
             ITuningData lazy = new LazyTuningData();
-            lazy.Load(SportsDataTuningTests.TuningFolder());
+            lazy.Load(GameHost.TuningFolder());
             CharacterGenerator generator = lazy.charactergenerator;
             CombinedCharacterData character = generator.character.Clone();
             var random = new dortelor.tech.hhRandom(5);

@@ -13,7 +13,7 @@ namespace Tests
     {
         private static JObject Section(string name)
         {
-            return JObject.Parse(File.ReadAllText(Path.Combine(SportsDataTuningTests.TuningFolder(), name + ".json")));
+            return JObject.Parse(File.ReadAllText(Path.Combine(GameHost.TuningFolder(), name + ".json")));
         }
 
         [Fact]
@@ -21,7 +21,7 @@ namespace Tests
         {
             var docInfo = new TuningDBDocInfo();
             var tuning = new TuningData();
-            tuning.Load(SportsDataTuningTests.TuningFolder(), docInfo);
+            tuning.Load(GameHost.TuningFolder(), docInfo);
 
             JObject teamnames = Section("teamnames");
             teamnames["_rev"] = "2-server";

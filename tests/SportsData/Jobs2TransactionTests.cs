@@ -16,7 +16,7 @@ namespace Tests
         private static object ServerTuning()
         {
             var all = new JObject();
-            foreach (string file in Directory.GetFiles(SportsDataTuningTests.TuningFolder(), "*.json"))
+            foreach (string file in Directory.GetFiles(GameHost.TuningFolder(), "*.json"))
             {
                 all[Path.GetFileNameWithoutExtension(file)] = JObject.Parse(File.ReadAllText(file))["Data"];
             }

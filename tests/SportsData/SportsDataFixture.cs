@@ -23,7 +23,7 @@ namespace Tests
                 if (tuning == null)
                 {
                     TuningData loaded = new TuningData();
-                    if (!loaded.Load(SportsDataTuningTests.TuningFolder(), new TuningDBDocInfo()))
+                    if (!loaded.Load(GameHost.TuningFolder(), new TuningDBDocInfo()))
                     {
                         throw new InvalidOperationException("the shipped tuning did not load");
                     }

@@ -13,11 +13,6 @@ namespace Interactivity
 		float mElapsed;
 		Quaternion mStartRotation;
 
-		public bool IsTracking
-		{
-			get { return mTarget != null; }
-		}
-
 		public void StartTracking(Transform target, float blendTime)
 		{
 			mTarget = target;

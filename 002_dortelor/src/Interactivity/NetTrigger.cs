@@ -41,11 +41,6 @@ namespace Interactivity
 			get { return mProbability; }
 		}
 
-		public float PiePercent
-		{
-			get { return mPiePercent; }
-		}
-
 		public bool IsHidden
 		{
 			get { return mHidden; }

@@ -1,25 +1,15 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Interactivity
 {
 	/// <summary>
 	/// Predicts the path of a ball launched with a velocity under a constant acceleration (gravity
-	/// plus wind): p(t) = p0 + v t + a t^2 / 2. It samples the path and finds where the ball first
+	/// plus wind): p(t) = p0 + v t + a t^2 / 2. It finds where the ball first
 	/// crosses a plane (the goal line), then tells TrajectoryPredicted.
 	/// </summary>
 	public class TrajectoryPredictor3D : MonoBehaviour
 	{
-		public int SampleCount = 30;
-
 		public event TrajectoryPredictedEventHandler TrajectoryPredicted;
-
-		List<Vector3> mPath = new List<Vector3>();
-
-		public List<Vector3> PredictedPath
-		{
-			get { return mPath; }
-		}
 
 		public bool HitsPlane { get; private set; }
 		public Vector3 PlaneHitPoint { get; private set; }
@@ -32,7 +22,7 @@ namespace Interactivity
 
 		/// <summary>
 		/// The plane is given by a point on it and its normal; only crossings within maxTime count.
-		/// The sampled path ends at the crossing, or at maxTime when there is none.
+		/// With no crossing the hit point is where the ball is at maxTime.
 		/// </summary>
 		public void Predict(Vector3 start, Vector3 velocity, Vector3 acceleration, Vector3 planePoint, Vector3 planeNormal, float maxTime)
 		{
@@ -66,13 +56,6 @@ namespace Interactivity
 			HitsPlane = hitTime >= 0.0f && hitTime <= maxTime;
 			PlaneHitTime = HitsPlane ? hitTime : maxTime;
 			PlaneHitPoint = PositionAt(start, velocity, acceleration, PlaneHitTime);
-
-			mPath.Clear();
-			int samples = Mathf.Max(SampleCount, 2);
-			for (int i = 0; i < samples; ++i)
-			{
-				mPath.Add(PositionAt(start, velocity, acceleration, PlaneHitTime * i / (samples - 1)));
-			}
 
 			if (TrajectoryPredicted != null)
 			{

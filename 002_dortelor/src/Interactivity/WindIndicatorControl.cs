@@ -10,13 +10,7 @@ namespace Interactivity
 	{
 		public RectTransform Arrow;
 
-		Vector3 mWindDirection;
 		int mWindForce;
-
-		public Vector3 WindDirection
-		{
-			get { return mWindDirection; }
-		}
 
 		public int WindForce
 		{
@@ -25,7 +19,6 @@ namespace Interactivity
 
 		public void SetWind(Vector3 direction, int force)
 		{
-			mWindDirection = direction;
 			mWindForce = force;
 			if (Arrow != null)
 			{

@@ -25,7 +25,6 @@ namespace dortelor.tech
 		}
 
 		public byte ReadByte() { return _reader.ReadByte(); }
-		public short ReadInt16() { return _reader.ReadInt16(); }
 		public ushort ReadUInt16() { return _reader.ReadUInt16(); }
 		public int ReadInt32() { return _reader.ReadInt32(); }
 		public float ReadSingle() { return _reader.ReadSingle(); }

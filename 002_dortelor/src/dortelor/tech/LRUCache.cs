@@ -38,11 +38,6 @@ namespace dortelor.tech
 			_capacity = capacity;
 		}
 
-		public int Count
-		{
-			get { return _map.Count; }
-		}
-
 		/// <summary>
 		/// Adds or replaces the entry as the most recently used; when the cache is over capacity
 		/// the least recently used entry is dropped.
