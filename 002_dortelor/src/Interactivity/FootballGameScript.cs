@@ -17,6 +17,10 @@ namespace Interactivity
 	{
 		protected ProbabilityTargetManager mTargets;
 
+		Transform[] mStartActors;
+		Vector3[] mStartPositions;
+		Quaternion[] mStartRotations;
+
 		protected FootballInteractivityManager FootballManager
 		{
 			get { return (FootballInteractivityManager)mManager; }
@@ -101,6 +105,35 @@ namespace Interactivity
 				yield return null;
 			}
 			chosen(null);
+		}
+
+		/// <summary>
+		/// Keeps where the actors stand (and face) at the first setup; RestoreStartPoses puts them back.
+		/// </summary>
+		protected void KeepStartPoses(params Component[] actors)
+		{
+			if (mStartActors != null)
+			{
+				return;
+			}
+			mStartActors = new Transform[actors.Length];
+			mStartPositions = new Vector3[actors.Length];
+			mStartRotations = new Quaternion[actors.Length];
+			for (int i = 0; i < actors.Length; ++i)
+			{
+				mStartActors[i] = actors[i].transform;
+				mStartPositions[i] = mStartActors[i].position;
+				mStartRotations[i] = mStartActors[i].rotation;
+			}
+		}
+
+		protected void RestoreStartPoses()
+		{
+			for (int i = 0; i < mStartActors.Length; ++i)
+			{
+				mStartActors[i].position = mStartPositions[i];
+				mStartActors[i].rotation = mStartRotations[i];
+			}
 		}
 
 		/// <summary>

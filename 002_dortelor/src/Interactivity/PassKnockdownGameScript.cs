@@ -33,20 +33,9 @@ namespace Interactivity
 		/// </summary>
 		public event System.Action<BallSwipeDirection> OnSwipeComplete;
 
-		Vector3 mQuarterbackStart;
-		Vector3 mReceiverStart;
-		Vector3 mPlayerStart;
-		bool mStartsKept;
-
 		public override void Setup(InteractivityManager manager, dalnevex.soccer.InteractivityInputData inputData)
 		{
-			if (!mStartsKept)
-			{
-				mQuarterbackStart = Quarterback.transform.position;
-				mReceiverStart = Receiver.transform.position;
-				mPlayerStart = Player.transform.position;
-				mStartsKept = true;
-			}
+			KeepStartPoses(Quarterback, Receiver, Player);
 			base.Setup(manager, inputData);
 		}
 
@@ -57,12 +46,10 @@ namespace Interactivity
 				HideTargets();
 			}
 			Quarterback.Reset();
-			Quarterback.transform.position = mQuarterbackStart;
-			Quarterback.AttachBall(null);
 			Receiver.Reset();
-			Receiver.transform.position = mReceiverStart;
 			Player.Reset();
-			Player.transform.position = mPlayerStart;
+			RestoreStartPoses();
+			Quarterback.AttachBall(null);
 		}
 
 		protected override IEnumerator PlayRound()

@@ -31,10 +31,6 @@ namespace Interactivity
 		/// </summary>
 		public event Action<Action, float> OnTargetVisible;
 
-		Vector3 mQuarterbackStart;
-		Vector3 mReceiverStart;
-		Quaternion mReceiverStartRotation;
-		bool mStartsKept;
 		GameObject mTarget;
 
 		/// <summary>
@@ -55,13 +51,7 @@ namespace Interactivity
 
 		public override void Setup(InteractivityManager manager, dalnevex.soccer.InteractivityInputData inputData)
 		{
-			if (!mStartsKept)
-			{
-				mQuarterbackStart = Quarterback.transform.position;
-				mReceiverStart = Receiver.transform.position;
-				mReceiverStartRotation = Receiver.transform.rotation;
-				mStartsKept = true;
-			}
+			KeepStartPoses(Quarterback, Receiver);
 			base.Setup(manager, inputData);
 		}
 
@@ -72,11 +62,9 @@ namespace Interactivity
 				HideTargets();
 			}
 			Quarterback.Reset();
-			Quarterback.transform.position = mQuarterbackStart;
-			Quarterback.AttachBall(null);
 			Receiver.Reset();
-			Receiver.transform.position = mReceiverStart;
-			Receiver.transform.rotation = mReceiverStartRotation;
+			RestoreStartPoses();
+			Quarterback.AttachBall(null);
 		}
 
 		protected override IEnumerator PlayRound()
