@@ -8,7 +8,6 @@ namespace UnityEngine
     public sealed class AnimationClip : Motion
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; }
     }
 }

@@ -59,9 +59,6 @@ namespace UnityEngine
         [Obsolete("Application.RegisterLogCallback is deprecated. Use Application.logMessageReceived instead.")]
         public static void RegisterLogCallback(LogCallback handler) { s_RegisteredCallback = handler; }
 
-        [Obsolete("Application.RegisterLogCallbackThreaded is deprecated. Use Application.logMessageReceivedThreaded instead.")]
-        public static void RegisterLogCallbackThreaded(LogCallback handler) { s_RegisteredThreadedCallback = handler; }
-
         internal static bool HasLogListeners
         {
             get { return s_RegisteredCallback != null || s_RegisteredThreadedCallback != null || logMessageReceived != null || logMessageReceivedThreaded != null; }
@@ -110,15 +107,9 @@ namespace UnityEngine
         }
 
         public static bool isPlaying { get { return true; } }
-        public static bool isFocused { get { return true; } }
         public static string version { get { return "1.0"; } }
-        public static string unityVersion { get { return "5.3.4f1"; } }
-        public static string productName { get { return "Game"; } }
-        public static string companyName { get { return "DefaultCompany"; } }
         public static string identifier { get { return "com.company.game"; } }
-        public static string bundleIdentifier { get { return identifier; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
 
         // ---- paths ----
@@ -133,8 +124,6 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return Folder("persistent"); } }
         public static string temporaryCachePath { get { return Folder("cache"); } }
-        public static string dataPath { get { return Folder("Data"); } }
-        public static string streamingAssetsPath { get { return Folder(Path.Combine("Data", "StreamingAssets")); } }
 
         // ---- lifetime and levels ----
 
@@ -166,18 +155,8 @@ namespace UnityEngine
         private static string s_LoadedLevelName = string.Empty;
         private static int s_LoadedLevel;
 
-        public static string loadedLevelName { get { return s_LoadedLevelName; } }
-        public static int loadedLevel { get { return s_LoadedLevel; } }
-        public static bool isLoadingLevel { get { return s_PendingLoads.Count > 0; } }
-
         /// <summary>Destroys the scene's objects (all but DontDestroyOnLoad ones) and builds the level.</summary>
         public static void LoadLevel(string name) { Load(SceneIndex(name), false); }
-
-        /// <summary>Builds the level beside the objects already there.</summary>
-        public static void LoadLevelAdditive(string name) { Load(SceneIndex(name), true); }
-
-        /// <summary>Loads at the start of the next frame; the operation is done from then on.</summary>
-        public static AsyncOperation LoadLevelAsync(string name) { return Queue(SceneIndex(name), false); }
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Queue(SceneIndex(name), true); }
 

@@ -52,14 +52,6 @@ namespace UnityEngine
         public SpaceAttribute(float height) { this.height = height; }
     }
 
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public readonly int lines;
-
-        public MultilineAttribute() { lines = 3; }
-        public MultilineAttribute(int lines) { this.lines = lines; }
-    }
-
     public sealed class TextAreaAttribute : PropertyAttribute
     {
         public readonly int minLines;
@@ -83,11 +75,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute
     {
     }
 

@@ -15,23 +15,15 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-        public static bool developerConsoleVisible { get; set; }
 
         public static void Log(object message) { Write(LogType.Log, Text(message)); }
         public static void Log(object message, Object context) { Write(LogType.Log, Text(message)); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-        public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 
         public static void LogWarning(object message) { Write(LogType.Warning, Text(message)); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message)); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 
         public static void LogError(object message) { Write(LogType.Error, Text(message)); }
         public static void LogError(object message, Object context) { Write(LogType.Error, Text(message)); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 
         public static void LogException(Exception exception) { LogException(exception, null); }
 
@@ -55,13 +47,8 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { s_LineStart = start; s_LineEnd = end; s_LineColor = color; }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { DrawLine(start, end, color); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { DrawLine(start, end, color); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 
         public static void Break() { }
-        public static void ClearDeveloperConsole() { }
 
         private static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public static Color color { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static bool changed { get; set; }
         public static bool enabled { get; set; } = true;
         public static int depth { get; set; }

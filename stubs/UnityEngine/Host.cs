@@ -179,9 +179,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Moves the animator to a state, as its controller would.</summary>
-        public static void SetAnimatorState(Animator animator, string stateName, int layer = 0) { animator.Play(stateName, layer); }
-
         /// <summary>
         /// Adds a transition to the animator's controller: from a state (null: any state) to
         /// another, when the bool or trigger parameter is set (null: as soon as the state is over,

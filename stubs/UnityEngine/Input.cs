@@ -15,11 +15,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -32,9 +29,6 @@ namespace UnityEngine
         private static Touch[] s_Touches = new Touch[0];
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool anyKey { get { return s_HeldThisFrame.Count > 0; } }
-        public static bool anyKeyDown { get { foreach (string k in s_HeldThisFrame) if (!s_HeldLastFrame.Contains(k)) return true; return false; } }
 
         private static string Key(KeyCode key) { return "key:" + key; }
         private static string Button(string name) { return "button:" + name; }
@@ -46,10 +40,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return Held(Key(key)); }
         public static bool GetKeyDown(KeyCode key) { return Down(Key(key)); }
-        public static bool GetKeyUp(KeyCode key) { return Up(Key(key)); }
         public static bool GetButton(string buttonName) { return Held(Button(buttonName)); }
-        public static bool GetButtonDown(string buttonName) { return Down(Button(buttonName)); }
-        public static bool GetButtonUp(string buttonName) { return Up(Button(buttonName)); }
         public static bool GetMouseButton(int button) { return Held(Mouse(button)); }
         public static bool GetMouseButtonDown(int button) { return Down(Mouse(button)); }
         public static bool GetMouseButtonUp(int button) { return Up(Mouse(button)); }

@@ -88,7 +88,6 @@ namespace UnityEngine
 
         public static float GetGlobalFloat(string propertyName) { return GetGlobal<float>(propertyName); }
         public static Color GetGlobalColor(string propertyName) { return GetGlobal<Color>(propertyName); }
-        public static Vector4 GetGlobalVector(string propertyName) { return GetGlobal<Vector4>(propertyName); }
         public static Texture GetGlobalTexture(string propertyName) { return GetGlobal<Texture>(propertyName); }
     }
 }

@@ -23,8 +23,6 @@ namespace UnityEngine
         public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
         public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
-        public Color32[] colors32 { get { return Array.ConvertAll(m_Colors, c => (Color32)c); } set { m_Colors = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
         public int subMeshCount
@@ -38,9 +36,6 @@ namespace UnityEngine
             get { int[] all = new int[0]; foreach (int[] s in m_SubMeshes) { int n = all.Length; Array.Resize(ref all, n + s.Length); s.CopyTo(all, n); } return all; }
             set { m_SubMeshes = new[] { Copy(value) }; RecalculateBounds(); }
         }
-
-        public int[] GetTriangles(int submesh) { return Copy(m_SubMeshes[submesh]); }
-        public void SetTriangles(int[] triangles, int submesh) { m_SubMeshes[submesh] = Copy(triangles); RecalculateBounds(); }
 
         public void Clear() { Clear(true); }
 
@@ -68,21 +63,5 @@ namespace UnityEngine
             m_Bounds = b;
         }
 
-        public void RecalculateNormals()
-        {
-            Vector3[] normals = new Vector3[m_Vertices.Length];
-            foreach (int[] tris in m_SubMeshes)
-            {
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 n = Vector3.Cross(m_Vertices[tris[i + 1]] - m_Vertices[tris[i]], m_Vertices[tris[i + 2]] - m_Vertices[tris[i]]);
-                    normals[tris[i]] += n;
-                    normals[tris[i + 1]] += n;
-                    normals[tris[i + 2]] += n;
-                }
-            }
-            for (int i = 0; i < normals.Length; i++) normals[i] = normals[i].normalized;
-            m_Normals = normals;
-        }
     }
 }

@@ -85,12 +85,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 
-        [Obsolete("use Object.Destroy instead.")]
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
-        [Obsolete("use Object.Destroy instead.")]
-        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-
         internal virtual void DestroyNow()
         {
             MarkDestroyed();

@@ -57,6 +57,5 @@ namespace UnityEngine
             get { return Quaternion.Normalize(new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f))); }
         }
 
-        public static Color ColorHSV() { return Color.HSVToRGB(value, value, value); }
     }
 }

@@ -70,6 +70,5 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(true); }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

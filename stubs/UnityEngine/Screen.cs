@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 768;
-        public static float dpi { get { return 96f; } }
 
         /// <summary>The display's own mode: the size the host part set.</summary>
         public static Resolution currentResolution { get; private set; } = new Resolution { width = 1024, height = 768 };

@@ -98,28 +98,6 @@ namespace UnityEngine
         public Color GetPixel(int x, int y) { return m_Pixels[Index(x, y)]; }
         public void SetPixel(int x, int y, Color color) { m_Pixels[Index(x, y)] = color; }
 
-        public Color GetPixelBilinear(float u, float v)
-        {
-            float fx = u * m_Width - 0.5f, fy = v * m_Height - 0.5f;
-            int x = Mathf.FloorToInt(fx), y = Mathf.FloorToInt(fy);
-            float tx = fx - x, ty = fy - y;
-            Color bottom = Color.LerpUnclamped(GetPixel(x, y), GetPixel(x + 1, y), tx);
-            Color top = Color.LerpUnclamped(GetPixel(x, y + 1), GetPixel(x + 1, y + 1), tx);
-            return Color.LerpUnclamped(bottom, top, ty);
-        }
-
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-        public Color[] GetPixels(int miplevel) { return GetPixels(); }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] block = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                    block[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return block;
-        }
-
         public void SetPixels(Color[] colors) { SetPixels(0, 0, m_Width, m_Height, colors); }
         public void SetPixels(Color[] colors, int miplevel) { SetPixels(colors); }
 

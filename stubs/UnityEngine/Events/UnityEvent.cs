@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
 
         public void RemoveAllListeners() { m_Calls.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
 
         internal void Add(Delegate call) { m_Calls.Add(call); }
         internal void Remove(Delegate call) { m_Calls.Remove(call); }
