@@ -48,7 +48,6 @@ namespace UnityEngine
 
         internal static RuntimePlatform s_Platform = DefaultPlatform();
         private static LogCallback s_RegisteredCallback;
-        private static LogCallback s_RegisteredThreadedCallback;
         [ThreadStatic] private static bool s_InCallback;
         private static readonly object s_ConsoleLock = new object();
 
@@ -61,7 +60,7 @@ namespace UnityEngine
 
         internal static bool HasLogListeners
         {
-            get { return s_RegisteredCallback != null || s_RegisteredThreadedCallback != null || logMessageReceived != null || logMessageReceivedThreaded != null; }
+            get { return s_RegisteredCallback != null || logMessageReceived != null || logMessageReceivedThreaded != null; }
         }
 
         internal static void Report(string condition, string stackTrace, LogType type)
@@ -76,7 +75,6 @@ namespace UnityEngine
             {
                 if (s_RegisteredCallback != null) s_RegisteredCallback(condition, stackTrace, type);
                 if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type);
-                if (s_RegisteredThreadedCallback != null) s_RegisteredThreadedCallback(condition, stackTrace, type);
                 if (logMessageReceivedThreaded != null) logMessageReceivedThreaded(condition, stackTrace, type);
             }
             finally
@@ -152,8 +150,6 @@ namespace UnityEngine
         }
 
         private static readonly List<PendingLoad> s_PendingLoads = new List<PendingLoad>();
-        private static string s_LoadedLevelName = string.Empty;
-        private static int s_LoadedLevel;
 
         /// <summary>Destroys the scene's objects (all but DontDestroyOnLoad ones) and builds the level.</summary>
         public static void LoadLevel(string name) { Load(SceneIndex(name), false); }
@@ -184,9 +180,6 @@ namespace UnityEngine
                 {
                     if (ReferenceEquals(go.transform.parent, null) && !go.m_DontDestroyOnLoad && !go.m_IsAsset && !go.m_Destroyed) go.DestroyNow();
                 }
-                s_LoadedLevel = index;
-                s_LoadedLevelName = Host.SceneName(index);
-                Time.LevelLoaded();
             }
             Host.BuildScene(index);
         }

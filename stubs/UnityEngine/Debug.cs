@@ -48,8 +48,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { DrawLine(start, end, color); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { DrawLine(start, end, color); }
 
-        public static void Break() { }
-
         private static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 
         private static void Write(LogType type, string message)

@@ -162,7 +162,6 @@ namespace UnityEngine
         }
 
         internal static int SceneIndex(string name) { return s_Scenes.FindIndex(p => p.Key == name); }
-        internal static string SceneName(int index) { return s_Scenes[index].Key; }
         internal static void BuildScene(int index) { s_Scenes[index].Value(); }
 
         // ---- animation: what the engine's animation system would do ----

@@ -21,10 +21,6 @@ namespace UnityEngine
             set { s_TimeScale = value < 0f ? 0f : value; }
         }
 
-        private static float s_LevelLoadTime;
-
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
-
         internal static void BeginFrame(float unscaledDelta)
         {
             frameCount++;
