@@ -162,7 +162,6 @@ namespace UnityEngine
         }
 
         internal static int SceneIndex(string name) { return s_Scenes.FindIndex(p => p.Key == name); }
-        internal static string SceneName(int index) { return s_Scenes[index].Key; }
         internal static void BuildScene(int index) { s_Scenes[index].Value(); }
 
         // ---- animation: what the engine's animation system would do ----
@@ -178,9 +177,6 @@ namespace UnityEngine
                 Debug.LogError("'" + animated.name + "' AnimationEvent '" + functionName + "' has no receiver! Are you missing a component?");
             }
         }
-
-        /// <summary>Moves the animator to a state, as its controller would.</summary>
-        public static void SetAnimatorState(Animator animator, string stateName, int layer = 0) { animator.Play(stateName, layer); }
 
         /// <summary>
         /// Adds a transition to the animator's controller: from a state (null: any state) to

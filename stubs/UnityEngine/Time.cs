@@ -11,11 +11,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float realtimeSinceStartup { get { return unscaledTime; } }
 
         public static float timeScale
@@ -23,10 +20,6 @@ namespace UnityEngine
             get { return s_TimeScale; }
             set { s_TimeScale = value < 0f ? 0f : value; }
         }
-
-        private static float s_LevelLoadTime;
-
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
 
         internal static void BeginFrame(float unscaledDelta)
         {
