@@ -33,8 +33,9 @@ public static class PlayModeScene
         CardSelectTutorial(root, "BoostTutorial", 1, slots);
 
         GameObject play = SceneBuild.UI(root, "PlayWithOverCharge");
-        play.AddComponent<Button>();
+        Button playButton = play.AddComponent<Button>();
         PlayWithOverChargeButton overCharge = play.AddComponent<PlayWithOverChargeButton>();
+        playButton.onClick.AddPersistentListener(overCharge.BtnClicked);
         SceneBuild.Set(overCharge, "batteryGame", SceneBuild.UI(play, "BatteryGame"));
         SceneBuild.Set(overCharge, "batteryEvent", SceneBuild.UI(play, "BatteryEvent"));
         SceneBuild.Set(overCharge, "energyRequirement", SceneBuild.UI<TextMeshProUGUI>(play, "EnergyRequirement"));
