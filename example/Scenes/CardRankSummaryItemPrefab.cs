@@ -14,7 +14,9 @@ public static class CardRankSummaryItemPrefab
         SceneBuild.Set(item, "_RankName", SceneBuild.UI<TextMeshProUGUI>(root, "Rank"));
         SceneBuild.Set(item, "_CountText", SceneBuild.UI<TextMeshProUGUI>(root, "Count"));
         SceneBuild.Set(item, "_ValueText", SceneBuild.UI<TextMeshProUGUI>(root, "Value"));
-        SceneBuild.Set(item, "_SellButton", SceneBuild.UI<Button>(root, "Sell"));
+        Button sell = SceneBuild.UI<Button>(root, "Sell");
+        sell.onClick.AddPersistentListener(item.OnSellButtonClick);
+        SceneBuild.Set(item, "_SellButton", sell);
         return root;
     }
 }

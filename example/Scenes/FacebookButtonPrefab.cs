@@ -1,5 +1,5 @@
 // The Facebook button widget prefab (FacebookButtonWidget): its label, the login reward's amount in
-// its container with the premium and standard currency icons.
+// its container with the premium and standard currency icons; its button calls OnClickButton.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,8 +9,9 @@ public static class FacebookButtonPrefab
     public static FacebookButtonWidget Build()
     {
         GameObject root = SceneBuild.UIPrefab("UI/FacebookButton");
-        root.AddComponent<Button>();
+        Button button = root.AddComponent<Button>();
         FacebookButtonWidget widget = root.AddComponent<FacebookButtonWidget>();
+        button.onClick.AddPersistentListener(widget.OnClickButton);
         SceneBuild.Set(widget, "Text", SceneBuild.UI<TextMeshProUGUI>(root, "Label"));
         GameObject incentive = SceneBuild.UI(root, "Incentive");
         SceneBuild.Set(widget, "IncentiveAmountContainer", incentive);

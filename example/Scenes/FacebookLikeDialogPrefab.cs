@@ -7,7 +7,8 @@ public static class FacebookLikeDialogPrefab
     public static ModalDialog_FacebookLike Build()
     {
         GameObject root = SceneBuild.UIPrefab("UI/ModalDialog_FacebookLike");
-        SceneBuild.UI<Button>(root, "Like");
-        return root.AddComponent<ModalDialog_FacebookLike>();
+        ModalDialog_FacebookLike dialog = root.AddComponent<ModalDialog_FacebookLike>();
+        SceneBuild.UI<Button>(root, "Like").onClick.AddPersistentListener(dialog.OnClickLikeButton);
+        return dialog;
     }
 }

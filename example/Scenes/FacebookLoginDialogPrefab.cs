@@ -15,7 +15,7 @@ public static class FacebookLoginDialogPrefab
         SceneBuild.Set(dialog, "IncentiveAmount", SceneBuild.UI<TextMeshProUGUI>(incentive, "Amount"));
         SceneBuild.Set(dialog, "PremiumCurrencyImage", SceneBuild.UI(incentive, "Premium"));
         SceneBuild.Set(dialog, "StandardCurrencyImage", SceneBuild.UI(incentive, "Standard"));
-        SceneBuild.UI<Button>(root, "Login");
+        SceneBuild.UI<Button>(root, "Login").onClick.AddPersistentListener(dialog.OnClickLogin);
         return dialog;
     }
 }

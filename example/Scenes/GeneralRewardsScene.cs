@@ -13,7 +13,7 @@ public static class GeneralRewardsScene
         root.SetActive(false);
         UIScreen_GeneralRewards screen = root.AddComponent<UIScreen_GeneralRewards>();
         SceneBuild.Set(screen, "titleLabel", SceneBuild.UI<TextMeshProUGUI>(root, "Title"));
-        SceneBuild.UI<Button>(root, "Continue").onClick.AddListener(screen.OnContinue);
+        SceneBuild.UI<Button>(root, "Continue").onClick.AddPersistentListener(screen.OnContinue);
 
         StoreOfferSpotViewModel view = SceneBuild.UI<StoreOfferSpotViewModel>(root, "Rewards");
         StoreRewardSpot[] spots = new StoreRewardSpot[4];

@@ -187,7 +187,8 @@ public static class InteractivityScene
         SceneBuild.Set(canvas, "WindIndicatorText", SceneBuild.UI<TextMeshProUGUI>(wind.gameObject, "WindText"));
         SceneBuild.UI(go, "SkillGame");
 
-        Button(go, "PauseButton", () => manager.ToggleInteractivityPauseIfAble());
+        // ToggleInteractivityPauseIfAble returns a bool, which a persistent call cannot name.
+        SceneBuild.UI<Button>(go, "PauseButton").onClick.AddListener(() => manager.ToggleInteractivityPauseIfAble());
         GameObject board = SceneBuild.UI(SceneBuild.UI(go, "PauseMenu"), "TitleBoard");
         GameObject pause = SceneBuild.UI(board, "PauseOptions");
         Button(pause, "ResumeButton", manager.ToggleInteractivityPause);
@@ -210,7 +211,7 @@ public static class InteractivityScene
 
     static void Button(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
     {
-        SceneBuild.UI<Button>(parent, name).onClick.AddListener(onClick);
+        SceneBuild.UI<Button>(parent, name).onClick.AddPersistentListener(onClick);
     }
 
     /// <summary>

@@ -1,10 +1,12 @@
 // The pack opening scene ("MultiPurchase"): Root_MultiPurchase holds UIScreen_MultiPurchase (with
 // its Animation, and the InvokeEvent that readies the pack for the swipe when the screen comes in),
 // the pack, the swipe area and the swipe tutorial, the card pile (ten places, each an animator with
-// the card states the reveal waits for, a card back and a card proxy), the rank summary panel and
-// its row prefab, the review scroller, the sell button prefab and the Done and Review buttons.
+// the card states the reveal waits for, a card back with one material a rank and a card proxy), the
+// rank summary panel and its row prefab, the review scroller, the sell button prefab (which sells
+// the selected card) and the Done and Review buttons.
 // Beside it the scene holds the stadium fireworks (StadiumFireworksManager) with its two shows.
 using System.Collections.Generic;
+using SportsData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -37,6 +39,11 @@ public static class MultiPurchaseScene
         SceneBuild.Set(screen, "packOpeningTutorial", SceneBuild.UI<CanvasGroup>(root, "SwipeTutorial").gameObject);
 
         GameObject pile = SceneBuild.UI(root, "CardPile");
+        List<Material> gradients = new List<Material>();
+        for (ItemRank rank = ItemRank.Bronze; rank <= ItemRank.Legend; rank++)
+        {
+            gradients.Add(new Material((Shader)null) { name = rank.ToString() });
+        }
         CardProxy[] proxies = new CardProxy[10];
         for (int i = 0; i < proxies.Length; i++)
         {
@@ -48,7 +55,7 @@ public static class MultiPurchaseScene
             Host.AddAnimatorTransition(animator, "card_PresentCard", "fadeCard", "cardIn_Wait");
             CardBack back = SceneBuild.UI<CardBack>(place, "CardBack");
             back.gameObject.AddComponent<Image>();
-            SceneBuild.Set(back, "_RankGradients", new List<Material> { new Material((Shader)null) });
+            SceneBuild.Set(back, "_RankGradients", new List<Material>(gradients));
             proxies[i] = SceneBuild.UI<CardProxy>(place, "Proxy");
         }
         SceneBuild.Set(screen, "_CardPile", pile);
@@ -65,12 +72,14 @@ public static class MultiPurchaseScene
         SceneBuild.Set(screen, "_CardScroller", scroller);
         GameObject sell = SceneBuild.UIPrefab("UI/ConfirmSellButton");
         SceneBuild.UI<TextMeshProUGUI>(sell, "TMPro_SellValue");
-        SceneBuild.Set(screen, "_ConfirmSellButtonPrefab", sell.AddComponent<Button>());
+        Button sellButton = sell.AddComponent<Button>();
+        sellButton.onClick.AddPersistentListener(screen.SellSelectedCard);
+        SceneBuild.Set(screen, "_ConfirmSellButtonPrefab", sellButton);
 
         Button review = SceneBuild.UI<Button>(root, "Review");
-        review.onClick.AddListener(screen.Button_Review);
+        review.onClick.AddPersistentListener(screen.Button_Review);
         SceneBuild.Set(screen, "_ReviewButton", review);
-        SceneBuild.UI<Button>(root, "Done").onClick.AddListener(screen.Button_Done);
+        SceneBuild.UI<Button>(root, "Done").onClick.AddPersistentListener(screen.Button_Done);
         root.SetActive(true);
     }
 }

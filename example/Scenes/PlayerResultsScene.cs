@@ -14,7 +14,7 @@ public static class PlayerResultsScene
         SceneBuild.Set(results, "cardProxy", SceneBuild.UI<CardProxy>(root, "CardProxy"));
         SceneBuild.Set(results, "skillGainLabel", SceneBuild.UI<TextMeshProUGUI>(root, "SkillGain"));
         SceneBuild.Set(results, "xpGainLabel", SceneBuild.UI<TextMeshProUGUI>(root, "XpGain"));
-        SceneBuild.UI<Button>(root, "Continue").onClick.AddListener(results.OnContinue);
+        SceneBuild.UI<Button>(root, "Continue").onClick.AddPersistentListener(results.OnContinue);
         root.SetActive(true);
     }
 }

@@ -39,7 +39,7 @@ public static class SlotMachineScene
         SceneBuild.Set(screen, "animator", SceneBuild.UI<Animator>(root, "Payout"));
         SceneBuild.Set(screen, "itemOrigins", SceneBuild.UI(root, "ItemOrigins").transform);
         SceneBuild.Set(screen, "armAnimation", SceneBuild.UI<Animation>(root, "Arm"));
-        SceneBuild.UI<Button>(root, "Pull").onClick.AddListener(screen.PlaySlots);
+        SceneBuild.UI<Button>(root, "Pull").onClick.AddPersistentListener(screen.PlaySlots);
         root.SetActive(true);
     }
 }

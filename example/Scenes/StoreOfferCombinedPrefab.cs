@@ -1,8 +1,10 @@
 // The combined store offer prefab (StoreOfferCombinedView): two joined offers side by side, each
 // with its buy button (price, label, gold and cash icons), the first offer's title, description,
-// countdown, reward pool, sale seal, background (one blank material) and effects.
+// countdown, reward pool, sale seal, background (one blank material) and effects. The buy buttons
+// call OnClickPurchase1 and OnClickPurchase2, the close button OnClickClose.
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class StoreOfferCombinedPrefab
@@ -12,15 +14,17 @@ public static class StoreOfferCombinedPrefab
         GameObject root = SceneBuild.UIPrefab("UI/StoreOfferCombined");
         root.AddComponent<LayoutElement>();
         StoreOfferCombinedView view = root.AddComponent<StoreOfferCombinedView>();
-        SceneBuild.Set(view, "Offer1", OfferButton(root, "Offer1"));
-        SceneBuild.Set(view, "Offer2", OfferButton(root, "Offer2"));
+        SceneBuild.Set(view, "Offer1", OfferButton(root, "Offer1", view.OnClickPurchase1));
+        SceneBuild.Set(view, "Offer2", OfferButton(root, "Offer2", view.OnClickPurchase2));
         SceneBuild.Set(view, "Title", SceneBuild.UI<TextMeshProUGUI>(root, "Title"));
         SceneBuild.Set(view, "Desc", SceneBuild.UI<TextMeshProUGUI>(root, "Desc"));
         GameObject expiration = SceneBuild.UI(root, "Expiration");
         SceneBuild.Set(view, "ExpirationTimeLabel", expiration);
         SceneBuild.Set(view, "ExiprationTime", SceneBuild.UI<TextMeshProUGUI>(expiration, "Time"));
         SceneBuild.Set(view, "poolWidget", StoreOfferPrefab.PoolWidget(root));
-        SceneBuild.Set(view, "CloseButton", SceneBuild.UI<Button>(root, "Close"));
+        Button close = SceneBuild.UI<Button>(root, "Close");
+        close.onClick.AddPersistentListener(view.OnClickClose);
+        SceneBuild.Set(view, "CloseButton", close);
         GameObject seal = SceneBuild.UI(root, "SaleSeal");
         SceneBuild.Set(view, "SaleSeal", seal);
         SceneBuild.Set(view, "SaleSealText", SceneBuild.UI<TextMeshProUGUI>(seal, "Text"));
@@ -31,9 +35,10 @@ public static class StoreOfferCombinedPrefab
         return view;
     }
 
-    private static StoreOfferCombinedView.OffersButton OfferButton(GameObject parent, string name)
+    private static StoreOfferCombinedView.OffersButton OfferButton(GameObject parent, string name, UnityAction onClick)
     {
         Button button = SceneBuild.UI<Button>(parent, name);
+        button.onClick.AddPersistentListener(onClick);
         return new StoreOfferCombinedView.OffersButton
         {
             PurchaseButton = button,

@@ -1,7 +1,6 @@
 // The store offer prefab (StoreOfferViewModel): title, description, price with its gold and cash
 // icons, the buy button, the countdown, the reward pool's card slots and the close button (shown
-// when the offer is a dialog). The buttons call OnClickPurchase and OnClickClose (persistent calls,
-// which the engine stand-in does not copy to instances: the tests call them as the button would).
+// when the offer is a dialog). The buttons call OnClickPurchase and OnClickClose.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,6 +14,7 @@ public static class StoreOfferPrefab
         SceneBuild.Set(offer, "Title", SceneBuild.UI<TextMeshProUGUI>(root, "Title"));
         SceneBuild.Set(offer, "Desc", SceneBuild.UI<TextMeshProUGUI>(root, "Desc"));
         Button buy = SceneBuild.UI<Button>(root, "Purchase");
+        buy.onClick.AddPersistentListener(offer.OnClickPurchase);
         SceneBuild.Set(offer, "PurchaseButton", buy);
         SceneBuild.Set(offer, "Price", SceneBuild.UI<TextMeshProUGUI>(buy.gameObject, "Price"));
         SceneBuild.Set(offer, "ButtonText", SceneBuild.UI<TextMeshProUGUI>(buy.gameObject, "Label"));
@@ -25,6 +25,7 @@ public static class StoreOfferPrefab
         SceneBuild.Set(offer, "ExpirationTime", SceneBuild.UI<TextMeshProUGUI>(expiration, "Time"));
         SceneBuild.Set(offer, "poolWidget", PoolWidget(root));
         Button close = SceneBuild.UI<Button>(root, "Close");
+        close.onClick.AddPersistentListener(offer.OnClickClose);
         SceneBuild.Set(offer, "CloseButton", close);
         return offer;
     }

@@ -20,7 +20,7 @@ public static class StoreScene
         foreach (StoreIAPTabType type in Enum.GetValues(typeof(StoreIAPTabType)))
         {
             Button button = SceneBuild.UI<Button>(root, "Tab_" + type);
-            button.onClick.AddListener(() => store.SetActiveTab((int)type));
+            button.onClick.AddIntPersistentListener(store.SetActiveTab, (int)type);
             GameObject scroller = SceneBuild.UI(root, "Scroller_" + type);
             scroller.AddComponent<CanvasGroup>();
             tabs.Add(new UIScreen_Store.StoreTab

@@ -11,7 +11,9 @@ public static class TopMenuScene
         GameObject root = SceneBuild.UI(null, "Root_TopMenu");
         root.SetActive(false);
         UIOverlay_TopMenu menu = root.AddComponent<UIOverlay_TopMenu>();
-        SceneBuild.Set(menu, "backButton", SceneBuild.UI<Button>(root, "Back"));
+        Button back = SceneBuild.UI<Button>(root, "Back");
+        back.onClick.AddPersistentListener(menu.OnBackButtonClicked);
+        SceneBuild.Set(menu, "backButton", back);
         SceneBuild.Set(menu, "titleLabel", SceneBuild.UI<TextMeshProUGUI>(root, "Title"));
         GameObject currency = SceneBuild.UI(root, "Currency");
         SceneBuild.Set(menu, "currencyGroup", currency);
@@ -22,7 +24,7 @@ public static class TopMenuScene
         SceneBuild.Set(menu, "energyLabel", SceneBuild.UI<TextMeshProUGUI>(energy, "Value"));
         StoreOfferTopMenuViewModel offer = SceneBuild.UI<StoreOfferTopMenuViewModel>(root, "Offer");
         SceneBuild.Set(offer, "RemainingTime", SceneBuild.UI<TextMeshProUGUI>(offer.gameObject, "RemainingTime"));
-        offer.gameObject.AddComponent<Button>().onClick.AddListener(offer.OnClick);
+        offer.gameObject.AddComponent<Button>().onClick.AddPersistentListener(offer.OnClick);
         SceneBuild.Set(menu, "offerButton", offer);
         root.SetActive(true);
     }

@@ -25,7 +25,7 @@ public static class UpgradeScene
         SceneBuild.Set(upgrade, "cardScroller", scroller);
 
         Button confirm = SceneBuild.UI<Button>(root, "Confirm");
-        confirm.onClick.AddListener(upgrade.BTN_PerformAction_OnClick);
+        confirm.onClick.AddPersistentListener(upgrade.BTN_PerformAction_OnClick);
         SceneBuild.Set(upgrade, "confirmButton", confirm);
         SceneBuild.Set(upgrade, "buttonLabel", SceneBuild.UI<TextMeshProUGUI>(confirm.gameObject, "Label"));
         GameObject selected = SceneBuild.UI(root, "CardsSelected");
