@@ -6,16 +6,23 @@ using UnityEngine;
 public static class AudioInit
 {
 	/// <summary>
-	/// Replaces the audio controller with a fresh one, so a reboot starts with no sound playing.
+	/// Replaces the audio controller with a fresh copy of the scene's one (its categories kept), so
+	/// a reboot starts with no sound playing.
 	/// </summary>
 	public static void ReLoadAudio()
 	{
 		var existing = (AudioController)Object.FindObjectOfType(typeof(AudioController));
+		GameObject go;
 		if (existing != null)
+		{
+			go = (GameObject)Object.Instantiate(existing.gameObject);
 			Object.Destroy(existing.gameObject);
-
-		var go = new GameObject("AudioController");
+		}
+		else
+		{
+			go = new GameObject("AudioController");
+			go.AddComponent<AudioController>();
+		}
 		Object.DontDestroyOnLoad(go);
-		go.AddComponent<AudioController>();
 	}
 }
