@@ -2,6 +2,7 @@ using System.Linq;
 using dalnevex.soccer;
 using SportsData;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Game
@@ -26,13 +27,13 @@ namespace Tests.Game
                 button.RefreshButtonState();
                 Assert.Equal("10", StoreKit.Find<TMPro.TextMeshProUGUI>(button, "Amount").text);
 
-                button.OnClickButton();
+                button.GetComponent<Button>().onClick.Invoke();
                 Assert.Equal("ModalDialog_FacebookLogin", StoreKit.Dialog);
                 Assert.True(HHFacebook.Instance().IsLoginDialogShown());
                 ModalDialog_FacebookLogin dialog = (ModalDialog_FacebookLogin)ModalDialogManager.Instance.Dialogs[0].shown;
                 Assert.Equal("10", StoreKit.Find<TMPro.TextMeshProUGUI>(dialog, "Amount").text);
 
-                dialog.OnClickLogin();
+                StoreKit.Find<Button>(dialog, "Login").onClick.Invoke();
                 StoreKit.Settle();
                 Assert.Contains(ModalDialogManager.Instance.Dialogs, d => d.name.StartsWith("DialogInformation-"));
                 Assert.Equal(50, StoreKit.Balance(CurrencyType.Premium));
@@ -40,7 +41,7 @@ namespace Tests.Game
                 FB.LoginAvailable = true;
                 try
                 {
-                    dialog.OnClickLogin();
+                    StoreKit.Find<Button>(dialog, "Login").onClick.Invoke();
                     StoreKit.Settle();
                     Assert.Equal(60, StoreKit.Balance(CurrencyType.Premium));
                     Assert.True(HHFacebook.Instance().IsRewardedForLogin());
@@ -49,9 +50,9 @@ namespace Tests.Game
                     // Logged in, the button logs out; a new login gives no second reward.
                     button.RefreshButtonState();
                     Assert.False(StoreKit.Find<Transform>(button, "Incentive").gameObject.activeSelf);
-                    button.OnClickButton();
+                    button.GetComponent<Button>().onClick.Invoke();
                     Assert.False(HHFacebook.Instance().IsLoggedIn());
-                    dialog.OnClickLogin();
+                    StoreKit.Find<Button>(dialog, "Login").onClick.Invoke();
                     StoreKit.Settle();
                     Assert.Equal(60, StoreKit.Balance(CurrencyType.Premium));
 

@@ -42,8 +42,7 @@ namespace Tests.Game
                 Assert.False(topOffer.Model.IsOfferRepeating());
                 Assert.Matches("[1-9]", StoreKit.Find<TMPro.TextMeshProUGUI>(topOffer, "RemainingTime").text);
 
-                daily.OnClickPurchase();
-                StoreKit.Settle();
+                StoreKit.Click(daily, "Purchase");
                 Assert.Equal(1250, StoreKit.Balance(CurrencyType.Standard));
                 Assert.Equal(45, StoreKit.Balance(CurrencyType.Premium));
                 Assert.Equal(Scenes.GeneralRewards, StoreKit.Current);
@@ -64,11 +63,10 @@ namespace Tests.Game
                 DeepLink("activate_store_offer|offer_starter");
                 StoreKit.OpenStore(StoreIAPTabType.Specials);
                 StoreOfferTopMenuViewModel topOffer = ScreenManager.Instance.GetScreen<UIOverlay_TopMenu>().GetComponentInChildren<StoreOfferTopMenuViewModel>();
-                topOffer.OnClick();
+                StoreKit.Click(topOffer, "Offer");
                 Assert.Equal("DialogOfferPack-offer_starter", StoreKit.Dialog);
 
-                ((StoreOfferViewModel)ModalDialogManager.Instance.Dialogs[0].shown).OnClickPurchase();
-                StoreKit.Settle();
+                StoreKit.Click(ModalDialogManager.Instance.Dialogs[0].shown, "Purchase");
                 Assert.Equal("DialogIAPPurchaseFailed-iap.starter_bundle", Manager<GameMessageManager>.Instance.LastMessage.messageName);
                 Assert.Equal(StoreOfferClaimResult.OK, new StoreOffer("offer_starter").CanClaimOffer());
                 Assert.Equal(50, StoreKit.Balance(CurrencyType.Premium));

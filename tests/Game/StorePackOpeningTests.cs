@@ -58,8 +58,7 @@ namespace Tests.Game
                 CardRankSummaryItem lowest = Summary(screen).OrderBy(row => row.GetRank()).First();
                 int count = lowest.GetCount();
                 int value = StoreKit.User.tuning.prices.GrindCardValue[InventoryItemType.Player][lowest.GetRank()][CurrencyType.Standard];
-                lowest.OnSellButtonClick();
-                StoreKit.Settle();
+                StoreKit.Click(lowest, "Sell");
                 Assert.Equal(0, lowest.GetCount());
                 Assert.Equal(200 + count * value, StoreKit.Balance(CurrencyType.Standard));
                 Assert.Equal(8 - count, StoreKit.User.userTeam.inventory.players.Count(id => pack.Any(p => p._id == id)));
@@ -69,8 +68,7 @@ namespace Tests.Game
                 CardProxy picked = StoreKit.Find<Transform>(screen, "CardScroller").GetComponentsInChildren<CardProxy>().First(proxy => proxy.GetDockedCard() != null);
                 string pickedId = picked.GetDockedCard().GetItemData()._id;
                 picked.OnClick();
-                Assert.NotNull(picked.transform.Find("ConfirmSellButton"));
-                screen.SellSelectedCard();
+                StoreKit.Click(picked, "ConfirmSellButton");
                 if (StoreKit.Dialog == "DialogSellPlayers")
                 {
                     StoreKit.AnswerDialog("Confirm");

@@ -10,30 +10,32 @@ namespace Tests.Game
         [Fact]
         public void OptionsKeepMusicSoundAndAlertsAndApplyThem()
         {
-            Scripted<AudioController>(Make("AudioController"), a => a.AudioCategories = new[] { new AudioCategory { Name = "Music" } });
-            Options.Music = false;
-            Options.Sound = false;
-            Assert.Equal(0, PlayerPrefs.GetInt("MusicState", 1));
-            Assert.False(AudioController.IsMusicEnabled());
-            Assert.Equal(0f, AudioController.GetCategory("Music").Volume);
-            Assert.True(AudioController.IsSoundMuted());
+            using (new GameBoot())
+            {
+                Options.Music = false;
+                Options.Sound = false;
+                Assert.Equal(0, PlayerPrefs.GetInt("MusicState", 1));
+                Assert.False(AudioController.IsMusicEnabled());
+                Assert.Equal(0f, AudioController.GetCategory("Music").Volume);
+                Assert.True(AudioController.IsSoundMuted());
 
-            AudioController.EnableMusic(true);
-            AudioController.MuteSound(false);
-            Options.Init();                         // the saved state again
-            Assert.False(AudioController.IsMusicEnabled());
-            Assert.True(AudioController.IsSoundMuted());
-            Options.Music = true;
-            Options.Sound = true;
-            Assert.True(AudioController.IsPlaying("Boot"));
-            Assert.Equal(1f, AudioController.GetCategory("Music").Volume);
+                AudioController.EnableMusic(true);
+                AudioController.MuteSound(false);
+                Options.Init();                         // the saved state again
+                Assert.False(AudioController.IsMusicEnabled());
+                Assert.True(AudioController.IsSoundMuted());
+                Options.Music = true;
+                Options.Sound = true;
+                Assert.True(AudioController.IsPlaying("Boot"));
+                Assert.Equal(1f, AudioController.GetCategory("Music").Volume);
 
-            NotificationSystem.Instance().Send(71, DateTime.Now.AddHours(1), "Energy", "Full");
-            Options.Alerts = false;
-            Assert.False(Options.Alerts);
-            Assert.False(AndroidLocalNotification.Scheduled.ContainsKey(71));
-            Options.Alerts = true;
-            Assert.True(Options.Alerts);
+                NotificationSystem.Instance().Send(71, DateTime.Now.AddHours(1), "Energy", "Full");
+                Options.Alerts = false;
+                Assert.False(Options.Alerts);
+                Assert.False(AndroidLocalNotification.Scheduled.ContainsKey(71));
+                Options.Alerts = true;
+                Assert.True(Options.Alerts);
+            }
         }
 
         [Fact]

@@ -188,20 +188,21 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void TargetFrameRateScalesTheScreenAndHidesTheCameraForAFrame()
+        public void TheBootSetsTheFrameRateAndScalesTheScreenHidingTheCameraForAFrame()
         {
             Host.SetScreenSize(2000, 1080);
-            var camera = Make("Camera");
-            var boot = Make("Boot");
-            Scripted<TargetFrameRate>(boot, t => SceneBuild.Set(t, "camera", camera.AddComponent<Camera>()));
-            Assert.Equal(1000, Screen.width);
-            Assert.Equal(540, Screen.height);
-            Assert.Equal(2000, PlatformSettings.GetNativeWidth());
-            Assert.Equal(30, Application.targetFrameRate);
-            Assert.Equal(0.02f, Time.fixedDeltaTime);
-            Assert.False(camera.activeSelf);
-            Step(2);
-            Assert.True(camera.activeSelf);
+            using (new GameBoot(true, false))
+            {
+                var camera = GameObject.Find("Root_Boot").transform.Find("Camera").gameObject;
+                Assert.Equal(1000, Screen.width);
+                Assert.Equal(540, Screen.height);
+                Assert.Equal(2000, PlatformSettings.GetNativeWidth());
+                Assert.Equal(30, Application.targetFrameRate);
+                Assert.Equal(0.02f, Time.fixedDeltaTime);
+                Assert.False(camera.activeSelf);
+                Step(2);
+                Assert.True(camera.activeSelf);
+            }
         }
     }
 }

@@ -71,7 +71,7 @@ namespace Tests.Game
                 Assert.False(button.transform.Find("BatteryGame").gameObject.activeSelf);
                 Assert.Equal("2", Text(button.transform, "EnergyRequirement"));
 
-                button.BtnClicked();
+                button.GetComponent<Button>().onClick.Invoke();
                 Assert.False(button.GetComponent<Button>().enabled);
             }
         }
@@ -100,12 +100,13 @@ namespace Tests.Game
                 duplicates.Set(3);
                 Assert.Equal("x3", Text(duplicates.transform, "Count"));
 
-                // A card back beyond the list of rank materials falls back to the first.
+                // A card back shows its rank's material; a rank beyond the list falls back to the first.
                 CardBack back = ScreenManager.Instance.GetScreen<UIScreen_MultiPurchase>().transform.Find("CardPile/Card0/CardBack").GetComponent<CardBack>();
+                back.setRank(ItemRank.Silver);
+                Assert.Equal(ItemRank.Silver.ToString(), back.GetComponent<Image>().material.name);
                 back.setRank(ItemRank.Bronze);
                 Material first = back.GetComponent<Image>().material;
-                Assert.NotNull(first);
-                back.setRank(ItemRank.Legend);
+                back.setRank(ItemRank.Legend + 1);
                 Assert.Same(first, back.GetComponent<Image>().material);
             }
         }
