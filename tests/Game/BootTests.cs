@@ -151,7 +151,7 @@ namespace Tests.Game
                 UserData user = boot.Game.GetGameStateProxy().user;
                 int before = user.currency.balance[CurrencyType.Standard];
 
-                boot.Server.QueueEvent(teamId, "{\"EventType\":\"ThirdPartyReward\",\"ThirdPartySource\":\"SponsorPay\",\"Type\":\"VideoReward\",\"Claimed\":false,"
+                boot.Server.QueueEvent(teamId, "{\"EventType\":\"ThirdPartyReward\",\"ThirdPartySource\":\"Tapjoy\",\"Type\":\"TapJoyReward\",\"Claimed\":false,"
                     + "\"Reward\":{\"RewardType\":\"Currency\",\"Reward\":{\"Standard\":40}}}");
                 boot.Server.QueueEvent(teamId, "{\"EventType\":\"ThirdPartyVideoValidation\",\"VideoHash\":\"video-1\"}");
                 Assert.True(GameBoot.StepUntil(() => user.currency.balance[CurrencyType.Standard] == before + 40));
