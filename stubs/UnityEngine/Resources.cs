@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Load returns what the host part
-// registered (Host.RegisterResource: prefabs and other assets), else a text asset read from the
-// Resources/ folder beside the program.
+// registered (Host.RegisterResource: prefabs and other assets), else an asset read from the
+// Resources/ folder beside the program: a Texture2D from an image file, else a text asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -42,12 +43,33 @@ namespace UnityEngine
                 if (go != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
                 return null;
             }
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             string file = FindFile(path);
             if (file == null) return null;
-            TextAsset text = new TextAsset(File.ReadAllBytes(file));
-            text.name = Path.GetFileNameWithoutExtension(file);
-            return text;
+            bool image = Array.IndexOf(s_ImageExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0;
+            if (!systemTypeInstance.IsAssignableFrom(image ? typeof(Texture2D) : typeof(TextAsset))) return null;
+            Object loaded = image ? ReadTexture(File.ReadAllBytes(file)) : new TextAsset(File.ReadAllBytes(file));
+            loaded.name = Path.GetFileNameWithoutExtension(file);
+            return loaded;
+        }
+
+        private static readonly string[] s_ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".bmp", ".psd" };
+
+        private static Texture2D ReadTexture(byte[] bytes)
+        {
+            ImageResult image = ImageResult.FromMemory(bytes, ColorComponents.RedGreenBlueAlpha);
+            Texture2D texture = new Texture2D(image.Width, image.Height, TextureFormat.RGBA32, false);
+            Color32[] pixels = new Color32[image.Width * image.Height];
+            for (int y = 0; y < image.Height; y++)
+            {
+                for (int x = 0; x < image.Width; x++)
+                {
+                    // The file holds the top row first; a texture's row 0 is the bottom one.
+                    int i = ((image.Height - 1 - y) * image.Width + x) * 4;
+                    pixels[y * image.Width + x] = new Color32(image.Data[i], image.Data[i + 1], image.Data[i + 2], image.Data[i + 3]);
+                }
+            }
+            texture.SetPixels32(pixels);
+            return texture;
         }
 
         private static string FindFile(string path)

@@ -12,36 +12,22 @@ namespace Tests
     /// </summary>
     public class Jobs1CharacterTests
     {
-        private static Texture2D Layer(Color color, bool onlyFirstPixel)
-        {
-            var texture = new Texture2D(4, 4);
-            Color[] pixels = new Color[16];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                pixels[i] = onlyFirstPixel && i > 0 ? new Color(0f, 0f, 0f, 0f) : color;
-            }
-            texture.SetPixels(pixels);
-            return texture;
-        }
-
         [Fact]
-        public void TeamTextureWranglerCombinesTheTexturesLayersInThePalettesColours()
+        public void ANewTeamsTextureIsCombinedFromTheShippedLayersInItsPalettesColours()
         {
             TextureDBData texturedb = SportsDataFixture.Tuning.texturedb;
             Assert.Equal(new[] { "tex_hoops", "tex_plain", "tex_stripes" }, texturedb.textureIdList);
             Assert.Equal("team/plain", texturedb.GetTeamTexture("tex_plain", "pal_red").textures["jerseys_0"].primary.texture);
 
-            Host.RegisterResource("team/back", Layer(Color.white, false));
-            Host.RegisterResource("team/plain", Layer(Color.white, true));
-            Texture2D texture = TeamTextureWrangler.getTemporaryTeamTexture("tex_plain", "pal_blue", texturedb);
+            TeamData team = new SportsDataFixture().Proxy.userTeam;
+            TeamMergeableTexture palette = texturedb.GetTeamTexture(team.textureId, team.paletteId).textures["jerseys_0"];
+            Texture2D texture = TeamTextureWrangler.getTemporaryTeamTexture(team.textureId, team.paletteId, texturedb);
             Assert.Equal((1024, 1024), (texture.width, texture.height));
-            // Back layer tinted with the palette's first colour (30, 60, 200); the plain layer
-            // (white) covers only the first pixel.
-            Color32 back = texture.GetPixel(2, 2);
-            Assert.Equal((30, 60, 200, 255), (back.r, back.g, back.b, back.a));
-            Assert.Equal(Color.white, texture.GetPixel(0, 0));
-            Assert.Equal(0f, texture.GetPixel(10, 10).a);
-            Assert.Same(texture, TeamTextureWrangler.getTemporaryTeamTexture("tex_plain", "pal_blue", texturedb));
+            // The back layer covers the whole jersey in the palette's first colour; the pattern layer
+            // (a collar, stripes or hoops) is drawn over it in the second.
+            Color32[] expected = { ImageCombiner.ToUnityColor(palette.back.color), ImageCombiner.ToUnityColor(palette.primary.color) };
+            Assert.True(new HashSet<Color32>(texture.GetPixels32()).SetEquals(expected));
+            Assert.Same(texture, TeamTextureWrangler.getTemporaryTeamTexture(team.textureId, team.paletteId, texturedb));
             TeamTextureWrangler.deleteTexture(TeamTextureWrangler.CachedTextureGroup.TEMPORARY_TEXTURE);
         }
 
