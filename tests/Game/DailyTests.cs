@@ -105,7 +105,7 @@ namespace Tests.Game
                 }
                 Assert.True(Child("AllCompleteCover").activeSelf);
                 Assert.False(Child("SwapInfo").activeSelf);
-                Assert.Equal("Daily Challenges/DAILY_CHALLENGE_NEW_CHALLENGES_TIMER", Label("TimeLeftLabel"));
+                Assert.Equal("New challenges in", Label("TimeLeftLabel"));
             }
         }
     }

@@ -52,7 +52,7 @@ namespace Tests.Game
                 MatchFlowBehaviour.MomentState moment = f.Match.MomentStates[0];
                 Assert.Equal(MatchFixture.User.userTeam.name, Text(overlay, "playerName"));
                 Assert.Equal("0 - 0", Text(overlay, "scoreText"));
-                Assert.Equal(CardSelectMoment.GetMomentCalloutText(moment.Moment), Text(overlay, "momentText"));
+                Assert.Equal(("Pass Play", "1st Qtr"), (Text(overlay, "momentText"), Text(overlay, "timeText")));
                 Assert.Equal(moment.SelectedPlayers[0]._id, overlay.transform.Find("PlayerCard").GetComponent<CardProxyPermanent>().GetDockedPlayerCardView().GetPlayerData()._id);
 
                 foreach (bool won in new[] { true, false })

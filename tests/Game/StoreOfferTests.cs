@@ -31,7 +31,7 @@ namespace Tests.Game
                 UIScreen_Store store = StoreKit.OpenStore(StoreIAPTabType.Specials);
                 // The joined one-time offers share a combined view, the repeating one has its own.
                 StoreOfferCombinedView combined = Assert.Single(store.GetComponentsInChildren<StoreOfferCombinedView>());
-                Assert.Equal("Special Offers/Value bundle", StoreKit.Find<TMPro.TextMeshProUGUI>(combined, "Title").text);
+                Assert.Equal("Value Bundle", StoreKit.Find<TMPro.TextMeshProUGUI>(combined, "Title").text);
                 Assert.Equal("$1.99", StoreKit.Find<TMPro.TextMeshProUGUI>(StoreKit.Find<Transform>(combined, "Offer1"), "Price").text);
                 Assert.Matches("[1-9]", StoreKit.Find<TMPro.TextMeshProUGUI>(combined, "Time").text);
                 StoreOfferViewModel daily = Assert.Single(store.GetComponentsInChildren<StoreOfferViewModel>());

@@ -38,7 +38,7 @@ namespace Tests.Game
                 Assert.Single(store.GetComponentsInChildren<IAPUIEnergyVideoItem>(true));
                 Assert.Single(store.GetComponentsInChildren<IAPUIEnergyBundlePurchase>(true));
                 // Card packs: one tile a group of the tuning's pack order.
-                Assert.Equal(new[] { "Store Items/PACKS_TITLE", "Store Items/PACK_MEGA_TITLE" }, store.GetComponentsInChildren<JoinedCardPack>(true).Select(p => StoreKit.Find<TMPro.TextMeshProUGUI>(p, "Title").text));
+                Assert.Equal(new[] { "Card Packs", "Mega Pack" }, store.GetComponentsInChildren<JoinedCardPack>(true).Select(p => StoreKit.Find<TMPro.TextMeshProUGUI>(p, "Title").text));
 
                 StoreKit.Click(store, "Tab_CardPacks");
                 Assert.True(TabShown(store, StoreIAPTabType.CardPacks));
@@ -62,7 +62,7 @@ namespace Tests.Game
                 Assert.InRange(balance, 500, 650);
                 Assert.Equal(Scenes.GeneralRewards, StoreKit.Current);
                 UIScreen_GeneralRewards rewards = ScreenManager.Instance.GetScreen<UIScreen_GeneralRewards>();
-                Assert.StartsWith("Rewards/REWARD_", StoreKit.Find<TMPro.TextMeshProUGUI>(rewards, "Title").text);
+                Assert.EndsWith(" Pack", StoreKit.Find<TMPro.TextMeshProUGUI>(rewards, "Title").text);
                 Assert.True(StoreKit.Find<Transform>(StoreKit.Find<Transform>(rewards, "Spot0"), "Regular").gameObject.activeInHierarchy);
                 Assert.True(StoreKit.User.userTeam.inventory.players.Count > players);
                 string teamId = boot.Game.GetLocalTeamId();

@@ -212,6 +212,10 @@ namespace Tests.Game
                 // Five Legend cards (200 xp each) take a Bronze card to its last level (1000 xp).
                 Assert.Equal(5, Scroller.SelectedItems.Count);
                 Assert.Contains("DialogCardLimitReached", DialogNames());
+                // The dialog names the player, the level and the rank.
+                TextMeshProUGUI[] labels = ModalDialogManager.Instance.Dialogs[0].shown.GetComponentsInChildren<TextMeshProUGUI>();
+                Assert.Equal(new[] { "Max Level Reached", basePlayer.firstName + " " + basePlayer.lastName + " reaches level 5, the highest a Bronze player can reach. More cards would add nothing." },
+                    labels.Take(2).Select(l => l.text));
             }
         }
     }
