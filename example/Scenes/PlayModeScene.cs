@@ -45,7 +45,8 @@ public static class PlayModeScene
     }
 
     /// <summary>
-    /// A team's widget: record, rating, shield, name and the customize button.
+    /// A team's widget: record, rating, shield (its image with the material the team texture goes
+    /// on), name and the customize button.
     /// </summary>
     public static TeamInfoWidgetBehaviour TeamInfoWidget(GameObject parent, string name, TeamType teamType)
     {
@@ -58,7 +59,9 @@ public static class PlayModeScene
         SceneBuild.Set(rating, "ratingLabel", SceneBuild.UI<TextMeshProUGUI>(rating.gameObject, "Value"));
         SceneBuild.Set(widget, "TeamRating", rating);
         LogoShield logo = SceneBuild.UI<LogoShield>(go, "Logo");
-        SceneBuild.Set(logo, "shieldGraphic", logo.gameObject.AddComponent<Image>());
+        Image shield = logo.gameObject.AddComponent<Image>();
+        shield.material = new Material((Shader)null) { name = "Shield" };
+        SceneBuild.Set(logo, "shieldGraphic", shield);
         SceneBuild.Set(widget, "Logo", logo);
         SceneBuild.Set(widget, "TeamName", SceneBuild.UI<TextMeshProUGUI>(go, "TeamName"));
         SceneBuild.Set(widget, "TeamType", teamType);

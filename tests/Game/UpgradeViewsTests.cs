@@ -40,6 +40,8 @@ namespace Tests.Game
                 Assert.True(GameBoot.StepUntil(() => Text(Home("TeamInfo"), "Rating/Value") == rating.ToString(), 5));
                 Assert.Equal(team.name, Text(Home("TeamInfo"), "TeamName"));
                 Assert.Equal(team.record.ToString(), Text(Home("TeamInfo"), "Record/Text"));
+                // The shield shows the team's texture.
+                Assert.Equal(1024, Home("TeamInfo/Logo").GetComponent<UnityEngine.UI.Image>().material.GetTexture("_MainTex").width);
 
                 // No boost card: the boost tutorial leaves its highlight where it was.
                 Home("BoostTutorial").gameObject.SetActive(true);
