@@ -1,11 +1,10 @@
-// A match from the running game, for the example and the tests. The screens that start a match
-// (the match flow and card select screens) are not among the game's sources, so this takes their
-// steps through the game's own calls: opponents from the server's matchmaker, the interactivity
-// scenes (MatchFlowBehaviour.LoadInteractivity, then ScreenLoadComplete through the screen
-// manager), the teams, the match input (energy charged), the players' models, one card per
-// moment on the card select moments (the match input gets the moments), and the match run.
-// While it runs, Step plays the host's part: the player's scripted input through the engine's
-// Input, the animation events the game waits on, and the tutorial dialog's continue button.
+// The host's part of a match, for the example and the tests. The game's own screens start it: Play
+// on the home screen opens the pre-match screen (the opponent from the server's matchmaker), whose
+// Play opens card select (the interactivity, the teams, the match input with its energy charged,
+// each moment's cards), whose Confirm locks the cards and runs the match. This presses those
+// buttons; while the match runs, Step plays the rest of the host's part: the player's scripted input
+// through the engine's Input, the animation events the game waits on, and the tutorial dialog's
+// continue button.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,30 +12,22 @@ using System.Linq;
 using Interactivity;
 using SportsData;
 using UnityEngine;
+using UnityEngine.UI;
 using dalnevex.soccer;
 
 public sealed class MatchPlay
 {
-    public const int RegulationMoments = 7;
-    public const int OvertimeMoments = 1;
-
     /// <summary>
-    /// The moments played, the overtime one last; each has its mini-game in the interactivity scene.
+    /// The moments to play, the overtime one last, set on card select before it deals; null keeps
+    /// the scene's.
     /// </summary>
-    public MatchFlowData.Moment[] Moments =
-    {
-        MatchFlowData.Moment.Pass, MatchFlowData.Moment.Catch, MatchFlowData.Moment.PassKnockDown,
-        MatchFlowData.Moment.FieldGoal, MatchFlowData.Moment.PassDefense, MatchFlowData.Moment.JumpBall,
-        MatchFlowData.Moment.Catch, MatchFlowData.Moment.FieldGoal,
-    };
+    public MatchFlowData.Moment[] Moments;
 
     /// <summary>
     /// The player's play: true takes a target in every moment in time (the first one, or for the
     /// pass the one nearest where the swipe ends), false lets the time run out.
     /// </summary>
     public bool PickTargets = true;
-    public IMatchmaker Matchmaker;
-    public MatchFlowBehaviour.MomentState[] MomentStates;
     public bool Ended;
     public bool Exited;
 
@@ -44,134 +35,63 @@ public sealed class MatchPlay
     int mInputFrame;
     Dictionary<Animation, string> mClipEventsFired = new Dictionary<Animation, string>();
 
-    static GameStateManager Game
+    public static UIScreen_MatchFlowCardSelect CardSelect
     {
-        get { return Manager<GameStateManager>.Instance; }
+        get { return ScreenManager.Instance.GetScreen<UIScreen_MatchFlowCardSelect>(); }
     }
 
     /// <summary>
-    /// Runs a game coroutine on the game's coroutine host and steps frames until it is over.
+    /// The moments as card select locked them.
     /// </summary>
-    public static bool Run(IEnumerator routine, double seconds = 10)
+    public MatchFlowBehaviour.MomentState[] MomentStates
     {
-        bool done = false;
-        CoroutineManager.StartCoroutine(Then(routine, () => done = true));
-        return GameHost.StepUntil(() => done, seconds);
-    }
-
-    static IEnumerator Then(IEnumerator routine, Action done)
-    {
-        yield return routine;
-        done();
+        get { return CardSelect.MomentStates; }
     }
 
     /// <summary>
-    /// The interactivity and stadium scenes, loaded once; the screen manager's binding raises
-    /// ScreenLoadComplete, on which the interactivity manager and the card battle set up.
+    /// Presses a button of a screen's scene, by its path from the scene's root.
     /// </summary>
-    public static MatchFlowBehaviour LoadInteractivity()
+    public static void Press(string path)
     {
-        if (!MatchFlowBehaviour.Initialized)
-        {
-            Run(MatchFlowBehaviour.LoadInteractivity(() => { }));
-            Run(ScreenManager.Instance.BindLoadedScreens(null));
-        }
-        return MatchFlowBehaviour.Instance;
+        GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static bool ShownAndStill(Scenes scene)
+    {
+        return GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition);
     }
 
     /// <summary>
-    /// Asks the server for an opponent (a local one when it has none) and readies the match: the
-    /// interactivity, the teams, the match input, the match flow state and the players' models.
-    /// False when no opponent came or the match input could not be made (not enough energy).
+    /// Presses Play on the home screen, then Play on the pre-match screen; true once card select
+    /// has dealt the cards, false when it did not (as without the energy for the match).
     /// </summary>
-    public bool Prepare(GameType gameType = GameType.QUICK_MATCH, string difficulty = "Amateur")
+    public bool Prepare()
     {
-        Matchmaker = ServerMatchmaker.Start(Game.GetLocalTeamId(), 1, gameType, null);
-        if (!GameHost.StepUntil(() => Matchmaker.IsComplete()))
+        if (!ShownAndStill(Scenes.PlayMode))
         {
             return false;
         }
-
-        MatchFlowBehaviour flow = LoadInteractivity();
-        flow.SetupMatchTeams(Matchmaker.GetMatches()[0], Matchmaker.GetMatchmakerData());
-        TransformApi.CreateMatchInputParams input = new TransformApi.CreateMatchInputParams();
-        input.matchID = "match";
-        input.gameType = gameType;
-        input.difficulty = difficulty;
-        if (!Game.DoTransformWithResult<bool, TransformApi.CreateMatchInputParams>(TransformApi.CreateMatchInput, input))
+        Press("Root_PlayMode/PlayWithOverCharge");
+        if (!ShownAndStill(Scenes.PreMatchFlow))
         {
             return false;
         }
-        flow.Reset(Lineup(TeamType.User), Lineup(TeamType.Opponent), gameType);
-        Run(flow.LoadCharacters());
-        return true;
-    }
-
-    static List<PlayerData> Lineup(TeamType team)
-    {
-        GameStateProxy proxy = MatchFlowBehaviour.Instance.GetTeam(team);
-        return proxy.players[proxy.userTeam.lineup.players];
+        if (Moments != null)
+        {
+            CardSelect.Moments = Moments;
+        }
+        Press("Root_PreMatchFlow/PlayButton");
+        return GameHost.StepUntil(() => CardSelect.IsDealt || ScreenManager.Instance.CurrentScreen == Scenes.Store) && CardSelect.IsDealt;
     }
 
     /// <summary>
-    /// The card select moments of the match, in order.
-    /// </summary>
-    public static CardSelectMoment[] CardSelectMoments()
-    {
-        return GameObject.Find("MatchFlow/CardSelect").GetComponentsInChildren<CardSelectMoment>();
-    }
-
-    /// <summary>
-    /// Deals the moments their cards (after clearing an earlier deal): the first lineup player the
-    /// moment's rules take against the opponent's player of the same slot, each on a card select
-    /// moment. swap runs between the
-    /// deal and the lock (CardSelectMoment.SwapCards). The locked cards make the moment states and
-    /// go into the match input (MatchCardSelectData.UpdateMatchInputData).
-    /// </summary>
-    public void SelectCards(Action<CardSelectMoment[]> swap = null)
-    {
-        MatchCardSelectData data = new MatchCardSelectData();
-        List<PlayerData> players = Lineup(TeamType.User);
-        List<PlayerData> opponents = Lineup(TeamType.Opponent);
-        CardSelectMoment[] cards = CardSelectMoments();
-        CardTypes.CardInitParams cardParams = new CardTypes.CardInitParams(CardTypes.CardPrefabType.Large, CardTypes.CardSize.Large, false);
-        for (int i = 0; i < Moments.Length; i++)
-        {
-            MatchFlowData.MomentRule rule = data.GetMatchFlowData().MomentRules[Moments[i]];
-            int slot = players.FindIndex(p => rule.ValidPlayerRoles.Contains(p.role));
-            cards[i].Cleanup();
-            Run(cards[i].Init(opponents[slot], players[slot], Moments[i], i * 3600 / RegulationMoments, cardParams, p => { }, () => { }));
-        }
-        if (swap != null)
-        {
-            swap(cards);
-        }
-
-        TransformApi.MatchInputUpdateParams update = new TransformApi.MatchInputUpdateParams();
-        MomentStates = new MatchFlowBehaviour.MomentState[Moments.Length];
-        for (int i = 0; i < Moments.Length; i++)
-        {
-            cards[i].LockSelection(null);
-            MatchFlowBehaviour.MomentState state = new MatchFlowBehaviour.MomentState();
-            state.Moment = cards[i].Moment;
-            state.MomentTime = i * 3600 / RegulationMoments;
-            state.SelectedPlayers.Add(cards[i].GetPlayerData());
-            state.SelectedOpponenents.Add(cards[i].GetOpponentData());
-            cards[i].GetSkillTotals(out state.PlayerSkillsTotal, out state.OpponentSkillsTotal);
-            MomentStates[i] = state;
-            update.AddMomentData(state.Moment, state.SelectedPlayers[0], state.SelectedOpponenents[0]);
-        }
-        data.UpdateMatchInputData(update);
-    }
-
-    /// <summary>
-    /// Starts the match; Step plays it.
+    /// Confirms the cards on card select, which runs the match; Step plays it.
     /// </summary>
     public void Start()
     {
         EventManager.AddListener<MatchFlowEvent.EndMatch>(OnEndMatch);
         EventManager.AddListener<EnableSyncOnPauseEvent>(OnMatchExit);
-        MatchFlowBehaviour.Instance.Run(MomentStates, RegulationMoments, OvertimeMoments);
+        Press("Root_MatchFlowCardSelect/ConfirmButton");
     }
 
     void OnEndMatch(MatchFlowEvent.EndMatch evt, object target)
@@ -190,8 +110,8 @@ public sealed class MatchPlay
     }
 
     /// <summary>
-    /// Prepares, selects the cards and plays the whole match with the scripted player; true when it
-    /// was played to its end.
+    /// Starts the match from the home screen and plays it whole with the scripted player; true when
+    /// it was played to its end.
     /// </summary>
     public bool PlayMatch(double seconds = 120)
     {
@@ -199,7 +119,6 @@ public sealed class MatchPlay
         {
             return false;
         }
-        SelectCards();
         Start();
         return PlayUntil(() => Exited, seconds);
     }

@@ -1,7 +1,8 @@
 // The start: plays the Unity engine's part for the game's code in a plain console process. It
 // starts the game server's stand-in, loads the boot scene (the game's own boot, ManagerBehaviour and
 // MainBootstrap, registers the install, loads the tuning and creates the team), steps frames and
-// prints what happened; then it opens the store and buys a card pack, and plays a match.
+// prints what happened; then it opens the store and buys a card pack, and plays a match started by
+// pressing Play.
 // "sportsdata" runs the rules library on its own.
 using System;
 using System.Linq;
@@ -68,15 +69,20 @@ public static class Program
             }
             Console.WriteLine("new balances: " + string.Join(", ", team.user.currency.balance.Select(kv => kv.Key + "=" + kv.Value)));
 
-            // A match: the opponent from the server's matchmaker, one card a moment, and the moments
-            // played through the mini-games with scripted input (MatchPlay).
+            // A match, started from the game's screens: back home from the rewards, Play on the home
+            // screen and on the pre-match screen (the opponent from the server's matchmaker), the
+            // cards dealt on card select and confirmed; the moments played through the mini-games
+            // with scripted input (MatchPlay).
+            MatchPlay.Press("Root_GeneralRewards/Continue");
+            GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.Store && !ScreenManager.Instance.IsInTransition);
+            ScreenManager.Instance.BackButtonSelected(); // the top menu's back button
             MatchPlay match = new MatchPlay();
             if (match.PlayMatch())
             {
                 int score, opponentScore;
                 MatchFlowBehaviour.Instance.GetScores(out score, out opponentScore);
                 MatchResultData played = team.GetDocument<MatchResultData>();
-                Console.WriteLine("match against " + MatchFlowBehaviour.Instance.GetTeam(TeamType.Opponent).userTeam.name + ": " + string.Join(", ", played.MomentState.Select((won, i) => match.Moments[i] + (won ? " made" : " missed"))));
+                Console.WriteLine("match against " + MatchFlowBehaviour.Instance.GetTeam(TeamType.Opponent).userTeam.name + ": " + string.Join(", ", played.MomentState.Select((won, i) => match.MomentStates[i].Moment + (won ? " made" : " missed"))));
                 Console.WriteLine("score " + score + " - " + opponentScore + ", " + MatchFlowBehaviour.Instance.GetMatchResult() + "; record " + team.userTeam.record);
                 GameHost.StepUntil(() => host.Server.GetTeamState(game.GetLocalTeamId()).SelectToken("team.record.GamesPlayed") != null);
                 Console.WriteLine("the server's record of the team: " + host.Server.GetTeamState(game.GetLocalTeamId()).SelectToken("team.record").ToString(Newtonsoft.Json.Formatting.None));

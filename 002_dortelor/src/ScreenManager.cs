@@ -35,7 +35,7 @@ public class ScreenManager : MonoBehaviour, IScreenManager
 	private static readonly Scenes[] MainScenes =
 	{
 		Scenes.TopMenu, Scenes.PlayMode, Scenes.Store, Scenes.Upgrade, Scenes.KnockOut, Scenes.GeneralRewards,
-		Scenes.PreMatchFlow, Scenes.SlotMachine, Scenes.MultiPurchase, Scenes.DailyChallenges,
+		Scenes.PreMatchFlow, Scenes.MatchFlowCardSelect, Scenes.SlotMachine, Scenes.MultiPurchase, Scenes.DailyChallenges,
 		Scenes.TournamentRewardsList, Scenes.PlayerResults, Scenes.Splash,
 	};
 

@@ -2,8 +2,8 @@ using dalnevex.soccer;
 using UnityEngine;
 
 /// <summary>
-/// The screen before a match: both teams' widgets, and Play, which hands the match its cup data
-/// (for a cup match) and moves on to the match flow.
+/// The screen before a match: both teams' widgets, the opponent asked of the server's matchmaker,
+/// and Play, which hands the match its cup data (for a cup match) and moves on to card select.
 /// </summary>
 public class UIScreen_PreMatchFlow : UIScreen
 {
@@ -33,12 +33,16 @@ public class UIScreen_PreMatchFlow : UIScreen
 
 	[SerializeField] private TeamInfoWidgetBehaviour userTeamWidget;
 
+	private IMatchmaker _matchmaker;
+
 	protected override void OnSetup(IModel model, bool cachedModel)
 	{
 		if (userTeamWidget != null)
 		{
 			userTeamWidget.OnInitialize();
 		}
+		// The server's matchmaker (a local opponent when the server has none).
+		_matchmaker = ServerMatchmaker.Start(GameStateManager.Instance.GetLocalTeamId(), 1, SportsData.GameType.QUICK_MATCH, null);
 	}
 
 	public override void OnTransitionInComplete()
@@ -51,7 +55,8 @@ public class UIScreen_PreMatchFlow : UIScreen
 	}
 
 	/// <summary>
-	/// Starts the match: the cup data goes to the match flow, whose scene comes up.
+	/// Starts the match: the cup data goes to the match flow, and card select comes up with the
+	/// opponent's matchmaker.
 	/// </summary>
 	public void OnPlay()
 	{
@@ -60,7 +65,8 @@ public class UIScreen_PreMatchFlow : UIScreen
 		{
 			MatchFlowBehaviour.Instance.SetMatchCupData(model != null ? model.CupData : null);
 		}
-		ScreenManager.Instance.ShowScreen(Scenes.MatchFlow, "Default_In", "Default_Out", null, true, false, PreviousScreenBehaviour.NoAdd);
+		ScreenManager.Instance.ShowScreen<UIScreen_MatchFlowCardSelect>("Default_In", "Default_Out", cardSelect =>
+			cardSelect.Setup(new UIScreen_MatchFlowCardSelect.SetupParams(_matchmaker, model != null && model.UseOverCharge)), true, false, PreviousScreenBehaviour.NoAdd);
 	}
 
 	protected override void OnBackButtonUndefined()

@@ -1,7 +1,6 @@
 // The interactivity scene ("Interactivity", loaded additively by MatchFlowBehaviour.LoadInteractivity):
-// - "MatchFlow": the match flow, the character model and card render managers, the card select
-//   moments, the interactivity overlay (cards, probability wheel) and the card
-//   battle.
+// - "MatchFlow": the match flow, the character model and card render managers, the interactivity
+//   overlay (cards, probability wheel) and the card battle.
 // - "Root_Interactivity": the football interactivity manager with its environment, the shared
 //   objects (players, interactive canvas, the cutscene camera actor, the ball) and one game script
 //   object per moment under "GameScripts": the passing plays (Pass, Catch, PassDefense, JumpBall)
@@ -20,7 +19,6 @@ public static class InteractivityScene
 {
     public static void Build()
     {
-        CardSelectMoment momentPrefab = CardSelectMomentPrefab.Build();
         GameObject targetPrefab = MatchTargetPrefab.Build();
         CharacterModelPrefab.Build();
 
@@ -34,11 +32,6 @@ public static class InteractivityScene
         render.RenderCamera = SceneBuild.Child<Camera>(flow, "CardRenderCamera");
         render.ModelSpot = SceneBuild.Child(flow, "ModelSpot").transform;
         render.PictureSizesSD = new[] { new TextureManager.TextureDim(64, 64), new TextureManager.TextureDim(128, 128), new TextureManager.TextureDim(256, 256) };
-        GameObject select = SceneBuild.Child(flow, "CardSelect");
-        for (int i = 0; i < 8; i++)
-        {
-            Object.Instantiate(momentPrefab, select.transform).name = "Moment" + i;
-        }
         BuildOverlay(flow);
         BuildCardBattle(flow);
 

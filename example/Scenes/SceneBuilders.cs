@@ -11,6 +11,8 @@ public static class SceneBuilders
         Host.RegisterScene("TopMenu", TopMenuScene.Build);
         Host.RegisterScene("Upgrade", UpgradeScene.Build);
         Host.RegisterScene("PlayerResults", PlayerResultsScene.Build);
+        Host.RegisterScene("PreMatchFlow", PreMatchFlowScene.Build);
+        Host.RegisterScene("MatchFlowCardSelect", MatchFlowCardSelectScene.Build);
         Host.RegisterScene("DailyChallenges", DailyChallengesScene.Build);
         Host.RegisterScene("TournamentRewardsList", TournamentRewardsListScene.Build);
         Host.RegisterScene("Store", StoreScene.Build);

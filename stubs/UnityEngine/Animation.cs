@@ -158,8 +158,12 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
         public int GetInteger(string name) { return Get<int>(name); }
 
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
-        public void SetLookAtWeight(float weight) { }
+        /// <summary>The head's look-at target and weight (0 none, 1 full) the IK pass was given.</summary>
+        internal Vector3 m_LookAtPosition;
+        internal float m_LookAtWeight;
+
+        public void SetLookAtPosition(Vector3 lookAtPosition) { m_LookAtPosition = lookAtPosition; }
+        public void SetLookAtWeight(float weight) { m_LookAtWeight = weight; }
 
         internal void AddTransition(string fromState, string condition, string toState, int layer)
         {
@@ -187,13 +191,17 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs the controllers of the enabled animators on active objects (Host.Step).</summary>
+        /// <summary>
+        /// Runs the controllers of the enabled animators on active objects, then their IK pass:
+        /// OnAnimatorIK(layer 0) to the scripts on the animator's object (Host.Step).
+        /// </summary>
         internal static void UpdateAll()
         {
             foreach (Object o in FindObjectsOfType(typeof(Animator)))
             {
                 Animator a = (Animator)o;
                 if (a.enabled && a.m_Controller != null) a.UpdateTransitions();
+                if (a.enabled) Messages.Send(a.gameObject, "OnAnimatorIK", 0);
             }
         }
     }

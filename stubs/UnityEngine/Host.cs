@@ -22,7 +22,7 @@ namespace UnityEngine
         /// <summary>
         /// Advances one frame: game time moves by deltaTime (scaled by Time.timeScale), levels asked
         /// for with LoadLevel*Async are built, then Start (before a script's first Update), Update,
-        /// due Invoke calls, coroutines, animator transitions, LateUpdate, pending Destroy calls,
+        /// due Invoke calls, coroutines, animator transitions and IK, LateUpdate, pending Destroy calls,
         /// the cameras' OnPreRender/OnPostRender, OnGUI and WaitForEndOfFrame coroutines run, in
         /// the engine's order.
         /// </summary>
@@ -196,6 +196,13 @@ namespace UnityEngine
             start = Debug.s_LineStart;
             end = Debug.s_LineEnd;
             return Debug.s_LineColor;
+        }
+
+        /// <summary>The weight and position of the head's look-at an animator's IK pass last set.</summary>
+        public static float LookAt(Animator animator, out Vector3 position)
+        {
+            position = animator.m_LookAtPosition;
+            return animator.m_LookAtWeight;
         }
 
         /// <summary>The clip an Animation last played, or null.</summary>

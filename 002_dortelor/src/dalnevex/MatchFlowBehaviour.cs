@@ -980,6 +980,11 @@ namespace dalnevex
 					_state.Score.Add( quit_score_add );
 					_state.Score.Add( quit_score_add );
 					_state.Score.Add( quit_score_add );
+
+					// The game state's result drops the moments played too (a new one from the match
+					// input), so it is written as the loss of an aborted match, not scored from them.
+					MatchInputData quitInput = GetTeam(TeamType.User).GetDocument<MatchInputData>();
+					new MatchCardSelectData().UpdateMatchInputData( new TransformApi.MatchInputUpdateParams() { MomentData = quitInput.MomentData, wasSimulated = quitInput.wasSimulated } );
 				}
 
 				if(!TutorialManagerBehaviour.IsTutorialComplete(INTERACTIVITY_LEVEL_NAME))
