@@ -74,6 +74,20 @@ namespace Tests.Game
             Assert.True(Vector3.Distance(Vector3.right, lookAt.transform.forward) < 0.001f);
             Assert.Equal(new Vector3(10, 0.01f, 0), shadow.transform.position);
             Assert.Equal(Quaternion.identity, shadow.transform.rotation);
+
+            // A receiver's head turns to the ball in front of it through the animator's IK pass,
+            // and holds its last look while the weight fades with the ball behind.
+            var ball = Make("Ball").AddComponent<Interactivity.Ball>();
+            ball.transform.position = new Vector3(0, 1, 10);
+            var head = Make("Receiver", null, typeof(Animator)).AddComponent<Interactivity.LookAtScript>();
+            Step();
+            Vector3 look;
+            Assert.Equal(head.MaxLookWeight, Host.LookAt(head.GetComponent<Animator>(), out look));
+            Assert.Equal(ball.transform.position, look);
+            ball.transform.position = new Vector3(0, 1, -10);
+            Step(30);
+            Assert.InRange(Host.LookAt(head.GetComponent<Animator>(), out look), 0.01f, head.MaxLookWeight - 0.01f);
+            Assert.Equal(new Vector3(0, 1, 10), look);
         }
 
         [Fact]

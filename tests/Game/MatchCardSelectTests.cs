@@ -8,17 +8,33 @@ namespace Tests.Game
     public class MatchCardSelectTests
     {
         [Fact]
-        public void LockedMomentsShowTheirDeltaAndGoIntoTheMatchInput()
+        public void PlayLeadsThroughPreMatchToCardSelectWhoseSwapAndLockedCardsGoIntoTheMatchInput()
         {
             using (MatchFixture f = new MatchFixture())
             {
                 Assert.True(f.Match.Prepare());
-                f.Match.SelectCards();
-                CardSelectMoment[] cards = MatchPlay.CardSelectMoments();
+                Assert.Equal(Scenes.MatchFlowCardSelect, ScreenManager.Instance.CurrentScreen);
+                CardSelectMoment[] cards = MatchPlay.CardSelect.CardSelectMoments;
+                string quarterback = cards[0].GetPlayerData()._id;
+                string runningBack = cards[1].GetPlayerData()._id;
+                string receiver = cards[5].GetPlayerData()._id;
+                // A tap on one moment's card, then on another's, moves the first card there. Pass takes
+                // a QB, Catch a WR or RB (the lineup's RB comes first), JumpBall a WR; only the card
+                // moving in is checked.
+                Tap(cards[0]);
+                Tap(cards[1]);
+                Tap(cards[5]);
+                Tap(cards[1]);
+                f.Match.Start();
+
+                MatchFlowBehaviour.MomentState[] states = f.Match.MomentStates;
+                Assert.Equal(quarterback, states[0].SelectedPlayers[0]._id);
+                Assert.Equal(receiver, states[1].SelectedPlayers[0]._id);
+                Assert.Equal(runningBack, states[5].SelectedPlayers[0]._id);
                 MatchInputData input = MatchFixture.User.GetDocument<MatchInputData>();
-                for (int i = 0; i < f.Match.Moments.Length; i++)
+                for (int i = 0; i < states.Length; i++)
                 {
-                    MatchFlowBehaviour.MomentState state = f.Match.MomentStates[i];
+                    MatchFlowBehaviour.MomentState state = states[i];
                     int delta = state.PlayerSkillsTotal - state.OpponentSkillsTotal;
                     Assert.Equal(state.SelectedPlayers[0].GetSkillValue() - state.SelectedOpponenents[0].GetSkillValue(), delta);
                     Assert.Equal(delta > 0 ? "+" + delta : delta.ToString(), cards[i].DeltaValueText.text);
@@ -31,27 +47,9 @@ namespace Tests.Game
             }
         }
 
-        [Fact]
-        public void SwapsFollowTheMomentRules()
+        static void Tap(CardSelectMoment card)
         {
-            using (MatchFixture f = new MatchFixture())
-            {
-                Assert.True(f.Match.Prepare());
-                string runningBack = null, receiver = null;
-                f.Match.SelectCards(cards =>
-                {
-                    // Pass takes a QB; Catch a WR or RB (the lineup's RB comes first); JumpBall a WR.
-                    Assert.False(CardSelectMoment.SwapCards(cards[0], cards[1]));
-                    Assert.False(CardSelectMoment.SwapCards(cards[1], cards[5]));
-                    runningBack = cards[1].GetPlayerData()._id;
-                    receiver = cards[5].GetPlayerData()._id;
-                    // Only the card moving into the destination is checked.
-                    Assert.True(CardSelectMoment.SwapCards(cards[5], cards[1]));
-                });
-                Assert.Equal(receiver, f.Match.MomentStates[1].SelectedPlayers[0]._id);
-                Assert.Equal(runningBack, f.Match.MomentStates[5].SelectedPlayers[0]._id);
-                Assert.Equal(PlayerRole.RB, f.Match.MomentStates[5].SelectedPlayers[0].role);
-            }
+            card.LockSwapButton.onClick.Invoke();
         }
     }
 }

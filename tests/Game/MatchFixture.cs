@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Tests.Game
 {
     /// <summary>
-    /// A booted game for one match test, and the match played on it (MatchPlay, as the example plays
-    /// it). Dispose drops the match's scenes (the match flow takes the interactivity and stadium with
+    /// A booted game for one match test, and the match played on it from the game's screens
+    /// (MatchPlay, as the example plays it). Dispose drops the match's scenes (the match flow takes the interactivity and stadium with
     /// it) and models, and stops the server.
     /// </summary>
     public sealed class MatchFixture : IDisposable
@@ -31,12 +31,11 @@ namespace Tests.Game
         }
 
         /// <summary>
-        /// Prepares the match, deals the cards and starts it.
+        /// Presses Play through to card select, which deals the cards, and confirms them.
         /// </summary>
         public MatchFixture Start()
         {
             Assert(Match.Prepare());
-            Match.SelectCards();
             Match.Start();
             return this;
         }

@@ -104,7 +104,6 @@ namespace Tests.Game
                     MatchFlowData.Moment.Catch, MatchFlowData.Moment.FieldGoal, MatchFlowData.Moment.JumpBall, MatchFlowData.Moment.Catch };
                 Assert.True(f.Match.Prepare());
                 FootballInteractivityManager.Instance.ForceTutorials = true;
-                f.Match.SelectCards();
                 f.Match.Start();
                 Assert.True(f.Match.PlayUntil(() => MomentsPlayed == 3));
 

@@ -37,13 +37,15 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void WithoutEnergyNoMatchInputIsMade()
+        public void WithoutEnergyNoMatchInputIsMadeAndTheEnergyStoreOpens()
         {
             using (MatchFixture f = new MatchFixture())
             {
                 MatchFixture.Game.DoTransform(TransformApi.__DebugClearEnergy);
                 Assert.False(f.Match.Prepare());
                 Assert.Null(MatchFixture.User.GetDocument<MatchInputData>());
+                // Card select opens the energy store instead.
+                Assert.Equal(StoreIAPTabType.Energy, ScreenManager.Instance.GetScreen<UIScreen_Store>().GetCachedModel<UIScreen_Store.SetupParams>().TabType);
             }
         }
 

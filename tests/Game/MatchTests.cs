@@ -11,7 +11,7 @@ namespace Tests.Game
     public class MatchTests
     {
         [Fact]
-        public void AMatchIsPlayedThroughTheMiniGamesAndItsRecordAndRewardsWritten()
+        public void AMatchStartedWithPlayIsPlayedThroughTheMiniGamesAndItsRecordAndRewardsWritten()
         {
             using (MatchFixture f = new MatchFixture())
             {
@@ -23,13 +23,13 @@ namespace Tests.Game
                 // Each moment scored as the match flow tuning says for its result.
                 MatchResultData played = MatchFixture.User.GetDocument<MatchResultData>();
                 MatchFlowData flow = MatchFixture.Game.tuning.matchflow;
-                int[] scores = played.MomentState.Select((won, i) => flow.GetScore(f.Match.Moments[i], won)).ToArray();
+                int[] scores = played.MomentState.Select((won, i) => flow.GetScore(f.Match.MomentStates[i].Moment, won)).ToArray();
                 int player, opponent;
                 MatchFlowBehaviour.Instance.GetScores(out player, out opponent);
                 Assert.Equal(scores.Where(s => s > 0).Sum(), player);
                 Assert.Equal(-scores.Where(s => s < 0).Sum(), opponent);
                 // Overtime after a level regulation, or with the user less than a touchdown behind.
-                int behind = -scores.Take(MatchPlay.RegulationMoments).Sum();
+                int behind = -scores.Take(flow.RegulationMomentCount).Sum();
                 Assert.Equal(behind >= 0 && behind < 7 ? 8 : 7, played.MomentState.Count);
 
                 MatchResult result = player > opponent ? MatchResult.Win : player < opponent ? MatchResult.Loss : MatchResult.Draw;
@@ -67,12 +67,17 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void PauseResumesAndAConfirmedQuitIsScoredAsALoss()
+        public void PauseResumesAndAQuitWhileAheadIsWrittenAsALossWithoutWinRewards()
         {
             using (MatchFixture f = new MatchFixture())
             {
-                f.Match.PickTargets = false;
+                // Offensive moments only: the opponent can't score, the first one made puts the user ahead.
+                f.Match.Moments = new[] { MatchFlowData.Moment.Pass, MatchFlowData.Moment.Catch, MatchFlowData.Moment.JumpBall, MatchFlowData.Moment.Catch,
+                    MatchFlowData.Moment.JumpBall, MatchFlowData.Moment.Catch, MatchFlowData.Moment.Pass, MatchFlowData.Moment.Catch };
+                int player = 0, opponent = 0;
+                int players = MatchFixture.User.userTeam.inventory.players.Count;
                 f.Start();
+                Assert.True(f.Match.PlayUntil(() => { MatchFlowBehaviour.Instance.GetScores(out player, out opponent); return player > opponent; }));
                 Transform canvas = Interactivity.FootballInteractivityManager.Instance.GetInteractivityCanvas().transform;
                 GameObject pauseButton = canvas.FindChildOnlyByName("PauseButton").gameObject;
                 Assert.True(f.Match.PlayUntil(() => pauseButton.activeSelf));
@@ -88,14 +93,17 @@ namespace Tests.Game
                 Press(canvas, "YesButton");
                 Assert.True(f.Match.PlayUntil(() => f.Match.Exited));
 
-                int player, opponent;
                 MatchFlowBehaviour.Instance.GetScores(out player, out opponent);
                 Assert.Equal(0, player);
                 Assert.Equal(21, opponent);
                 Assert.Equal(MatchResult.Loss, MatchFlowBehaviour.Instance.GetMatchResult());
-                // The record is written from the moments the state holds: the one left, missed.
-                Assert.Equal(new[] { false }, MatchFixture.User.GetDocument<MatchResultData>().MomentState);
+                // Written as the aborted match's loss: no moment scored, a loss's rewards (no player card).
+                Assert.Empty(MatchFixture.User.GetDocument<MatchResultData>().MomentState);
+                Assert.Equal(1, MatchFixture.User.userTeam.record[MatchResult.Loss]);
                 Assert.Equal(1, MatchFixture.User.userTeam.record.GamesPlayed);
+                Assert.Equal(players, MatchFixture.User.userTeam.inventory.players.Count);
+                string team = MatchFixture.Game.GetLocalTeamId();
+                Assert.True(GameBoot.StepUntil(() => (int?)f.Boot.Server.GetTeamState(team).SelectToken("team.record.Losses") == 1, 10));
             }
         }
 
