@@ -6,9 +6,7 @@
 // through the engine's Input, the animation events the game waits on, and the tutorial dialog's
 // continue button.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using Interactivity;
 using SportsData;
 using UnityEngine;

@@ -73,6 +73,7 @@ public static class Program
             // screen and on the pre-match screen (the opponent from the server's matchmaker), the
             // cards dealt on card select and confirmed; the moments played through the mini-games
             // with scripted input (MatchPlay).
+            ScreenManager.Instance.OnSceneChange += scene => Console.WriteLine("screen: " + scene);
             MatchPlay.Press("Root_GeneralRewards/Continue");
             GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.Store && !ScreenManager.Instance.IsInTransition);
             ScreenManager.Instance.BackButtonSelected(); // the top menu's back button
