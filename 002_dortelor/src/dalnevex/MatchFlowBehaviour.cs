@@ -984,7 +984,7 @@ namespace dalnevex
 					// The game state's result drops the moments played too (a new one from the match
 					// input), so it is written as the loss of an aborted match, not scored from them.
 					MatchInputData quitInput = GetTeam(TeamType.User).GetDocument<MatchInputData>();
-					new MatchCardSelectData().UpdateMatchInputData( new TransformApi.MatchInputUpdateParams() { MomentData = quitInput.MomentData, wasSimulated = quitInput.wasSimulated } );
+					GameStateManager.Instance.DoTransform( TransformApi.UpdateMatchInputData, new TransformApi.MatchInputUpdateParams() { MomentData = quitInput.MomentData, wasSimulated = quitInput.wasSimulated } );
 				}
 
 				if(!TutorialManagerBehaviour.IsTutorialComplete(INTERACTIVITY_LEVEL_NAME))
