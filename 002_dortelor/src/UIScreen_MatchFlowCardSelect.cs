@@ -67,6 +67,10 @@ public class UIScreen_MatchFlowCardSelect : UIScreen
 		}
 	}
 
+	/// <summary>
+	/// Waits for the opponent and for this screen to be in (the screen manager drops a new screen
+	/// asked for during a transition).
+	/// </summary>
 	private IEnumerator Deal(SetupParams setupParams)
 	{
 		while (!setupParams.Matchmaker.IsComplete() || ScreenManager.Instance.IsInTransition)
