@@ -74,7 +74,7 @@ public class IAPUICardPackItem : IAPUIItem
 	        var tuning = dalnevex.soccer.GameStateManager.Instance.tuning;
 
 	        CurrencyDict cost;
-	        // CanPurchase also fills cost; without enough funds the gold dialog is shown.
+	        // CanPurchase also fills cost; without enough funds the dialog for the currency short is shown.
 	        if (CardPackStoreItem.CanPurchase(userData, tuning, cardPackType, out cost))
 	        {
 		        TransformApi.PurchaseCardPackParams param = new TransformApi.PurchaseCardPackParams();
@@ -116,7 +116,7 @@ public class IAPUICardPackItem : IAPUIItem
 	        }
 	        else
 	        {
-		        ModalDialogManager.Instance.ShowGoldDialog();
+		        ModalDialogManager.Instance.ShowInsufficientFundsDialog(cost);
 	        }
         }
 

@@ -19,6 +19,12 @@ public class OfferWallManager
 		}
 	}
 
+	private OfferWallManager()
+	{
+		// Pairs with the DisableSyncOnPauseEvent raised when the offer wall is shown.
+		TapjoyPlugin.offersClosed += () => EventManager.Raise(new EnableSyncOnPauseEvent() { Reason = "TapjoyOfferWall" });
+	}
+
 	public void ShowOfferWall()
 	{
 		if (TapjoyPlugin.IsConnected)

@@ -515,17 +515,32 @@ namespace Sky.Server
 
         /// <summary>
         /// The default verdict: SportsData's ExecTransaction replays the transforms on StartState with the shipped
-        /// tuning and compares the outcome with the client's ResultState.
+        /// tuning and compares the outcome with the client's ResultState. CupModeSim's opponent cache is static, so
+        /// in-process it holds the client's teams: the replay starts with it empty, as a server of its own would,
+        /// and the client's entries are put back after it.
         /// </summary>
         private JObject Replay(JObject transaction)
         {
+            var clientOpponents = new Dictionary<string, dortelor.tech.hhDictionary<CupModeTeam, GameStateData>>(CupModeSim.OpponentGameStateData());
+            CupModeSim.ClearOpponentGameStateData();
             var output = new MemoryStream();
-            using (var reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(transaction.ToString(Formatting.None)))))
-            using (var writer = new StreamWriter(output))
+            try
             {
-                ExecTransaction.AcceptCallback(reader, writer, tuning);
-                writer.Flush();
-                return ParseObject(Encoding.UTF8.GetString(output.ToArray()));
+                using (var reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(transaction.ToString(Formatting.None)))))
+                using (var writer = new StreamWriter(output))
+                {
+                    ExecTransaction.AcceptCallback(reader, writer, tuning);
+                    writer.Flush();
+                    return ParseObject(Encoding.UTF8.GetString(output.ToArray()));
+                }
+            }
+            finally
+            {
+                CupModeSim.ClearOpponentGameStateData();
+                foreach (var cup in clientOpponents)
+                {
+                    CupModeSim.OpponentGameStateData().Add(cup.Key, cup.Value);
+                }
             }
         }
 

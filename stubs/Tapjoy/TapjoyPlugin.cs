@@ -1,5 +1,5 @@
 // Stand-in for the Tapjoy plugin (offers, rewarded video events): the service is there and idle,
-// so a connect request succeeds and there is never content to show.
+// so a connect request succeeds and there is never content to show (the offer wall closes at once).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,6 +8,7 @@ public class TapjoyPlugin : MonoBehaviour
 {
 	public static event Action connectCallSucceeded;
 	public static event Action connectCallFailed;
+	public static event Action offersClosed;
 
 	public static bool IsConnected { get; private set; }
 	public static bool IsPaused { get; private set; }
@@ -22,10 +23,13 @@ public class TapjoyPlugin : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows Tapjoy's offer wall; the idle service has no offers, so nothing appears.
+	/// Shows Tapjoy's offer wall; the idle service has no offers, so nothing appears and the wall
+	/// closes at once.
 	/// </summary>
 	public static void ShowOffers()
 	{
+		if (offersClosed != null)
+			offersClosed();
 	}
 
 	public static void AppPause()

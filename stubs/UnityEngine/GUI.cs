@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the immediate-mode GUI (IMGUI). It draws nothing; controls
-// return what the host part pressed or typed for the frame (Host.PressGUIButton/TypeGUIText), and
-// otherwise the value they were given.
+// return what the host part pressed, typed or dragged for the frame (Host.PressGUIButton/TypeGUIText/
+// DragGUISlider), and otherwise the value they were given.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,6 +11,8 @@ namespace UnityEngine
         private static readonly List<string> s_Pending = new List<string>();
         private static string s_Typed;
         private static string s_PendingTyped;
+        private static float? s_Dragged;
+        private static float? s_PendingDragged;
 
         public static Color color { get; set; } = Color.white;
         public static Color backgroundColor { get; set; } = Color.white;
@@ -20,6 +22,7 @@ namespace UnityEngine
 
         internal static void Press(string text) { s_Pending.Add(text); }
         internal static void Type(string text) { s_PendingTyped = text; }
+        internal static void Drag(float value) { s_PendingDragged = value; }
 
         internal static void BeginFrame()
         {
@@ -28,12 +31,15 @@ namespace UnityEngine
             s_Pending.Clear();
             s_Typed = s_PendingTyped;
             s_PendingTyped = null;
+            s_Dragged = s_PendingDragged;
+            s_PendingDragged = null;
         }
 
         internal static void EndFrame()
         {
             s_Pressed.Clear();
             s_Typed = null;
+            s_Dragged = null;
         }
 
         internal static bool TakePress(string text)
@@ -64,7 +70,14 @@ namespace UnityEngine
 
         public static bool Toggle(Rect position, bool value, string text) { return TakePress(text) ? !value : value; }
 
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
+        {
+            if (s_Dragged == null) return value;
+            float dragged = Mathf.Clamp(s_Dragged.Value, leftValue, rightValue);
+            s_Dragged = null;
+            changed = true;
+            return dragged;
+        }
 
         public static int Toolbar(Rect position, int selected, string[] texts)
         {

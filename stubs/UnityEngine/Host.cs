@@ -124,6 +124,9 @@ namespace UnityEngine
         /// <summary>Text that the next GUI.TextField drawn during OnGUI returns.</summary>
         public static void TypeGUIText(string text) { GUI.Type(text); }
 
+        /// <summary>The value (within its range) that the next GUI.HorizontalSlider drawn during OnGUI returns.</summary>
+        public static void DragGUISlider(float value) { GUI.Drag(value); }
+
         public static void SetScreenSize(int width, int height) { Screen.SetSize(width, height); }
 
         public static void SetPlatform(RuntimePlatform platform) { Application.s_Platform = platform; }

@@ -77,8 +77,8 @@ namespace SportsData
             // The player's real match is recorded before the simulation so the completion check
             // sees it.
             userRecord[scoreResults.MatchResult]++;
-            userRecord.GoalsScored += scoreResults.PlayerScore;
-            userRecord.GoalsConceded += scoreResults.OpponentScore;
+            userRecord.GoalsScored += scoreResults.PlayerGoals;
+            userRecord.GoalsConceded += scoreResults.OpponentGoals;
 
             var gameStateProxy = new GameStateProxy(gameState, null); // no tuning overrides needed at this point
             var finalState = DailyTrophySim.UpdateDailyTrophy(gameStateProxy, currentTicks); // update daily trophy state w/o timeSinceStart

@@ -428,7 +428,8 @@ namespace SportsData {
       doc.activeList = new List<DailyChallengeState.ChallengeState>();
       doc.challengesReference = dailyChallengeTuning.ActiveDayChallengeGroup;
 
-      List<String> usedChallenges = new List<String>();
+      // carried-over challenges are used too, so no new pick repeats one
+      List<String> usedChallenges = SavedChallenges.Values.Select(state => state.challengeName).ToList();
 
       for (int i = 0, ie = dailyChallengeTuning.DayChallengesGroup[doc.challengesReference].Count; i < ie; ++i) {
         if (SavedChallenges.ContainsKey(i)) {
