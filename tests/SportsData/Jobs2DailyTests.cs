@@ -69,16 +69,28 @@ namespace Tests
                 // The menu badge's count marks it claimable.
                 Assert.Equal(1, new DailyChallengeModel(f.Manager, f.Proxy, f.Params.tuning.dailychallenge).GetClaimableChallengesCount());
             });
-            SportsDataFixture.At(Saturday, () => {
-                var model = new DailyChallengeModel(f.Manager, f.Proxy, f.Params.tuning.dailychallenge);
-                model.GetTodaysChallenges();
-                var state = f.Proxy.GetDocument<DailyChallengeState>();
-                Assert.Equal(1, model.GetSwapsLeft());
-                var carried = state.activeList.Single(c => c.challengeSlot == 2);
-                Assert.Equal(kept, carried.challengeName);
-                Assert.True(carried.carryOver);
-                Assert.Equal(TimeSpan.FromHours(12), model.GetTimeRemaining());
-            });
+            // Carried from day to day, it is never picked again beside itself, and it pays when claimed.
+            for (int day = 1; day <= 4; day++)
+            {
+                SportsDataFixture.At(SportsDataFixture.Start.AddDays(day), () => {
+                    var model = new DailyChallengeModel(f.Manager, f.Proxy, f.Params.tuning.dailychallenge);
+                    List<IDailyChallengeInstance> today = model.GetTodaysChallenges();
+                    var state = f.Proxy.GetDocument<DailyChallengeState>();
+                    Assert.Equal(1, model.GetSwapsLeft());
+                    var carried = state.activeList.Single(c => c.challengeSlot == 2);
+                    Assert.Equal(kept, carried.challengeName);
+                    Assert.True(carried.carryOver);
+                    Assert.Equal(3, state.activeList.Select(c => c.challengeName).Distinct().Count());
+                    Assert.Equal(TimeSpan.FromHours(12), model.GetTimeRemaining());
+                    if (day == 4)
+                    {
+                        var before = new CurrencyDict(f.Proxy.user.currency.balance);
+                        GeneralReward paid = today[2].ClaimChallengeReward();
+                        Assert.NotEmpty(paid.Currency);
+                        Assert.All(paid.Currency, kv => Assert.Equal(before.get(kv.Key, 0) + kv.Value, f.Balance(kv.Key)));
+                    }
+                });
+            }
         }
 
         [Fact]
@@ -132,6 +144,7 @@ namespace Tests
 
             // A lost trophy match costs its entry fee and counts in the user's row.
             int standard = f.Balance(CurrencyType.Standard);
+            ScoreResults score = null;
             SportsDataFixture.At(start.AddHours(2), () => {
                 Assert.True(Jobs2MatchTests.StartMatch(f, GameType.DAILY_TROPHY, "Amateur"));
                 Assert.Equal(standard - 25, f.Balance(CurrencyType.Standard));
@@ -139,9 +152,12 @@ namespace Tests
                 {
                     f.Do(TransformApi.MomentFailed);
                 }
-                f.Do(TransformApi.WriteMatchResults, new TransformApi.WriteMatchResultsParams());
+                score = f.Do(TransformApi.WriteMatchResults, new TransformApi.WriteMatchResultsParams()).ScoreResults;
             });
-            Assert.Equal(1, f.Proxy.GetDocument<DailyTrophyState>().userRecord.Losses);
+            SeasonRecord row = f.Proxy.GetDocument<DailyTrophyState>().userRecord;
+            Assert.Equal(1, row.Losses);
+            // The row counts goals, as the rivals' rows do, not the points of the score.
+            Assert.Equal(new[] { score.PlayerGoals, score.OpponentGoals }, new[] { row.GoalsScored, row.GoalsConceded });
 
             // The rivals' games are replayed from the saved seed: the same time gives the same table,
             // and more of their games have been played later in the day.
