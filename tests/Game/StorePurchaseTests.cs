@@ -18,7 +18,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void TooLittleCurrencyForACardPackShowsTheGoldDialogWhoseYesOpensThePremiumTab()
+        public void TooLittleCurrencyForACardPackShowsThatCurrencysDialogWhoseYesOpensItsTab()
         {
             using (StoreKit.Boot())
             {
@@ -35,6 +35,15 @@ namespace Tests.Game
                 StoreKit.AnswerDialog("Yes");
                 Assert.Null(StoreKit.Dialog);
                 Assert.True(StoreKit.Find<Transform>(store, "Scroller_PremiumCurrency").gameObject.activeSelf);
+
+                // A pack priced in Standard currency asks for bucks.
+                AddCurrency(-600, 0);
+                StoreKit.Click(store, "Tab_CardPacks");
+                StoreKit.Click(store.GetComponentsInChildren<JoinedCardPack>(true).First(), "Pack0");
+                Assert.Equal("DialogNotEnoughBucks", StoreKit.Dialog);
+                Assert.Equal(400, StoreKit.Balance(CurrencyType.Standard));
+                StoreKit.AnswerDialog("Yes");
+                Assert.True(StoreKit.Find<Transform>(store, "Scroller_SecondaryCurrency").gameObject.activeSelf);
             }
         }
 
@@ -108,7 +117,7 @@ namespace Tests.Game
         [Fact]
         public void TheVideoAndOfferWallTilesReachTheirServicesWhichHaveNothingToShow()
         {
-            using (StoreKit.Boot())
+            using (GameBoot boot = StoreKit.Boot())
             {
                 UIScreen_Store store = StoreKit.OpenStore(StoreIAPTabType.PremiumCurrency);
                 string offerWall = null;
@@ -122,6 +131,12 @@ namespace Tests.Game
                 listener.Remove();
                 Assert.Equal("TapjoyOfferWall", offerWall);
                 Assert.False(PurchaseManager.Instance.TranscationPending);
+
+                // Once the offer wall has closed, a pause sends what changed.
+                AddCurrency(7, 0);
+                ManagerBehaviour.Instance.SendMessage("OnApplicationPause", true);
+                string teamId = boot.Game.GetLocalTeamId();
+                Assert.True(GameBoot.StepUntil(() => boot.Server.GetTeamState(teamId)["user"]["currency"]["balance"].ToObject<System.Collections.Generic.Dictionary<CurrencyType, int>>()[CurrencyType.Standard] == 1007, 10));
             }
         }
     }
