@@ -25,6 +25,13 @@ namespace Tests.Game
             tools.AddEntry(new GUIDebugMenuEntryValueType<bool>(flagItem));
             tools.AddEntry(new GUIDebugMenuEntryValueType<LogType>(GUIDebugMenuItemDefinition.CreateForObject("Level", menu, tools, v => level = (LogType)v, e => level)));
             tools.AddEntry(GUIDebugMenuEntryColor.Create("Tint", menu, tools, v => tint = (Color)v, e => tint));
+            var numbers = new GUIDebugMenuEntrySubmenu(GUIDebugMenuItemDefinition.CreateForSubmenu("Numbers", menu, root));
+            menu.AddMenu(root, numbers);
+            float speed = 2f;
+            var speedItem = GUIDebugMenuItemDefinition.CreateForObject("Speed", menu, numbers, v => speed = (float)v, e => speed);
+            speedItem.minimumValue = 0f;
+            speedItem.maximumValue = 10f;
+            numbers.AddEntry(new GUIDebugMenuEntryValueType<float>(speedItem));
 
             Host.PressGUIButton("Debug");
             Step();
@@ -40,9 +47,18 @@ namespace Tests.Game
             Assert.Equal(LogType.Exception, level);
             Step();
             Assert.Equal(Color.red, tint);
+            // A drag moves the first slider drawn: the colour's alpha, then the number along its range.
+            Host.DragGUISlider(0.5f);
+            Step();
+            Assert.Equal(new Color(1f, 0f, 0f, 0.5f), tint);
             Host.PressGUIButton("- Tools");
             Step();
             Assert.Null(menu.GetActiveSubmenu());
+            Host.PressGUIButton("+ Numbers");
+            Step();
+            Host.DragGUISlider(0.25f);
+            Step();
+            Assert.Equal(2.5f, speed);
         }
 
         [Fact]

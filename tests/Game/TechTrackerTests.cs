@@ -32,6 +32,9 @@ namespace Tests.Game
             string csv = Directory.GetFiles(dir, "*memory.csv").OrderBy(File.GetLastWriteTimeUtc).Last();
             for (int i = 0; i < 100 && !ReadShared(csv).Contains("end_boot2"); i++) Thread.Sleep(20);
             Assert.Contains("start_boot1,", ReadShared(csv));
+            // Each sample is written out whole, one object a line.
+            string sample = File.ReadAllText(Path.Combine(Application.temporaryCachePath, "ObjectTracker", "ObjectTracker_boot2.csv.txt"));
+            Assert.Contains("UnityEngine.Texture2D,big,16", sample);
 
             MemoryDumpResults dump = MemoryDump.DumpMemory("Level");
             Assert.Equal("Level1", dump.Name);

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
+using Sky.Server;
 using SportsData;
 using Xunit;
 
@@ -88,6 +90,15 @@ namespace Tests
             Assert.Equal(4, claim.finalRank);
             Assert.Empty(claim.rewards);
             Assert.Equal(premium, f.Balance(CurrencyType.Premium));
+
+            // The server stand-in in this process judges the honest cup and claim as a server of its
+            // own would, and leaves the client's opponents as they were.
+            var server = new SkyServer(GameHost.TuningFolder());
+            server.Start();
+            JObject verdict = server.ValidateTransaction(JObject.Parse(Jobs2TransactionTests.Send(f)));
+            server.Stop();
+            Assert.True((bool?)verdict["valid"] ?? false, verdict.ToString());
+            Assert.Equal(table.sortedTable.Select(e => e.record.ToString()), CupModeSim.UpdateCupMode(f.Params.tuning, f.Proxy).sortedTable.Select(e => e.record.ToString()));
 
             Assert.True(f.Do(TransformApi.EndCupMode, new TransformApi.EndCupModeParams() { CupKey = "cup_league" }).Success);
             Assert.False(Cup(f).GetIsCurrentCupActive());

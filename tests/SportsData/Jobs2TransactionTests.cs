@@ -35,7 +35,7 @@ namespace Tests
         /// <summary>
         /// What the client sends for its transforms so far.
         /// </summary>
-        private static string Send(SportsDataFixture f)
+        internal static string Send(SportsDataFixture f)
         {
             string sent = null;
             Assert.Equal(TransformManager.SendResult.SendOk, f.Manager.SendTransaction((transaction, done) => {
