@@ -76,7 +76,7 @@ public static class Program
             ScreenManager.Instance.OnSceneChange += scene => Console.WriteLine("screen: " + scene);
             MatchPlay.Press("Root_GeneralRewards/Continue");
             GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.Store && !ScreenManager.Instance.IsInTransition);
-            ScreenManager.Instance.BackButtonSelected(); // the top menu's back button
+            MatchPlay.Press("Root_TopMenu/Back");
             MatchPlay match = new MatchPlay();
             if (match.PlayMatch())
             {
