@@ -84,6 +84,16 @@ namespace UnityEngine
 
         public bool activeSelf { get { return m_ActiveSelf; } }
 
+        // Part of an asset (a registered prefab).
+        internal bool IsAssetPart()
+        {
+            for (Transform t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
+            {
+                if (t.m_GameObject.m_IsAsset) return true;
+            }
+            return false;
+        }
+
         public bool activeInHierarchy
         {
             get
@@ -282,13 +292,7 @@ namespace UnityEngine
 
         internal static List<GameObject> AllGameObjects()
         {
-            List<GameObject> all = new List<GameObject>();
-            foreach (Object o in LiveSnapshot())
-            {
-                GameObject go = o as GameObject;
-                if (go != null && !go.m_Destroyed) all.Add(go);
-            }
-            return all;
+            return LiveWhere(o => o is GameObject && !o.m_Destroyed).ConvertAll(o => (GameObject)o);
         }
 
         /// <summary>
@@ -302,9 +306,9 @@ namespace UnityEngine
             string path = rooted ? name.Substring(1) : name;
             int slash = path.IndexOf('/');
             string first = slash < 0 ? path : path.Substring(0, slash);
-            foreach (GameObject go in AllGameObjects())
+            foreach (GameObject go in LiveWhere(o => o is GameObject && !o.m_Destroyed && o.name == first))
             {
-                if (go.name != first || !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 if (rooted && !ReferenceEquals(go.m_Transform.m_Parent, null)) continue;
                 if (slash < 0) return go;
                 Transform found = go.m_Transform.Find(path.Substring(slash + 1));

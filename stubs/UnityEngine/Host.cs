@@ -165,7 +165,13 @@ namespace UnityEngine
         }
 
         internal static int SceneIndex(string name) { return s_Scenes.FindIndex(p => p.Key == name); }
-        internal static void BuildScene(int index) { s_Scenes[index].Value(); }
+        internal static void BuildScene(int index)
+        {
+            s_Scenes[index].Value();
+            // The prefabs a scene holds are assets: their scripts get no messages, so the frame
+            // loop lets go of them.
+            Messages.s_Behaviours.RemoveAll(mb => mb.gameObject.IsAssetPart());
+        }
 
         // ---- animation: what the engine's animation system would do ----
 

@@ -109,11 +109,13 @@ namespace UnityEngine
             else target.m_DontDestroyOnLoad = true;
         }
 
-        internal static Object[] LiveSnapshot()
+        // The live objects that match, in creation order (no copy of the whole list: it holds every
+        // asset too, and a copy each call grows with it).
+        internal static List<Object> LiveWhere(Predicate<Object> match)
         {
             lock (s_Live)
             {
-                return s_Live.ToArray();
+                return s_Live.FindAll(match);
             }
         }
 
@@ -130,11 +132,8 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            foreach (Object o in LiveSnapshot())
-            {
-                if (type.IsInstanceOfType(o) && IsFindable(o)) return o;
-            }
-            return null;
+            List<Object> found = LiveWhere(o => type.IsInstanceOfType(o) && IsFindable(o));
+            return found.Count > 0 ? found[0] : null;
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -144,12 +143,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            List<Object> found = new List<Object>();
-            foreach (Object o in LiveSnapshot())
-            {
-                if (type.IsInstanceOfType(o) && IsFindable(o)) found.Add(o);
-            }
-            return found.ToArray();
+            return LiveWhere(o => type.IsInstanceOfType(o) && IsFindable(o)).ToArray();
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -49,6 +49,8 @@ namespace UnityEngine
             if (!systemTypeInstance.IsAssignableFrom(image ? typeof(Texture2D) : typeof(TextAsset))) return null;
             Object loaded = image ? ReadTexture(File.ReadAllBytes(file)) : new TextAsset(File.ReadAllBytes(file));
             loaded.name = Path.GetFileNameWithoutExtension(file);
+            // An image is loaded once: later loads of the path give the same texture, as in the engine.
+            if (image) s_Registered[path] = loaded;
             return loaded;
         }
 
@@ -88,7 +90,7 @@ namespace UnityEngine
         /// <summary>Every live object of the type, active or not, assets included.</summary>
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            return Array.FindAll(Object.LiveSnapshot(), o => type.IsInstanceOfType(o));
+            return Object.LiveWhere(o => type.IsInstanceOfType(o)).ToArray();
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(true); }
