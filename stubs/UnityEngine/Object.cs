@@ -132,8 +132,10 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            List<Object> found = LiveWhere(o => type.IsInstanceOfType(o) && IsFindable(o));
-            return found.Count > 0 ? found[0] : null;
+            lock (s_Live)
+            {
+                return s_Live.Find(o => type.IsInstanceOfType(o) && IsFindable(o));
+            }
         }
 
         public static T FindObjectOfType<T>() where T : Object
