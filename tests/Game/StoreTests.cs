@@ -57,14 +57,17 @@ namespace Tests.Game
 
                 StoreKit.Click(packs, "Pack0");
 
-                // 500 paid; a pack may hold a currency card of 50..150.
+                // 500 paid; each of the pack's three cards may be a currency card of 50..150.
                 int balance = StoreKit.Balance(CurrencyType.Standard);
-                Assert.InRange(balance, 500, 650);
+                Assert.InRange(balance, 500, 950);
                 Assert.Equal(Scenes.GeneralRewards, StoreKit.Current);
                 UIScreen_GeneralRewards rewards = ScreenManager.Instance.GetScreen<UIScreen_GeneralRewards>();
                 Assert.EndsWith(" Pack", StoreKit.Find<TMPro.TextMeshProUGUI>(rewards, "Title").text);
                 Assert.True(StoreKit.Find<Transform>(StoreKit.Find<Transform>(rewards, "Spot0"), "Regular").gameObject.activeInHierarchy);
-                Assert.True(StoreKit.User.userTeam.inventory.players.Count > players);
+                // The pack's player cards (it may hold none: boosts and currency only) join the inventory.
+                GeneralReward reward = rewards.GetCachedModel<UIScreen_GeneralRewards.SetupParams>().Rewards[0];
+                Assert.Equal(players + reward.PlayerCards.Count, StoreKit.User.userTeam.inventory.players.Count);
+                Assert.All(reward.PlayerCards, p => Assert.Contains(p._id, StoreKit.User.userTeam.inventory.players));
                 string teamId = boot.Game.GetLocalTeamId();
                 Assert.True(GameBoot.StepUntil(() => boot.Server.GetTeamState(teamId)["user"]["currency"]["balance"].ToObject<System.Collections.Generic.Dictionary<CurrencyType, int>>()[CurrencyType.Standard] == balance, 10));
 
