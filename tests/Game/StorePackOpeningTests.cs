@@ -63,19 +63,23 @@ namespace Tests.Game
                 Assert.Equal(200 + count * value, StoreKit.Balance(CurrencyType.Standard));
                 Assert.Equal(8 - count, StoreKit.User.userTeam.inventory.players.Count(id => pack.Any(p => p._id == id)));
 
-                // Review: a card picked in the scroller is sold on its own (confirmed from Gold up).
-                StoreKit.Click(screen, "Review");
-                CardProxy picked = StoreKit.Find<Transform>(screen, "CardScroller").GetComponentsInChildren<CardProxy>().First(proxy => proxy.GetDockedCard() != null);
-                string pickedId = picked.GetDockedCard().GetItemData()._id;
-                picked.OnClick();
-                StoreKit.Click(picked, "ConfirmSellButton");
-                if (StoreKit.Dialog == "DialogSellPlayers")
+                // Review: a card picked in the scroller is sold on its own (confirmed from Gold up);
+                // a pack of one rank has none left.
+                if (count < pack.Count)
                 {
-                    StoreKit.AnswerDialog("Confirm");
+                    StoreKit.Click(screen, "Review");
+                    CardProxy picked = StoreKit.Find<Transform>(screen, "CardScroller").GetComponentsInChildren<CardProxy>().First(proxy => proxy.GetDockedCard() != null);
+                    string pickedId = picked.GetDockedCard().GetItemData()._id;
+                    picked.OnClick();
+                    StoreKit.Click(picked, "ConfirmSellButton");
+                    if (StoreKit.Dialog == "DialogSellPlayers")
+                    {
+                        StoreKit.AnswerDialog("Confirm");
+                    }
+                    StoreKit.Settle();
+                    Assert.DoesNotContain(pickedId, StoreKit.User.userTeam.inventory.players);
+                    Assert.Equal(7 - count, Summary(screen).Sum(row => row.GetCount()));
                 }
-                StoreKit.Settle();
-                Assert.DoesNotContain(pickedId, StoreKit.User.userTeam.inventory.players);
-                Assert.Equal(7 - count, Summary(screen).Sum(row => row.GetCount()));
 
                 StoreKit.Click(screen, "Done");
                 Assert.Equal(Scenes.Store, StoreKit.Current);
