@@ -85,6 +85,14 @@ public sealed class GameHost : IDisposable
         return true;
     }
 
+    /// <summary>
+    /// Steps frames until the scene's screen is the current one and no transition runs.
+    /// </summary>
+    public static bool StepUntilShown(Scenes scene)
+    {
+        return StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition);
+    }
+
     public static string TuningFolder()
     {
         for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)

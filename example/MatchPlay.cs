@@ -54,23 +54,18 @@ public sealed class MatchPlay
         GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
     }
 
-    static bool ShownAndStill(Scenes scene)
-    {
-        return GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition);
-    }
-
     /// <summary>
     /// Presses Play on the home screen, then Play on the pre-match screen; true once card select
     /// has dealt the cards, false when it did not (as without the energy for the match).
     /// </summary>
     public bool Prepare()
     {
-        if (!ShownAndStill(Scenes.PlayMode))
+        if (!GameHost.StepUntilShown(Scenes.PlayMode))
         {
             return false;
         }
         Press("Root_PlayMode/PlayWithOverCharge");
-        if (!ShownAndStill(Scenes.PreMatchFlow))
+        if (!GameHost.StepUntilShown(Scenes.PreMatchFlow))
         {
             return false;
         }

@@ -49,13 +49,13 @@ public static class Program
             // currency by pressing the pack's button.
             GameHost.StepUntil(() => !ScreenManager.Instance.IsInTransition);
             ScreenManager.Instance.GoToStore(StoreIAPTabType.CardPacks);
-            GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.Store && !ScreenManager.Instance.IsInTransition);
+            GameHost.StepUntilShown(Scenes.Store);
             JoinedCardPack pack = ScreenManager.Instance.GetScreen<UIScreen_Store>().GetComponentInChildren<JoinedCardPack>();
             GameStateProxy team = game.GetGameStateProxy();
             var players = team.userTeam.inventory.players.ToList();
             var boosts = team.userTeam.inventory.boosts.ToList();
             pack.GetComponentsInChildren<UnityEngine.UI.Button>().First().onClick.Invoke();
-            GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.GeneralRewards && !ScreenManager.Instance.IsInTransition);
+            GameHost.StepUntilShown(Scenes.GeneralRewards);
             Console.WriteLine("store: bought a card pack, now on the " + ScreenManager.Instance.CurrentScreen + " screen; cards received:");
             foreach (string id in team.userTeam.inventory.players.Except(players))
             {
@@ -75,7 +75,7 @@ public static class Program
             // with scripted input (MatchPlay).
             ScreenManager.Instance.OnSceneChange += scene => Console.WriteLine("screen: " + scene);
             MatchPlay.Press("Root_GeneralRewards/Continue");
-            GameHost.StepUntil(() => ScreenManager.Instance.CurrentScreen == Scenes.Store && !ScreenManager.Instance.IsInTransition);
+            GameHost.StepUntilShown(Scenes.Store);
             MatchPlay.Press("Root_TopMenu/Back");
             MatchPlay match = new MatchPlay();
             if (match.PlayMatch())
