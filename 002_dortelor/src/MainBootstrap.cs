@@ -67,6 +67,8 @@ public class MainBootstrap : MonoBehaviour
 
 	void Start()
 	{
+		// The boot scene's AudioController is awake by now: apply the saved music and sound state.
+		Options.Init();
 		StartCoroutine(Boot());
 	}
 

@@ -10,8 +10,10 @@ namespace Tests.Game
         [Fact]
         public void OptionsKeepMusicSoundAndAlertsAndApplyThem()
         {
+            AudioController.StopAll(0f);                // a new process: nothing playing
             using (new GameBoot())
             {
+                Assert.True(AudioController.IsPlaying("Boot"));     // a fresh install's boot plays the main theme
                 Options.Music = false;
                 Options.Sound = false;
                 Assert.Equal(0, PlayerPrefs.GetInt("MusicState", 1));
@@ -19,10 +21,12 @@ namespace Tests.Game
                 Assert.Equal(0f, AudioController.GetCategory("Music").Volume);
                 Assert.True(AudioController.IsSoundMuted());
 
-                AudioController.EnableMusic(true);
+                AudioController.EnableMusic(true);      // a new process's audio
                 AudioController.MuteSound(false);
-                Options.Init();                         // the saved state again
+                GameHost.LoadBootScene();               // the same install boots again
+                Assert.True(GameBoot.StepUntil(() => GameHost.BootComplete));
                 Assert.False(AudioController.IsMusicEnabled());
+                Assert.Equal(0f, AudioController.GetCategory("Music").Volume);
                 Assert.True(AudioController.IsSoundMuted());
                 Options.Music = true;
                 Options.Sound = true;
