@@ -122,9 +122,11 @@ namespace Sky.Server
             {
                 return;
             }
-            stopping.Cancel();
+            // Close before waking held polls: a woken poll writing its reply while Close sends the pending
+            // responses races on the response headers.
             listener.Close();
             listener = null;
+            stopping.Cancel();
         }
 
         private static int FindFreePort()
