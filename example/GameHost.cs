@@ -88,9 +88,9 @@ public sealed class GameHost : IDisposable
     /// <summary>
     /// Steps frames until the scene's screen is the current one and no transition runs.
     /// </summary>
-    public static bool StepUntilShown(Scenes scene)
+    public static bool StepUntilShown(Scenes scene, double seconds = 30)
     {
-        return StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition);
+        return StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition, seconds);
     }
 
     public static string TuningFolder()

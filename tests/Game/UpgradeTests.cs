@@ -22,7 +22,7 @@ namespace Tests.Game
 
         internal static void WaitFor(Scenes scene)
         {
-            Assert.True(GameBoot.StepUntil(() => ScreenManager.Instance.CurrentScreen == scene && !ScreenManager.Instance.IsInTransition, 20));
+            Assert.True(GameHost.StepUntilShown(scene, 20));
         }
 
         private static GameStateProxy User
