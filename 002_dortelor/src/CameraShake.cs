@@ -5,6 +5,8 @@ public class CameraShake : MonoBehaviour {
 	public Camera cam;
 	public float duration = 0.3f;
 	public float magnitude = 1.0f;
+	private bool shaking;
+	private Vector3 restPos;
 
 	/// <summary>
 	/// Full magnitude for the first 75% of the duration, then fading linearly to zero. At 87.5% the
@@ -20,9 +22,11 @@ public class CameraShake : MonoBehaviour {
         }
         float elapsed = 0.0f;
 		
-		Vector3 originalCamPos = Camera.main.transform.position;
+		Vector3 originalCamPos = cam.transform.position;
+		restPos = originalCamPos;
+		shaking = true;
 		
-		// Stops while paused, when timeScale is 0, then snaps Camera.main back to where it
+		// Stops while paused, when timeScale is 0, then snaps the camera back to where it
 		// started.
 		while (elapsed < duration && Time.timeScale != 0f) {
 			
@@ -37,16 +41,23 @@ public class CameraShake : MonoBehaviour {
 			x *= magnitude * damper;
 			y *= magnitude * damper;
 			
-			Camera.main.transform.position = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+			cam.transform.position = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
 			
 			yield return null;          
 		}
 		
-		Camera.main.transform.position = originalCamPos;
+		cam.transform.position = originalCamPos;
+		shaking = false;
 	}
 	
 	public void Play() 
 	{
+		if (shaking)
+		{
+			StopAllCoroutines();
+			cam.transform.position = restPos;
+			shaking = false;
+		}
 		StartCoroutine(Shake());
 	}
 	

@@ -29,6 +29,20 @@ namespace Tests.Game
             Assert.Equal(3f, cam.transform.position.z);
             Step(40);
             Assert.Equal(new Vector3(1, 2, 3), cam.transform.position);
+
+            // A shake on another camera leaves the main camera alone, and a second Play mid-shake
+            // still puts the camera back.
+            var side = Make("Side").AddComponent<Camera>();
+            side.transform.position = new Vector3(5, 5, 5);
+            var sideShake = side.gameObject.AddComponent<CameraShake>();
+            sideShake.cam = side;
+            sideShake.Play(0.5f, 0.2f);
+            Step();
+            Assert.Equal(new Vector3(1, 2, 3), cam.transform.position);
+            Assert.NotEqual(new Vector3(5, 5, 5), side.transform.position);
+            sideShake.Play(0.5f, 0.2f);
+            Step(40);
+            Assert.Equal(new Vector3(5, 5, 5), side.transform.position);
         }
 
         [Fact]
