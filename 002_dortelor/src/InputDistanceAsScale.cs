@@ -18,7 +18,7 @@ public class InputDistanceAsScale : MonoBehaviour
             for (int i = 1; i < targets.Length; ++i)
             {
                 // Null entries add nothing to the distance.
-                if(targets[i])
+                if(targets[i] && targets[i-1])
                 {
                     dist += Vector3.Distance(targets[i].position,
                         targets[i-1].position);
