@@ -109,7 +109,7 @@ namespace Interactivity
 			TutorialInfoText.text = LocalizationManager.GetTermTranslation("Interactivity/INTERACTIVITY_TUT_FIELDGOAL_INFO2");
 
 			Camera xCamera = GameScript.GetInteractivityCamera();
-			SwingBarMask.SetActive(false);
+			SwingBarMask.SetActive(true);
 			
 			TutorialCamera.enabled = true;
 
