@@ -44,6 +44,8 @@ namespace Tests.Game
                 PassReceivingGameScript pass = Script<PassReceivingGameScript>(MatchFlowData.Moment.Pass);
                 Animator qb = pass.Quarterback.GetComponent<Animator>();
                 Assert.True(f.Match.PlayUntil(() => qb.GetCurrentAnimatorStateInfo(0).IsName("Throw")));
+                // The receiver runs his route from the scene's start at z 12.
+                Assert.NotEqual(12f, pass.Receiver.transform.position.z);
                 // The swipe picked a target: the wheel has turned for it before the throw.
                 Assert.True(Object.FindObjectOfType<InteractivityOverlay>().transform.FindChildOnlyByName("ResultText").GetComponent<TextMeshProUGUI>().enabled);
                 Ball ball = Ball.GetInstance().GetComponent<Ball>();

@@ -85,6 +85,7 @@ namespace Interactivity
 			case AIState.Idle:
 				break;
 			case AIState.Running:
+				fSpeed = mRunSpeed;
 				// Touchdown is declared only once the receiver is 2 units past the opponent end
 				// zone line.
 				if(transform.position.z >= FootballUtil.sOpponentFieldEndzoneZ + 2.0f)
@@ -117,8 +118,8 @@ namespace Interactivity
 				break;
 			}
 			
-			// fSpeed stays zero in every state, so this line never moves the receiver and
-			// mRunSpeed is not applied here.
+			// fSpeed is non-zero only while Running, so this line moves the receiver at
+			// mRunSpeed in that state alone.
 			transform.position += v3Forward.normalized * fSpeed * Time.deltaTime;
             // Resets the first child model's local rotation and position each frame, undoing any
             // offset the animation puts on it.
