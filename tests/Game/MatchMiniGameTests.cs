@@ -66,6 +66,29 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void AMouseSwipeWithNoTouchesThrowsThePassToo()
+        {
+            using (MatchFixture f = new MatchFixture())
+            {
+                f.Match.PickTargets = false;
+                f.Start();
+                PassReceivingGameScript pass = Script<PassReceivingGameScript>(MatchFlowData.Moment.Pass);
+                Animator qb = pass.Quarterback.GetComponent<Animator>();
+                Assert.True(f.Match.PlayUntil(() => Active == pass && pass.GetTargets().Count > 0));
+                Vector3 at = pass.GetInteractivityCamera().WorldToScreenPoint(Ball.GetInstance().transform.position);
+                Assert.True(f.Match.PlayUntil(() =>
+                {
+                    Host.SetMouseButton(0, true);
+                    Host.SetMousePosition(at);
+                    at.y += Screen.height * 0.05f;
+                    return qb.GetCurrentAnimatorStateInfo(0).IsName("Throw");
+                }));
+                // A good swipe, not the timed-out flub: the wheel has turned for a target.
+                Assert.True(Object.FindObjectOfType<InteractivityOverlay>().transform.FindChildOnlyByName("ResultText").GetComponent<TextMeshProUGUI>().enabled);
+            }
+        }
+
+        [Fact]
         public void TheCanvasShowsYardsWindScoreQuarterAndTheBanners()
         {
             using (MatchFixture f = new MatchFixture())

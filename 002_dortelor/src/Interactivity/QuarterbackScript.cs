@@ -393,7 +393,7 @@ namespace Interactivity
 
                 if (bTouchOccured)
                 {
-                    Vector3 touchPos = Input.GetTouch(0).position;
+                    Vector3 touchPos = Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
 
                     if (!bMainSwipeComplete)
                     {
@@ -457,17 +457,20 @@ namespace Interactivity
                                     {                                         
                                     	isSwipeSuccess = true;
                                     }
+                                }
 
-                                    v2MainSwipeFinish = touchPos;
-                                    Ray ray = mInteractivityCamera.ScreenPointToRay(v2MainSwipeFinish);
-                                    RaycastHit hitInfo;
-                                    // The hit result is not checked, so when the ray hits nothing
-                                    // the point used is the default zero.
-                                    Physics.Raycast(ray, out hitInfo);
+                                v2MainSwipeFinish = touchPos;
+                                Ray ray = mInteractivityCamera.ScreenPointToRay(v2MainSwipeFinish);
+                                RaycastHit hitInfo;
+                                if (Physics.Raycast(ray, out hitInfo))
+                                {
                                     v3PostBallWorldPosition = hitInfo.point;
                                     v3LaunchDirection = v3PostBallWorldPosition - v3PreBallWorldPosition;
                                     v3LaunchDirection.y = 0.0f;
+                                }
                                     
+                                if (bTutorialSwipe)
+                                {
                                     fLaunchHeightFactor= 0f;
 
                                 }
@@ -493,10 +496,12 @@ namespace Interactivity
 
                             Ray ray = mInteractivityCamera.ScreenPointToRay(v2FinalFingerPos);
                             RaycastHit hitInfo;
-                            Physics.Raycast(ray, out hitInfo);
-                            v3PostBallWorldPosition = hitInfo.point;
-                            v3LaunchDirection = v3PostBallWorldPosition - v3PreBallWorldPosition;
-                            v3LaunchDirection.y = 0.0f;
+                            if (Physics.Raycast(ray, out hitInfo))
+                            {
+                                v3PostBallWorldPosition = hitInfo.point;
+                                v3LaunchDirection = v3PostBallWorldPosition - v3PreBallWorldPosition;
+                                v3LaunchDirection.y = 0.0f;
+                            }
 
                             float fFinalLength = v2FinalDelta.magnitude;
                             float fOriginalLength = v2OriginalDelta.magnitude;
@@ -544,7 +549,7 @@ namespace Interactivity
                 }
                 else
                 {
-                    ResetTouch();
+                    bSwiping = false;
                     // With no touch, the previous position is parked at the top-right corner,
                     // which fails the start test, so a new swipe needs one frame of movement
                     // first.
