@@ -37,6 +37,7 @@ public class Lag : MonoBehaviour
 	
 	void OnEnable()
 	{
+		_oldPosition = transform.position;
 		StartCoroutine(DoLag());
 	}
 }

@@ -69,6 +69,10 @@ namespace Tests.Game
             parent.transform.position = new Vector3(10, 0, 0);
             Step();
             Assert.Equal(new Vector3(5, 0, 0), lag.transform.position);
+            var lateLag = Make("Scarf", parent).AddComponent<Lag>();
+            lateLag._lagAmount = 0.5f;
+            Step();
+            Assert.Equal(new Vector3(10, 0, 0), lateLag.transform.position);
 
             var a = Make("A");
             var b = Make("B");
