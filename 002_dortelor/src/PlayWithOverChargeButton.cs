@@ -26,9 +26,8 @@ public class PlayWithOverChargeButton : MonoBehaviour
             //should display
             gameObject.SetActive(true);
             gameObject.GetComponent<Button>().enabled = true;
-            // A zero or negative energyCost hides every cost icon and the number, even though the
-            // overcharge cost is known.
-            var needsEnergy = (matchInfo != null && matchInfo.energyCost>0);
+            // A zero or negative overcharge cost hides every cost icon and the number.
+            var needsEnergy = (matchInfo != null && matchInfo.energyOverChargeCost>0);
             batteryGame.SetActive(needsEnergy && matchInfo.energyType == EnergyType.BatteryChargeMultiplier);
             batteryEvent.SetActive(needsEnergy && matchInfo.energyType == EnergyType.EventCurrency);
             eventEnergyBackground.SetActive(needsEnergy && matchInfo.energyType == EnergyType.EventCurrency);

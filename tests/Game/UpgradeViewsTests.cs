@@ -73,6 +73,12 @@ namespace Tests.Game
                 Assert.False(button.transform.Find("BatteryGame").gameObject.activeSelf);
                 Assert.Equal("2", Text(button.transform, "EnergyRequirement"));
 
+                // A free match with an overcharge still shows the overcharge cost.
+                button.SetupPlayButton(new MatchCostData { energyCost = 0, energyOverChargeCost = 2, energyType = EnergyType.EventEnergy });
+                Assert.True(button.transform.Find("BatteryEvent").gameObject.activeSelf);
+                Assert.True(button.transform.Find("EnergyRequirement").gameObject.activeSelf);
+                Assert.Equal("2", Text(button.transform, "EnergyRequirement"));
+
                 button.GetComponent<Button>().onClick.Invoke();
                 Assert.False(button.GetComponent<Button>().enabled);
             }
