@@ -370,7 +370,7 @@ public class Scroller : ScrollRect
             else
             if (vertical)
             {
-                position.y += offset / 2f;
+                position.y -= offset / 2f;
             }
 
             itemPositions[i] = position;
@@ -406,8 +406,13 @@ public class Scroller : ScrollRect
 
         UpdateItems();
 
-        // The highlight always steps back one, clamped at 0, whichever index was removed.
-        highlightedIndex = Mathf.Max(highlightedIndex - 1, 0);
+        // The highlight steps back one, clamped at 0, when the removed index is at or before it.
+        if (index <= highlightedIndex)
+        {
+            highlightedIndex = Mathf.Max(highlightedIndex - 1, 0);
+        }
+
+        seekIndex = itemPositions.Count > 0 ? -1 : highlightedIndex;
 
         OnHighlightedItemChanged();
     }

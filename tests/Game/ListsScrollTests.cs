@@ -80,6 +80,17 @@ namespace Tests.Game
                 scroller.RemoveCard(scroller.GetItemList()[1]);
                 Assert.Equal(5, scroller.GetItemList().Count);
                 Assert.Equal(2, scroller.HighlightedIndex);
+
+                // Removing a card after the highlighted one keeps the highlight and its place.
+                scroller.ScrollToIndex(2, true);
+                scroller.RemoveCard(scroller.GetItemList()[4]);
+                Assert.Equal(2, scroller.HighlightedIndex);
+
+                scroller.ScrollToIndex(0, true);
+                scroller.RemoveCard(scroller.GetItemList()[1]);
+                GameBoot.Step(60);
+                Assert.Equal(0, scroller.HighlightedIndex);
+                Assert.Equal(0f, HighlightOffset(scroller), 1);
             }
         }
 
