@@ -64,7 +64,7 @@ namespace Sky
                     // Waits 10, 20, then 40 seconds after successive failures. The value is
                     // static, so it carries over between calls to Start.
                     yield return new UnityEngine.WaitForSeconds(backOffSeconds);
-                    backOffSeconds *= 2f;   // back off more each time
+                    backOffSeconds = Math.Min(backOffSeconds * 2f, backOffSecondsMin * 4f);   // back off more each time
                 }
                 else
                 {
