@@ -226,9 +226,8 @@ namespace Sky
                     var clonedTuningTextAsset = UnityEngine.Object.Instantiate(localTuningTextAsset) as TextAsset;
 
                     var bytes = clonedTuningTextAsset.bytes;
-                    // TuningCacheLoader opens each file with CreateNew, which throws if a section
-                    // file is already present, for example when the sha1 changed and old files
-                    // remain.
+                    // TuningCacheLoader opens each file with Create, so a section file left from an
+                    // earlier unpack, for example when the sha1 changed, is overwritten.
                     TuningCacheLoader.Load(bytes, this.tuningCacheBasePath, Debug.Assert);
 
                     UnityEngine.Object.Destroy(clonedTuningTextAsset);

@@ -96,7 +96,7 @@ namespace Sky
                         if (!IsError(section, bytes, start, endOfJson))
                         {
                             var path = tuningCacheBasePath + section + ".json";
-                            using (FileStream fs = new FileStream(path, FileMode.CreateNew))
+                            using (FileStream fs = new FileStream(path, FileMode.Create))
                             {
                                 using (BinaryWriter writer = new BinaryWriter(fs))
                                 {
