@@ -48,15 +48,19 @@ public class TestMatchCardSelectData : IMatchCardSelectData
 
     private MonoBehaviour coroutineRunner;
 
+    private class CoroutineRunner : MonoBehaviour
+    {
+    }
+
     /// <summary>
-    /// A cube is created on first use to host coroutines and is reused afterwards; adding a bare
-    /// MonoBehaviour only works inside the editor or test setup that this mock expects.
+    /// A cube is created on first use to host coroutines and is reused afterwards; it carries a
+    /// small runner behaviour that this mock expects.
     /// </summary>
     public Coroutine StartCoroutine(IEnumerator routine)
     {
         if (coroutineRunner == null) {
             var go = GameObject.CreatePrimitive (PrimitiveType.Cube);
-            coroutineRunner = go.AddComponent<MonoBehaviour> ();
+            coroutineRunner = go.AddComponent<CoroutineRunner> ();
         }
         return coroutineRunner.StartCoroutine (routine);
     }
