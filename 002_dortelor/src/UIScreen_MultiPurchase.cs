@@ -96,6 +96,7 @@ public class UIScreen_MultiPurchase : UIScreen
     private IEnumerator PresentRewards()
     {
         List<InventoryItemData> cards = new List<InventoryItemData>();
+        _Cards = new List<InventoryItemData>();
         List<PlayerData> playerCards;
         int playerCount;
         int boostCount;
@@ -142,8 +143,8 @@ public class UIScreen_MultiPurchase : UIScreen
                 // BoostCards is used without a null check on the list itself, only on its
                 // elements.
                 rewards.BoostCards
-                    .OrderBy( x => x.ItemRank )
                     .Where( pCard => pCard != null ) // Not sure why, but these lists sometimes have null elements in them
+                    .OrderBy( x => x.ItemRank )
                     .Take( boostCount )
                     .ToList()
                     .ForEach( card => cards.Add( card ) );
@@ -179,9 +180,8 @@ public class UIScreen_MultiPurchase : UIScreen
             yield return cardPileEnum.Current;
         }
 
-        // _Cards is set only after the whole reveal finishes, so Review or sell actions before
-        // then see the previous value.
-        _Cards = cards;
+        // _Cards is filled card by card as each card is revealed, so sell actions only see
+        // revealed cards.
     }
 
     private IEnumerator CardPackPresentation( List<InventoryItemData> cards )
@@ -353,6 +353,7 @@ public class UIScreen_MultiPurchase : UIScreen
             }
 
             IncrementSummary( card, 1 );
+            _Cards.Add( card );
 
             yield return null;
 
@@ -645,8 +646,7 @@ public class UIScreen_MultiPurchase : UIScreen
 
     public void Button_Review()
     {
-        // Requires PresentRewards to have finished; _Cards is null before then and Last throws on
-        // an empty list.
+        // _Cards holds only the cards revealed so far, and Last throws on an empty list.
         _CardScroller.Initialize( _Cards.Cast<InventoryItemData>(), _Cards.Last(), true );
         _CardScroller.OnSelectedCallback = OnCardSelected;
         _CardScroller.SetSelectionMode( CardScroller.SelectionMode.MultiSelect );

@@ -87,6 +87,32 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void SellingARankWhileTheCardsAreStillRevealedSellsTheRevealedCardsOfThatRank()
+        {
+            using (StoreKit.Boot())
+            {
+                System.Collections.Generic.List<PlayerData> pack;
+                UIScreen_MultiPurchase screen = BuyMegaPackAndOpenIt(out pack);
+                Assert.True(GameBoot.StepUntil(() => Summary(screen).Any(row => row.GetCount() > 0), 20, 0.05f));
+                Assert.True(Summary(screen).Sum(row => row.GetCount()) < 8);
+
+                CardRankSummaryItem row = Summary(screen).First(r => r.GetCount() > 0);
+                ItemRank rank = row.GetRank();
+                int count = row.GetCount();
+                int value = StoreKit.User.tuning.prices.GrindCardValue[InventoryItemType.Player][rank][CurrencyType.Standard];
+                StoreKit.Click(row, "Sell");
+                if (StoreKit.Dialog == "DialogSellPlayers")
+                {
+                    StoreKit.AnswerDialog("Confirm");
+                }
+                Assert.Equal(200 + count * value, StoreKit.Balance(CurrencyType.Standard));
+                var sold = pack.Where(p => !StoreKit.User.userTeam.inventory.players.Contains(p._id)).ToList();
+                Assert.Equal(count, sold.Count);
+                Assert.All(sold, p => Assert.Equal(rank, p.rank));
+            }
+        }
+
+        [Fact]
         public void SellingGoldOrBetterIsConfirmedOnceARankAndACancelSellsNothing()
         {
             using (StoreKit.Boot())
