@@ -860,6 +860,10 @@ public class UIScreen_Store : UIScreen
             {
                 offerViewModel.Recycle();
             }
+            else if (packs[i].GetComponent<StoreOfferCombinedView>() != null)
+            {
+                packs[i].GetComponent<StoreOfferCombinedView>().Recycle();
+            }
             else
             {
                 Object.Destroy(packs[i]);
