@@ -637,7 +637,12 @@ public class UIScreen_Upgrade : UIScreen
         }
 
         // The call's result becomes this method's bool return.
-        return gameState.DoTransformWithResult(TransformApi.Evolve, evoParams);
+        bool success = gameState.DoTransformWithResult(TransformApi.Evolve, evoParams);
+        if (!success && combinedPlayer != basePlayer)
+        {
+            targetCard.UpdateView(basePlayer);
+        }
+        return success;
     }
 
     public void SwapPlayers(string playerOutID, string playerInID)

@@ -144,6 +144,22 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void CombineFromTheBenchCardWithTooLittleCurrencyKeepsShowingTheBenchCard()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                PlayerData lineupPlayer = User.players[User.userTeam.lineup.players[0]];
+                PlayerData bench = NewPlayer(boot.Game, lineupPlayer.templateId);
+                boot.Game.DoTransform(TransformApi.__DebugAddToCurrency, new TransformApi.__DebugCurrencyParams { StandardAmt = -1000 });
+                Open(bench._id, UpgradeScreenType.Combine);
+                Confirm();
+                Assert.Contains("DialogNotEnoughBucks", DialogNames());
+                Assert.Equal(0, User.user.currency.balance[CurrencyType.Standard]);
+                Assert.Equal(bench._id, Find<CardProxy>("Root_Upgrade/CardProxy").GetDockedCard().GetId());
+            }
+        }
+
+        [Fact]
         public void SwapPutsThePickedBenchPlayerIntoTheLineup()
         {
             using (GameBoot boot = new GameBoot())
