@@ -8,6 +8,7 @@ using System.Collections;
 public class UIShake : MonoBehaviour {
 	
 	bool _isShaking = false;
+	Vector3 _originalPos;
 	public float duration = 0.3f;
 	public float magnitude = 1f;
 
@@ -21,6 +22,7 @@ public class UIShake : MonoBehaviour {
 
 		float elapsed = 0.0f;
 		Vector3 originalPos = trans.anchoredPosition;
+		_originalPos = originalPos;
 
 		// Ends early when the game is paused, so the element never stays offset while time is
 		// frozen.
@@ -47,6 +49,13 @@ public class UIShake : MonoBehaviour {
 		trans.anchoredPosition = originalPos;
 		
 		_isShaking = false;
+	}
+
+	void OnDisable() {
+		if (_isShaking) {
+			GetComponent<RectTransform>().anchoredPosition = _originalPos;
+			_isShaking = false;
+		}
 	}
 
 	public void Play () {

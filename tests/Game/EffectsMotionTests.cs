@@ -57,6 +57,16 @@ namespace Tests.Game
             Assert.InRange(rect.anchoredPosition.y, 15f, 25f);
             Step(20);
             Assert.Equal(new Vector2(10, 20), rect.anchoredPosition);
+
+            // Hidden mid-shake, the element goes back and shakes again when next played.
+            shake.Play(0.2f, 5f);
+            Step();
+            rect.gameObject.SetActive(false);
+            Assert.Equal(new Vector2(10, 20), rect.anchoredPosition);
+            rect.gameObject.SetActive(true);
+            shake.Play(0.2f, 5f);
+            Step();
+            Assert.NotEqual(new Vector2(10, 20), rect.anchoredPosition);
         }
 
         [Fact]
