@@ -541,10 +541,15 @@ namespace dalnevex
 										}
 											});
 								}
+								else
+								{
+									NumToLoad--;
+								}
 							}
 							else
 							{
 								Debug.LogError("Could not load model for: " + pData.templateId, "matchflowbehaviour");
+								NumToLoad--;
 
 								if(cb != null)
 								{
