@@ -224,9 +224,9 @@ namespace dortelor.tech
 		
 		private void OnObjectRemoved(ObjectRefInfo<V> refInfo)
 		{
-			// Runs when the LRU cache drops an entry. An entry still referenced after one
-			// decrement is not destroyed and only triggers the assert.
-			bool bRemoved = AttemptDestroy(refInfo, _onDestroy);
+			// Runs when the LRU cache drops an entry. An entry that is still referenced is
+			// not destroyed and only triggers the assert.
+			bool bRemoved = (refInfo.refCount == 0) && AttemptDestroy(refInfo, _onDestroy);
 			if (!bRemoved)
 			{
 				string errorStr = string.Format( "Unable to Destroy Data from Object Cache!\n{0}\nrefcount={1}\nHashCode: {2}",
