@@ -2,6 +2,7 @@
 #define UNITY_EDITOR
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Threading;
 using dortelor.tech.ObjectMemoryDump;
 using dortelor.tech.ObjectTracker;
@@ -41,6 +42,7 @@ namespace Tests.Game
             string json = File.ReadAllText(Path.Combine(Application.persistentDataPath, "MemoryDump", "MemoryDump_Level_1.json"));
             Assert.Contains("\"type\":\"UnityEngine.Texture2D", json);
             Assert.Contains("\"size\":     16.00", json);
+            Assert.Contains(JsonDocument.Parse(json).RootElement.EnumerateArray(), e => e.GetProperty("name").GetString().Trim() == "big");
             Assert.True(MemoryUtil.GetGCHeapSize() >= MemoryUtil.GetGCFreeBytes());
             Object.Destroy(big);
         }

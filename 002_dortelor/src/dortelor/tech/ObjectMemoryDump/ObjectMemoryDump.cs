@@ -44,7 +44,7 @@ namespace dortelor.tech.ObjectMemoryDump
         {
             // Braces are doubled so they come out as literal JSON braces. Type and name are padded
             // to 32 characters, and size is in KB with two decimals.
-            string fmt = "\t{{\"type\":\"{0,-32}\",\"name\":\"{1,-32}\",\"size\":{2,10:F2} }},\n";
+            string fmt = "\t{{\"type\":\"{0,-32}\",\"name\":\"{1,-32}\",\"size\":{2,10:F2} }}";
 
             // Also returns assets and hidden objects, not just objects in the scene.
             Object[] objs = Resources.FindObjectsOfTypeAll( typeof(Object) );
@@ -62,7 +62,7 @@ namespace dortelor.tech.ObjectMemoryDump
 				
 				string type = obj.GetType().ToString();
 				// Bytes become KB here: 2048 bytes is written as 2.00.
-				writer.Write( string.Format( fmt, type, obj.name, size/1024.0f ) );
+				writer.Write( ",\n" + string.Format( fmt, type, obj.name, size/1024.0f ) );
 			}
             
             writer.WriteLine( "\n]\n" );
