@@ -45,6 +45,15 @@ namespace Tests.Game
             Assert.Contains(JsonDocument.Parse(json).RootElement.EnumerateArray(), e => e.GetProperty("name").GetString().Trim() == "big");
             Assert.True(MemoryUtil.GetGCHeapSize() >= MemoryUtil.GetGCFreeBytes());
             Object.Destroy(big);
+
+            // The texture freed since the last sample shows as shrinkage.
+            Step();
+            logs.Clear();
+            Application.logMessageReceived += keep;
+            ObjectTracker.instance.TakeSample("boot", "freed");
+            ObjectTracker.instance.Compare("boot", "after");
+            Application.logMessageReceived -= keep;
+            Assert.Contains(logs, l => l.Contains("UnityEngine.Texture2D") && l.EndsWith("-16 kb"));
         }
 
         private static string ReadShared(string path)

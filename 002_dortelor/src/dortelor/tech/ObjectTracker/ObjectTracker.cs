@@ -269,12 +269,12 @@ namespace dortelor.tech.ObjectTracker
             {
                 showA = sortedA;
             }
-            // sizeB is taken from the union, so it also counts entries present only in a, and the
-            // Total difference understates shrinkage by the size of objects that vanished.
+            // sizeB is taken from the newer sample alone, so entries present only in a do not
+            // count toward it.
             int sizeA = a.Sum(o => o.Value.sizeInBytes);
-            int sizeB = b.Sum(o => o.Value.sizeInBytes);
+            int sizeB = _b.Sum(o => o.Value.sizeInBytes);
             int countA = a.Sum(o => o.Value.count);
-            int countB = b.Sum(o => o.Value.count);
+            int countB = _b.Sum(o => o.Value.count);
             string format = "{0,-80}{1,6}{2,10:F0} kb{3,6}{4,10:F0} kb{5,10:F0} kb";
             Log(myFormat(format, "Total", countA, sizeA / 1024, countB, sizeB / 1024, (sizeB - sizeA) / 1024));
             Dictionary<string, float> diffs = new Dictionary<string, float>();
@@ -285,7 +285,7 @@ namespace dortelor.tech.ObjectTracker
                     sa= new Sample.InstanceCountInfo();
                 
                 Sample.InstanceCountInfo sb;
-                if (!b.TryGetValue(e.Key, out sb))
+                if (!_b.TryGetValue(e.Key, out sb))
                     sb = new Sample.InstanceCountInfo();
 
                 var change = (sb.sizeInBytes - sa.sizeInBytes) / 1024f;
