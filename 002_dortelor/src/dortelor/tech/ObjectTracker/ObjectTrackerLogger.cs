@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 using UnityEngine;
@@ -13,6 +14,8 @@ namespace dortelor.tech.ObjectTracker
 		private string _path;
 
 		private StreamWriter mDebugFile = null;
+
+		private readonly Queue<string> mPendingLines = new Queue<string>();
 
 		public ObjectTrackerLogger( string path, string filename )
 		{
@@ -63,11 +66,21 @@ namespace dortelor.tech.ObjectTracker
 
 			if (mDebugFile!=null)
 			{
+				lock (mPendingLines)
+				{
+					mPendingLines.Enqueue(message);
+				}
 				Loom.RunAsync( () =>
 				{
-					mDebugFile.WriteLine(message);
-					// Flushing each line keeps the file current while the writer stays open.
-					mDebugFile.Flush();
+					lock (mPendingLines)
+					{
+						while (mPendingLines.Count > 0)
+						{
+							mDebugFile.WriteLine(mPendingLines.Dequeue());
+						}
+						// Flushing each line keeps the file current while the writer stays open.
+						mDebugFile.Flush();
+					}
 				});
 			}
 		}
