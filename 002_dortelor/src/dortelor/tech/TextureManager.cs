@@ -668,7 +668,8 @@ namespace dortelor.tech {
 
 			TextureSize ret = TextureSize.Count;
 
-			keyLookup[ type ].TryGetValue( tex, out ret );
+			if( !keyLookup[ type ].TryGetValue( tex, out ret ) )
+				ret = TextureSize.Count;
 
 			return ret;
 		}
