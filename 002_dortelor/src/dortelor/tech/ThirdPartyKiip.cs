@@ -19,6 +19,8 @@ namespace dortelor.tech
 		
 		static private Action<bool, string> _showCallback = null;
 
+		static int _requestId = 0;
+
 		static bool sessionStarted = false;
 
 		public void TryToShowAd(string adPlacement, Action<bool, string> callback, int timeoutMilliseconds)
@@ -45,10 +47,12 @@ namespace dortelor.tech
 			// callback.
 			_showCallback = callback;
 			_adPlacement = adPlacement;
+			_requestId++;
 
 			Debug.Log(">>>>> Kiip: Timeout: " + timeoutMilliseconds);
-			// The timer is not cancelled when Kiip answers first; it still fires, but
-			// InvokeShowCallback finds the callback cleared and does nothing. If the timer wins, a
+			// The timer is not cancelled when Kiip answers first; it still fires, but does
+			// nothing if a newer request has started, and otherwise InvokeShowCallback finds the
+			// callback cleared and does nothing. If the timer wins, a
 			// later Kiip answer is ignored the same way.
 			CoroutineManager.StartCoroutine(TimeoutCallback(timeoutMilliseconds));
 			Kiip.saveMoment( adPlacement );
@@ -57,12 +61,16 @@ namespace dortelor.tech
 		IEnumerator TimeoutCallback(int timeoutMilliseconds)
 		{
 			Debug.Log(">>>>> Kiip: TimeoutCallback Start");
+			int requestId = _requestId;
 
 			// Milliseconds to seconds, e.g. 2500 ms waits 2.5 s.
 			yield return new WaitForSeconds(0.001f * timeoutMilliseconds);
 
 			Debug.Log(">>>>> Kiip: Timer Expired Start");
-			InvokeShowCallback(false);
+			if (requestId == _requestId)
+			{
+				InvokeShowCallback(false);
+			}
 			Debug.Log(">>>>> Kiip: Timer Expired End");
 		}
 			
