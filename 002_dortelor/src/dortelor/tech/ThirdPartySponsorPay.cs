@@ -157,8 +157,9 @@ namespace dortelor.tech
 		{
 			if (_showCallback != null)
 			{
-				_showCallback(available, _adPlacement);
+				System.Action<bool, string> callback = _showCallback;
 				_showCallback = null;
+				callback(available, _adPlacement);
 			}
 		}
 
