@@ -208,6 +208,10 @@ public class skeletonColliders : MonoBehaviour {
              rootOffset,    headOffset,     shoulderOffset,    shoulderOffset, 
              elbowOffset,   elbowOffset,    kneeOffset,         kneeOffset};
 
+        bool[] jointEnabled = new bool[] {
+            root_JNT,       head_JNT,       shoulder_JNT,       shoulder_JNT,
+            elbow_JNT,      elbow_JNT,      knee_JNT,           knee_JNT};
+
         // Removes colliders this component recorded earlier before any are added again.
         removeCollidersHelper();
 
@@ -263,7 +267,7 @@ public class skeletonColliders : MonoBehaviour {
                         rootBox = bc;
                     }
                 }
-                else if (c == null)
+                else if (c == null && jointEnabled[index])
                 {
 									if((obj.name).GetHashCode() == headJointHashCode) {
 										SphereCollider headCap = obj.gameObject.AddComponent<SphereCollider>();
