@@ -156,6 +156,8 @@ namespace Tests.Game
             Assert.Equal("T1", (string)keyChain.FindJSON("team")["id"]);
             keyChain.RemoveItem("install");
             Assert.Null(keyChain.FindString("install"));
+            keyChain.RemoveItem("install");
+            Assert.Equal("T1", (string)keyChain.FindJSON("team")["id"]);
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace tech
 		{
 			JObject keyChainJSON = ReadKeyChain();
 
-			keyChainJSON.Property(key).Remove();
+			keyChainJSON.Remove(key);
 
 			WriteKeyChain(keyChainJSON);
 		}
