@@ -136,6 +136,8 @@ public class GeneralScroller : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 		// The wheel axis is scaled by 10, or by 30 while Shift is held, and truncated. A delta of
 		// 0.1 moves 1 item, or 3 with Shift, and a delta below 0.1 moves none, though UpdateItems
 		// still runs.
+		if(!Interactable)
+			return;
 		float mouseWheelDelta = Input.GetAxis("Mouse ScrollWheel");
 		int numberToMove = (int)(Mathf.Abs(mouseWheelDelta) * (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift) ? 30 : 10));
 		if(mouseWheelDelta > 0)
@@ -208,7 +210,7 @@ public class GeneralScroller : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 		if(scrollbar != null)
 		{
 			// Maps indices 0..count-1 onto 0..1; index 3 of 7 items gives 0.5.
-			scrollbar.value = (float)selectedIndex / (float)(dataSource.GetItemCount() - 1);
+			scrollbar.value = (float)selectedIndex / (float)Mathf.Max(1, dataSource.GetItemCount() - 1);
 		}
 	}
 	
@@ -456,7 +458,7 @@ public class GeneralScroller : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 			//Every item in the scroller needs to understand how much we've dragged so they can each move
 			foreach (var child in displayedItems)
 				if (child != null)
-					child.OnDrag(this, dragDelta - (numberToMove * dragThreshold));
+					child.OnDrag(this, dragDelta - (Mathf.Sign(dragDelta) * numberToMove * dragThreshold));
 		}
 	}
 
