@@ -75,13 +75,12 @@ public static class PlayerDataExtensions
 		{
             // Xp is added first and then clamped, so a gain that overshoots the cap lands exactly
             // on the cap's curve value.
-            int maxLevel = GetMaxPotentialLevel(player, cardGenData);
+            int maxLevel = GetPlayerMaxLevel(player, cardGenData);
             player.xp += xpGain;
             if (IsPlayerAtMaxLevelForRank(player, levelsData, cardGenData))
             {
-                // The clamp indexes the curve with GetMaxPotentialLevel, while the check above
-                // uses GetPlayerMaxLevel; the two agree only when the evolved and Ace conditions
-                // give the same bonus.
+                // The clamp indexes the curve with GetPlayerMaxLevel, the same cap the check
+                // above uses.
                 player.xp = levelsData.GrowthCurves[player.levelCurve][maxLevel];
             }
 		}
@@ -89,7 +88,7 @@ public static class PlayerDataExtensions
 		public static void SetXp(this PlayerData player, PlayerLevelsData levelsData, PlayerCardGenData cardGenData, double xpGiven)
 		{
 			// Same clamp order as AddXp: assign, then cap at the curve value for the max level.
-			int maxLevel = GetMaxPotentialLevel(player, cardGenData);
+			int maxLevel = GetPlayerMaxLevel(player, cardGenData);
 			player.xp = xpGiven;
 			if (IsPlayerAtMaxLevelForRank(player, levelsData, cardGenData))
 			{
