@@ -382,6 +382,9 @@ namespace SportsData
 			writer.WritePropertyName("BreadcrumbHaptics");
 			serializer.Serialize(writer, raw.BreadcrumbHaptics);
 
+			writer.WritePropertyName("ShowPushNotificationPermissionPrompt");
+			serializer.Serialize(writer, raw.ShowPushNotificationPermissionPrompt);
+
 			//Store
 			writer.WritePropertyName("StoreOffer");
 			serializer.Serialize(writer, raw.StoreOffer);
