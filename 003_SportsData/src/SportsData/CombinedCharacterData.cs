@@ -247,11 +247,13 @@ namespace SportsData
 			clone.id = this.id;
 			clone.eyeColour = this.eyeColour;
 			clone.hairColourRGB = this.hairColourRGB.Clone();
-			clone.browColourRGB = this.browColourRGB.Clone();
+			clone.browColourRGB = this.browColourRGB != null ? this.browColourRGB.Clone() : null;
 			// Goes through the setter, so any onAttachment handlers already on the clone fire; a
 			// fresh clone has none.
-			clone.BeardColour = this.beardColourRGB.Clone();
+			clone.BeardColour = this.beardColourRGB != null ? this.beardColourRGB.Clone() : null;
 			clone.skinColour = this.skinColour;
+			clone.rank = this.rank;
+			clone.role = this.role;
 			clone.assetWrangler = assetWrangler;
 			clone.textureWrangler = textureWrangler;
 
