@@ -695,7 +695,7 @@ namespace SportsData
             opponentTeamId = string.Empty;
             teamData = null;
             cupModeTeam = null;
-            if (!GetIsCupComplete(CupKey))
+            if (GetIsCurrentCupActive() && !GetIsCupComplete(CupKey))
             {
                 CupModeSimState cupModeSimState = SportsExtensions.GetCupModeSimState(Cup.Structure, Opponents);
                 // The count of games played is used as the round index, so the next unplayed round
