@@ -52,7 +52,10 @@ namespace SportsData
         /// </summary>
         public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
         {
-            var doc = new DBDoc<T>();
+            if (reader.TokenType == JsonToken.Null) {
+                return null;
+            }
+            var doc = (DBDoc<T>)System.Activator.CreateInstance(objectType);
             while (reader.Read())
             {
                 if (reader.TokenType == JsonToken.PropertyName) {
