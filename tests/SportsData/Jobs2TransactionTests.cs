@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using SportsData;
@@ -114,6 +115,26 @@ namespace Tests
             JObject refused = Validate(next.ToString(), tuning, SportsDataFixture.Start.AddMinutes(3));
             Assert.False((bool)refused["valid"]);
             Assert.Equal(ExecTransaction.ValidationResult.Error_Sequence.ToString(), (string)refused["validation_result"]);
+        }
+
+        [Fact]
+        public void ATransformThatThrowsLeavesNoBalanceHandlerSubscribed()
+        {
+            object tuning = ServerTuning();
+            var f = new SportsDataFixture();
+            SportsDataFixture.At(SportsDataFixture.Start.AddMinutes(1), () => {
+                f.Do(TransformApi.StartDailyRewardCycle, new TransformApi.StartDailyRewardCycleParams());
+                f.Do(TransformApi.ClaimDailyReward, new TransformApi.ClaimDailyRewardParams());
+            });
+            // Without the cycle started first, the claim throws on the server.
+            JObject sent = JObject.Parse(Send(f));
+            ((JArray)sent["Transforms"]).RemoveAt(1);
+            var handlers = typeof(CurrencyData).GetField("onCurrencyBalaceChanged", BindingFlags.NonPublic | BindingFlags.Static);
+            int before = ((Delegate)handlers.GetValue(null))?.GetInvocationList().Length ?? 0;
+
+            JObject verdict = Validate(sent.ToString(), tuning, SportsDataFixture.Start.AddMinutes(2));
+            Assert.Contains("Failed attempt to ClaimDailyReward", (string)verdict["error"]);
+            Assert.Equal(before, ((Delegate)handlers.GetValue(null))?.GetInvocationList().Length ?? 0);
         }
     }
 }

@@ -270,7 +270,10 @@ namespace SportsData
 					GameStateEvents.OnBoostAdded += onBoostAdded;
 					GameStateEvents.OnBoostRemoved += onBoostRemoved;
 				}
-				var transformedState = gameStateTransform.Execute (logData);
+				GameStateData transformedState;
+				try {
+					transformedState = gameStateTransform.Execute (logData);
+				} finally {
 				lock (analytics_event_hook_lock) {
 					GameStateEvents.OnPlayerRemoved -= onPlayerRemoved;
 					GameStateEvents.OnPlayerAdded -= onPlayerAdded;
@@ -278,6 +281,7 @@ namespace SportsData
 					GameStateEvents.OnBoostAdded -= onBoostAdded;
 					EnergyData.onEnergyLevelChanged -= onEnergyBalanceChanged;
 					CurrencyData.onCurrencyBalaceChanged -= onCurrencyBalanceChanged;
+				}
 				}
 
 				if (transformedState != null) {
