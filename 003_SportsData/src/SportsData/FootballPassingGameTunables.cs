@@ -198,6 +198,14 @@ namespace SportsData {
 							self.Angle = JsonDeserializer.DeserializeValue<float>( reader );
 							break;
 
+						case "LowHeightKick":
+							self.LowHeightKick = JsonDeserializer.DeserializeValue<float>( reader );
+							break;
+
+						case "SwipeTimeOutTime":
+							self.SwipeTimeOutTime = JsonDeserializer.DeserializeValue<float>( reader );
+							break;
+
 						case "ThrowAnimateTime":
 							self.ThrowAnimateTime = JsonDeserializer.DeserializeValue<float>( reader );
 							break;
