@@ -45,7 +45,7 @@ namespace SportsData
                 {
                     Evolution.ApplyEvolutionResultsToPlayer(tuning, player, fodder);
                     // Need to AddXp again to give player a correct level that accounts for the changed skill points
-                    xpFromBoost = player.GetXpRequiredForMaxLevel(levelsData, genData);
+                    xpFromBoost = boostLevel * player.GetXpRequiredForMaxLevel(levelsData, genData);
                     player.AddXp(levelsData, genData, xpFromBoost);
                 }
             }
