@@ -266,6 +266,10 @@ namespace SportsData
 				writer.WritePropertyName("TeachTimer");
 				writer.WriteValue( val.TeachTimer );
 			}
+			if( val.TeachTargetTap ) {
+				writer.WritePropertyName("TeachTargetTap");
+				writer.WriteValue( val.TeachTargetTap );
+			}
 			if( val.PauseForText ) {
 				writer.WritePropertyName("PauseForText");
 				writer.WriteValue( val.PauseForText );
@@ -339,8 +343,18 @@ namespace SportsData
 				writer.WriteValue( val.OverrideSaveShotDistanceDifficulty );
 			}
 
-			// OverrideKickDistance, OverrideKickWind and TargetAppearTime are never written, so
-			// their non-default values are lost on a write and read back.
+			if( val.OverrideKickDistance != OverrideKickDistance_DEFAULT ) {
+				writer.WritePropertyName("OverrideKickDistance");
+				writer.WriteValue( val.OverrideKickDistance );
+			}
+			if( val.OverrideKickWind != OverrideKickWind_DEFAULT ) {
+				writer.WritePropertyName("OverrideKickWind");
+				writer.WriteValue( val.OverrideKickWind );
+			}
+			if( val.TargetAppearTime != TargetAppearTime_DEFAULT ) {
+				writer.WritePropertyName("TargetAppearTime");
+				writer.WriteValue( val.TargetAppearTime );
+			}
 			if( val.PauseDistance != PauseDistance_DEFAULT ) {
 				writer.WritePropertyName("PauseDistance");
 				writer.WriteValue( val.PauseDistance );
