@@ -74,12 +74,13 @@ namespace SportsData {
 
             TList list = new TList();
             var valueType = typeof( TValue );
+            bool inArray = reader.TokenType == JsonToken.StartArray;
 
             while( reader.Read() ) {
                 
                 if ( reader.TokenType == JsonToken.StartArray ) {
 
-                    // do nothing
+                    inArray = true;
 
                 } else if ( reader.TokenType == JsonToken.EndArray ) {
 
@@ -87,7 +88,11 @@ namespace SportsData {
 
                 } else if ( reader.TokenType == JsonToken.Null )  {
                     
-                    return default(TList);
+                    if ( !inArray ) {
+                        return default(TList);
+                    }
+
+                    list.Add( default(TValue) );
 
                 } else {
                     
