@@ -32,6 +32,7 @@ namespace SportsData
 		public void StartMatchFlow(ApiParams apiParams, GameStateData gs, TransformApi.StartMatchFlowParams p)
 		{
 			IsActive = true;
+			skillTransformer = null;
 			MatchFlowStartTime = p.currentTime;
 			TournamentId = p.tournamentId;
 			foreach (var kvp in gs.players)
@@ -41,17 +42,17 @@ namespace SportsData
 		}
 
 		/// <summary>
-		/// Boosts are applied while IsActive is still true, so the transformer cached at start is
-		/// reused here. Only a context whose transformer field is null at this point, such as one
-		/// just deserialized, would build the remove transformer.
+		/// IsActive is cleared and the transformer cached at start is dropped before boosts are
+		/// applied, so the remove transformer is built here.
 		/// </summary>
 		public void EndMatchFlow(ApiParams apiParams, GameStateData gs)
 		{
+			IsActive = false;
+			skillTransformer = null;
 			foreach (var kvp in gs.players)
 			{
 				ApplyEventBoosts(apiParams, kvp.Value);
 			}
-			IsActive = false;
 		}
 
 		private IPlayerDataTransformer skillTransformer; // context, do not serialize
