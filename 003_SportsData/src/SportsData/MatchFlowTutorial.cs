@@ -12,7 +12,7 @@ namespace SportsData {
 		public List<MatchFlowData.Moment> MomentOrder;
 		/// <summary>
 		/// May be null after reading when the JSON gives null for MomentSettings; WriteJson then
-		/// fails on it, since it enumerates the dictionary without a null check.
+		/// writes it as an empty object.
 		/// </summary>
 		public Dictionary<MatchFlowData.Moment, MomentTutorialSettings> MomentSettings {get; set;}
 		public int NumOvertimeMoments;
@@ -146,8 +146,8 @@ namespace SportsData {
             }
 
             /// <summary>
-            /// NumProbabilityTargets, TargetPositionOverride and ForceFailProbability are read but
-            /// never written here, so a write then read turns them back into their defaults.
+            /// Writes every key that ReadJsonField reads, so a write then read keeps these
+            /// settings.
             /// </summary>
             public virtual void WriteJsonFields(JsonWriter writer, JsonSerializer serializer) {
                 writer.WritePropertyName("ShowPostGamePraise");
@@ -168,8 +168,14 @@ namespace SportsData {
                 writer.WriteValue(this.FailPraiseText);
                 writer.WritePropertyName("ForceWinProbability");
                 writer.WriteValue(this.ForceWinProbability);
+                writer.WritePropertyName("ForceFailProbability");
+                writer.WriteValue(this.ForceFailProbability);
                 writer.WritePropertyName("ProbabilityOverride");
                 writer.WriteValue(this.ProbabilityOverride);
+                writer.WritePropertyName("NumProbabilityTargets");
+                writer.WriteValue(this.NumProbabilityTargets);
+                writer.WritePropertyName("TargetPositionOverride");
+                writer.WriteValue(this.TargetPositionOverride);
                 writer.WritePropertyName("AllowRedos");
                 writer.WriteValue(this.AllowRedos);
                 writer.WritePropertyName("ForceRedoOnNoProbability");
@@ -270,13 +276,15 @@ namespace SportsData {
 
 			writer.WriteStartObject();
 
-			// NumOvertimeMoments is not written, so it reads back as zero after a round trip.
 			writer.WritePropertyName("MomentOrder");
 			serializer.Serialize(writer, matchFlowTutorial.MomentOrder);
 
+			writer.WritePropertyName("NumOvertimeMoments");
+			writer.WriteValue(matchFlowTutorial.NumOvertimeMoments);
+
 			writer.WritePropertyName("MomentSettings");
 			writer.WriteStartObject();
-			foreach (var momentSetting in matchFlowTutorial.MomentSettings) {
+			foreach (var momentSetting in matchFlowTutorial.MomentSettings ?? new Dictionary<MatchFlowData.Moment, MomentTutorialSettings>()) {
 				// Keys use the enum's ToString name, which is the form ReadMoments converts back
 				// into a Moment.
 				writer.WritePropertyName(momentSetting.Key.ToString());
