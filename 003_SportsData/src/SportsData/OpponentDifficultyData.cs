@@ -36,7 +36,7 @@ namespace SportsData
     public TeamSlotTypesDict<RandomTeamOverride> PlayerOverrides;
 
     /// <summary>
-    /// Any property name not listed here is ignored, and the reader moves to the next token.
+    /// Any property name not listed here has its whole value skipped.
     /// </summary>
     public static RandomTeamDists ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
     {
@@ -78,6 +78,11 @@ namespace SportsData
               // The override dictionary is handed the Gaussian parameter reader as its value
               // reader.
               data.PlayerOverrides = TeamSlotTypesDict<RandomTeamOverride>.ReadJson(reader, objectType, existingValue, serializer, RandomExtensions.GaussianParams.ReadJson);
+              break;
+            }
+            default:
+            {
+              reader.Skip();
               break;
             }
           }
