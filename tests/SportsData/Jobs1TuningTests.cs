@@ -41,5 +41,17 @@ namespace Tests
             Assert.Equal("2-server", docInfo.GetDocInfo("teamnames")._rev);
             Assert.Empty(docInfo.Compare(server));
         }
+
+        [Fact]
+        public void TheShippedEnergyStoreImprovedReadsThroughThePricesConverter()
+        {
+            var serializer = Newtonsoft.Json.JsonSerializer.Create(SerializerSettings.ReaderSettings);
+            serializer.Converters.Add(new PricesDataConverter());
+            var shipped = new JObject { ["EnergyStoreImproved"] = Section("prices")["Data"]["EnergyStoreImproved"] };
+            PricesData prices = shipped.ToObject<PricesData>(serializer);
+
+            Assert.Equal(new[] { "energy_video", "energy_small", "energy_full", "energy_bundle" }, prices.EnergyStoreImproved.ItemsOrder);
+            Assert.Equal("Energy +5", prices.EnergyStoreImproved.EnergyStoreItems["energy_small"].Title);
+        }
     }
 }

@@ -337,10 +337,12 @@ namespace SportsData
                                                         (reader, objectType, existingValue, serializer);
                             break;
 
-                        // Tuning containing EnergyStoreImproved makes reading fail with an
-                        // exception.
+                        // EnergyStoreImproved is read with the serializer, matching how it is
+                        // written.
                         case "EnergyStoreImproved":
-                            throw new Exception("Fuck you too");
+                            reader.Read();
+                            data.EnergyStoreImproved = serializer.Deserialize<EnergyStoreData>(reader);
+                            break;
 
                         default:
                             reader.Skip();
@@ -418,8 +420,7 @@ namespace SportsData
             writer.WritePropertyName("RewardedVideoProvidersAmountOverrides");
             serializer.Serialize(writer, data.RewardedVideoProvidersAmountOverrides);
 
-            // EnergyStoreImproved is written although reading it throws, so output that includes
-            // this key cannot be read back.
+            // EnergyStoreImproved is written with the serializer and read back the same way.
             writer.WritePropertyName("EnergyStoreImproved");
             serializer.Serialize(writer, data.EnergyStoreImproved);
 
