@@ -137,7 +137,7 @@ namespace SportsData.RandomExtensions {
 
         public static int Range( this hhRandom r, SteppedRange range ) {
             int v = r.Next( range.low, range.high + 1 );
-            v -= v % range.step;
+            v -= ( v - range.low ) % range.step;
             return v;
         }
     }
