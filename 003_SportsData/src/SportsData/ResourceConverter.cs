@@ -37,6 +37,11 @@ namespace SportsData
 		/// </summary>
 		public static CharacterGenerator ReadJson( JsonReader reader, Type objectType, Object existingValue, JsonSerializer serializer )
 		{
+			if( reader.TokenType == JsonToken.Null )
+			{
+				return null;
+			}
+			
 			CharacterGenerator tmp = new CharacterGenerator();
 			
 			while( reader.Read() )
