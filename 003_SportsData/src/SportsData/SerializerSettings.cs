@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -12,6 +13,41 @@ namespace SportsData {
         static JsonSerializerSettings _serializerSettings;
         static JsonSerializerSettings _deserializerSettings;
         static readonly object padlock = new object();
+
+        private sealed class TuningTypeBinder : SerializationBinder {
+
+            readonly DefaultSerializationBinder inner = new DefaultSerializationBinder();
+
+            public override Type BindToType( string assemblyName, string typeName ) {
+                var type = inner.BindToType( assemblyName, typeName );
+                if ( !IsAllowed( type ) ) {
+                    throw new JsonSerializationException( String.Format( "Type '{0}' is not permitted in tuning data.", type.FullName ) );
+                }
+                return type;
+            }
+
+            static bool IsAllowed( Type type ) {
+                if ( type.IsArray ) {
+                    return IsAllowed( type.GetElementType() );
+                }
+                if ( type.IsPrimitive || type == typeof( string ) ) {
+                    return true;
+                }
+                if ( type.IsGenericType ) {
+                    foreach ( var arg in type.GetGenericArguments() ) {
+                        if ( !IsAllowed( arg ) ) {
+                            return false;
+                        }
+                    }
+                    var definition = type.GetGenericTypeDefinition();
+                    if ( definition.Namespace == "System.Collections.Generic" ) {
+                        return true;
+                    }
+                    type = definition;
+                }
+                return type.Assembly == typeof( SerializerSettings ).Assembly;
+            }
+        }
 
         public static JsonSerializerSettings CreateWriterInstance( 
             TypeNameHandling typeNameHandling = TypeNameHandling.Auto,
@@ -56,7 +92,8 @@ namespace SportsData {
             var instance = new JsonSerializerSettings {
                 TypeNameHandling = TypeNameHandling.Auto,
                 DefaultValueHandling = DefaultValueHandling.Populate,
-                NullValueHandling = NullValueHandling.Ignore                
+                NullValueHandling = NullValueHandling.Ignore,
+                Binder = new TuningTypeBinder()
             };
 
             instance.Converters.Add( new StringEnumConverter() );
