@@ -181,7 +181,7 @@ namespace SportsData
 
 		public static int GetSportsWeek(DateTime now)
 		{
-			return (now - SportsEpoch).Days % 7;
+			return (now - SportsEpoch).Days / 7;
 		}
 
 		public static int GetSportsDay(DateTime now)
@@ -191,7 +191,7 @@ namespace SportsData
 
 		public static int GetSportsDayBlocks(DateTime now, int blockSize)
 		{
-			return (now - SportsEpoch).Days % blockSize;
+			return (now - SportsEpoch).Days / blockSize;
 		}
 
 		public static int GetTimeSpansSinceSportsEpoch(DateTime time, TimeSpan span)
