@@ -193,6 +193,8 @@ namespace SportsData
 		public void removeAssociation() {
 			scriptManaged = false;
 			associated = null;
+			if( observeChange != null )
+				observeChange.Dispose();
 			observeChange = null;
 		}
 		
