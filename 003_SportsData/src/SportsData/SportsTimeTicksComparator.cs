@@ -17,6 +17,12 @@ namespace SportsData
 				return true;
 			}
 
+			if (clientObj == null || serverObj == null)
+			{
+				results.failDescription = "Client time or server time was missing.";
+				return false;
+			}
+
 			var clientTime = clientObj.ToObject<SportsTimeTicks>();
 			var serverTime = serverObj.ToObject<SportsTimeTicks>();
 			var tickDelta = TimeSpan.FromTicks(serverTime - clientTime);
