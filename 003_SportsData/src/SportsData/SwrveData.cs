@@ -58,6 +58,11 @@ namespace SportsData
 
         public override object ReadJson( JsonReader reader, Type objectType,  object existingValue,JsonSerializer serializer )
         {
+            if( reader.TokenType == JsonToken.Null )
+            {
+                return null;
+            }
+
             SwrveData<T> retval = new SwrveData<T>();
 
 		    while( reader.Read() )
