@@ -27,7 +27,7 @@ namespace SportsData
 			JToken overrideKeyToken = parent [OverrideKey];
 
 			// only attempt an override at *this* level if we have an override key available
-            if (!String.IsNullOrEmpty(overrideKeyToken.Value<string>()))
+            if (overrideKeyToken != null && !String.IsNullOrEmpty(overrideKeyToken.Value<string>()))
             {
 				// Local tuning or otherwise
                 JToken overridesSet = parent [OverridesKey];
