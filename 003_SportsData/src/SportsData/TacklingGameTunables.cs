@@ -66,8 +66,7 @@ namespace SportsData {
 			// read the json stream unrtil we don't have anything left or we reach the end of the object.
 			while( reader.Read() && reader.TokenType != JsonToken.EndObject ) {
 				if( reader.TokenType == JsonToken.PropertyName ) {
-					// This switch has no default branch, so a key not listed here does not have
-					// its value skipped.
+					// A key not listed here has its whole value skipped by the default branch.
 					switch( reader.Value.ToString() ) {
 						case "XMin":
 							self.XMin = JsonDeserializer.DeserializeValue<float>( reader );
@@ -165,6 +164,10 @@ namespace SportsData {
 
 						case "TapCameraLookAtOffset":
 							self.TapCameraLookAtOffset = JsonDeserializer.DeserializeList<float>( reader, objectType, existingValue, serializer ).ToArray();
+							break;
+
+						default:
+							reader.Skip();
 							break;
 					}
 				}
