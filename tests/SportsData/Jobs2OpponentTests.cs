@@ -21,6 +21,9 @@ namespace Tests
             Assert.NotEqual(f.Proxy.userTeam.textureId, team.textureId);
             Assert.NotEqual(f.Proxy.userTeam.paletteId, team.paletteId);
             Assert.NotEqual(f.State._id, pro._id);
+            // A new opponent has played no games yet.
+            Assert.Equal(0, team.record.GamesPlayed);
+            Assert.Equal(0, team.record.Wins + team.record.Draws + team.record.Losses);
             // The same seed makes the same opponent.
             var again = new GameStateProxy(Jobs2MatchTests.Opponent(f, "Pro"));
             Assert.Equal(players.Select(p => p.templateId), again.players[again.userTeam.lineup.players].Select(p => p.templateId));

@@ -192,6 +192,10 @@ namespace SportsData
 			// The three MatchResult values are filled in random order; the last takes whatever
 			// game count remains.
 			int[] outcomes = apiParams.r.Permutation(0, 2, 3);
+			if (maxGames <= 0)
+			{
+				return;
+			}
 			for (int i = 0; i < outcomes.Length; ++i)
 			{
 				if (i == outcomes.Length - 1)
