@@ -581,6 +581,7 @@ namespace SportsData
 		/// </summary>
 		public void ApplyPalette(TeamTextureData colorPalette)
 		{
+			dirty = true;
 			for(int i=0; i<colorPalette.Length; i++)
 			{
                 this[i].ApplyPalette(colorPalette[i]);
