@@ -239,7 +239,7 @@ namespace SportsData {
         /// must be set.
         /// </summary>
         public void Archive(string key) {
-            var state = tournaments[key];
+            var state = this[key];
             archive.Add(state);
 
             tournaments.Remove(key);
