@@ -21,15 +21,19 @@ namespace SportsData
 		{
 			TutorialDialogData tmp = new TutorialDialogData();
 			
-			// A null token anywhere before the first string makes the whole dialog null.
+			// A null token before the array starts makes the whole dialog null.
+			bool inArray = reader.TokenType == JsonToken.StartArray;
 			while( reader.Read() )
 			{
-				if( reader.TokenType == JsonToken.Null )
+				if( reader.TokenType == JsonToken.StartArray )
+					inArray = true;
+				
+				if( reader.TokenType == JsonToken.Null && !inArray )
 					return null;
 				
-				if( reader.TokenType == JsonToken.String )
+				if( reader.TokenType == JsonToken.String || reader.TokenType == JsonToken.Null )
 				{
-					// All seven values are read in one pass once the first string token is seen. A
+					// All seven values are read in one pass once the first element token is seen. A
 					// reordered, shorter or longer array shifts every later field.
 					tmp.Title = JsonDeserializer.ConvertValue<String>( reader );
 					tmp.TopMessage = JsonDeserializer.DeserializeValue<String>( reader );
