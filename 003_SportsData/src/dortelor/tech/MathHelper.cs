@@ -15,8 +15,8 @@ namespace dortelor.tech
 
 		public static int RoundToInt(float val)
 		{
-			// Rounds half up only for non-negative values: 2.5 gives 3, but -2.5 truncates to -2.
-			return (int)(val + 0.5f);
+			// Rounds half up: 2.5 gives 3, and -2.5 gives -2.
+			return (int)Math.Floor(val + 0.5f);
 		}
 
 		public static float Lerp(float x, float y, float a)
