@@ -305,6 +305,7 @@ namespace SportsData
 		{
 			JsonSerializerSettings serializerSettings = new JsonSerializerSettings();
 			serializerSettings.TypeNameHandling = TypeNameHandling.Auto;
+			serializerSettings.Binder = new SerializerSettings.TuningTypeBinder();
 			CombinedCharacterData data = JsonConvert.DeserializeObject<CombinedCharacterData>(json, serializerSettings);
 			data.assetWrangler = assetWrangler;
 			data.textureWrangler = textureWrangler;

@@ -14,7 +14,7 @@ namespace SportsData {
         static JsonSerializerSettings _deserializerSettings;
         static readonly object padlock = new object();
 
-        private sealed class TuningTypeBinder : SerializationBinder {
+        internal sealed class TuningTypeBinder : SerializationBinder {
 
             readonly DefaultSerializationBinder inner = new DefaultSerializationBinder();
 
