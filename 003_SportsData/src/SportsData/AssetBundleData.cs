@@ -77,6 +77,8 @@ namespace SportsData
 
         public override object ReadJson( JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer )
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             return AssetBundleData.ReadJson( reader, objectType, existingValue, serializer );
         }
 

@@ -486,6 +486,8 @@ namespace SportsData
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return ClientDisplayData.ReadJson(reader, objectType, existingValue, serializer);
 		}
 

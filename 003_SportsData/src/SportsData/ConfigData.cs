@@ -381,6 +381,8 @@ namespace SportsData
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return CardPacksData.ReadJson(reader, objectType, existingValue, serializer);
 		}
 

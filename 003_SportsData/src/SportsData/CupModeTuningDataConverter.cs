@@ -16,6 +16,8 @@ namespace SportsData
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return SwrveableCupModeTunables.ReadJson(reader, objectType, existingValue, serializer);
 		}
 
@@ -38,6 +40,8 @@ namespace SportsData
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return CupModeTuningData.ReadJson(reader, objectType, existingValue, serializer);
 		}
 

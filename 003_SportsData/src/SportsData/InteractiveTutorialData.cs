@@ -441,6 +441,8 @@ namespace SportsData
 		// JSON: ReadJson()
 		//================================================================================
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return InteractiveTutorials.ReadJson( reader, objectType, existingValue, serializer );
 		}
 		

@@ -20,6 +20,8 @@ namespace SportsData
 		
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return SwrveableTunables<SwrveableInteractivityTunables, InteractivityTunables>.ReadJson(reader, objectType, existingValue, serializer);
 		}
 		

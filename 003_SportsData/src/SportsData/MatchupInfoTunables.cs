@@ -140,6 +140,8 @@ namespace SportsData
 
     public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
     {
+      if (reader.TokenType == JsonToken.Null)
+        return null;
       return MatchupInfoTunables.ReadJson(reader, objectType, existingValue, serializer);
     }
 

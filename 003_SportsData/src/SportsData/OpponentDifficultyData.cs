@@ -251,6 +251,8 @@ namespace SportsData
 
     public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
     {
+      if (reader.TokenType == JsonToken.Null)
+        return null;
       return OpponentDifficultyData.ReadJson(reader, objectType, existingValue, serializer);
     }
 
@@ -269,6 +271,8 @@ namespace SportsData
 
     public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
     {
+      if (reader.TokenType == JsonToken.Null)
+        return null;
       return SwrveableOpponentDifficultyTunables.ReadJson(reader, objectType, existingValue, serializer);
     }
 

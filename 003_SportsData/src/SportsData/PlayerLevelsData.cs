@@ -459,6 +459,8 @@ namespace SportsData
 
         public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
+            if (reader.TokenType == Newtonsoft.Json.JsonToken.Null)
+                return null;
             return PlayerRegionsData.ReadJson(reader, objectType, existingValue, serializer);
         }
 

@@ -110,6 +110,8 @@ namespace SportsData
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             return RewardBundleTypes.ReadJson(reader, objectType, existingValue, serializer);
         }
 
@@ -440,6 +442,8 @@ namespace SportsData
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             return SportsData.PricesData.ReadJson(reader, objectType, existingValue, serializer);
         }
 

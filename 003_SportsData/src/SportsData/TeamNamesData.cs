@@ -71,6 +71,8 @@ namespace SportsData
 
 		public override object ReadJson( JsonReader reader, Type objectType,  object existingValue,JsonSerializer serializer )
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			return TeamNamesData.ReadJson(reader, objectType, existingValue, serializer);
 		}
 
