@@ -46,6 +46,18 @@ namespace Tests
             return sent;
         }
 
+        /// <summary>
+        /// What the client sends after starting the daily reward cycle and claiming its reward.
+        /// </summary>
+        private static JObject SendDailyRewardClaim(SportsDataFixture f)
+        {
+            SportsDataFixture.At(SportsDataFixture.Start.AddMinutes(1), () => {
+                f.Do(TransformApi.StartDailyRewardCycle, new TransformApi.StartDailyRewardCycleParams());
+                f.Do(TransformApi.ClaimDailyReward, new TransformApi.ClaimDailyRewardParams());
+            });
+            return JObject.Parse(Send(f));
+        }
+
         private static JObject Validate(string transaction, object tuning, DateTime at)
         {
             var output = new MemoryStream();
@@ -93,11 +105,7 @@ namespace Tests
         {
             object tuning = ServerTuning();
             var f = new SportsDataFixture();
-            SportsDataFixture.At(SportsDataFixture.Start.AddMinutes(1), () => {
-                f.Do(TransformApi.StartDailyRewardCycle, new TransformApi.StartDailyRewardCycleParams());
-                f.Do(TransformApi.ClaimDailyReward, new TransformApi.ClaimDailyRewardParams());
-            });
-            JObject sent = JObject.Parse(Send(f));
+            JObject sent = SendDailyRewardClaim(f);
             var balance = (JObject)sent["ResultState"]["user"]["currency"]["balance"];
             var standard = balance.Properties().First(c => Enum.Parse<CurrencyType>(c.Name) == CurrencyType.Standard);
             standard.Value = (int)standard.Value + 1000;
@@ -122,12 +130,8 @@ namespace Tests
         {
             object tuning = ServerTuning();
             var f = new SportsDataFixture();
-            SportsDataFixture.At(SportsDataFixture.Start.AddMinutes(1), () => {
-                f.Do(TransformApi.StartDailyRewardCycle, new TransformApi.StartDailyRewardCycleParams());
-                f.Do(TransformApi.ClaimDailyReward, new TransformApi.ClaimDailyRewardParams());
-            });
+            JObject sent = SendDailyRewardClaim(f);
             // Without the cycle started first, the claim throws on the server.
-            JObject sent = JObject.Parse(Send(f));
             ((JArray)sent["Transforms"]).RemoveAt(1);
             var handlers = typeof(CurrencyData).GetField("onCurrencyBalaceChanged", BindingFlags.NonPublic | BindingFlags.Static);
             int before = ((Delegate)handlers.GetValue(null))?.GetInvocationList().Length ?? 0;
