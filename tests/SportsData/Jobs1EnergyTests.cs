@@ -47,8 +47,8 @@ namespace Tests
             SportsDataFixture.At(t, () => bought = f.Do(TransformApi.PurchaseEnergy, refill));
             Assert.True(bought);
             Assert.Equal(30, f.Balance(CurrencyType.Premium));
-            // A refill adds a full bar to the 2 recharged by then.
-            Assert.Equal(12, GameEnergy(f, t).energyLevel);
+            // A refill tops up the 2 recharged by then to the max, adding no full bar on top.
+            Assert.Equal(10, GameEnergy(f, t).energyLevel);
 
             SportsDataFixture.At(t, () => f.Do(TransformApi.PurchaseEnergy, refill));
             string before = Jobs1StoreTests.Docs(f);

@@ -72,6 +72,20 @@ namespace Tests
         }
 
         [Fact]
+        public void RewardsCreatedTwiceFromOneLadderEntryGiveTheSameEnergy()
+        {
+            var f = new SportsDataFixture();
+            var entry = new LadderReward
+            {
+                Energy = new Dictionary<EnergyType, int> { { EnergyType.GameEnergy, 2 } },
+                EnergyWeightedAmounts = new Dictionary<EnergyType, SortedDictionary<string, int>> { { EnergyType.GameEnergy, new SortedDictionary<string, int> { { "3", 1 } } } }
+            };
+            Assert.Equal(5, GeneralReward.CreateFromLadderReward(f.Params, f.State, entry).Energy[EnergyType.GameEnergy]);
+            Assert.Equal(5, GeneralReward.CreateFromLadderReward(f.Params, f.State, entry).Energy[EnergyType.GameEnergy]);
+            Assert.Equal(2, entry.Energy[EnergyType.GameEnergy]);
+        }
+
+        [Fact]
         public void CalculateCardDuplicatesGroupsSpecificMysteryAndBoostCards()
         {
             var f = new SportsDataFixture();

@@ -28,10 +28,11 @@ namespace SportsData
 				case "EnergyRefill":
                     {
                         int max = getEnergyDataByType().GetEnergyMaxValue(apiParams.tuning);
-                        // Sets the level to current plus max, so a refill adds a full bar on top
-                        // of what remains. For example, 3 remaining with a max of 10 gives 13.
-                        int deltaToMax = getEnergyDataByType().GetCurrentEnergyData(apiParams.tuning, apiParams.time).energyLevel;
-                        getEnergyDataByType().SetEnergyLevel(gameState._id, apiParams, deltaToMax + max, apiParams.time);
+                        // Sets the level to max, as RefillEnergy does: current plus the delta to
+                        // max. For example, 3 remaining with a max of 10 gives 10.
+                        int current = getEnergyDataByType().GetCurrentEnergyData(apiParams.tuning, apiParams.time).energyLevel;
+                        int deltaToMax = max - current;
+                        getEnergyDataByType().SetEnergyLevel(gameState._id, apiParams, current + deltaToMax, apiParams.time);
                         break;
                     }
 				case "EnergyIncrement":

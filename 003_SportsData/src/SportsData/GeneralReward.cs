@@ -255,9 +255,9 @@ namespace SportsData
 
         /// <summary>
         /// Builds a reward by resolving ladder card entries into concrete cards and merging a
-        /// generated card pack into the totals. Nothing is granted here. Currency, Energy and
-        /// EnergyExtension are taken from the ladder reward by reference, so the merges below also
-        /// change those dictionaries.
+        /// generated card pack into the totals. Nothing is granted here. Currency and Energy are
+        /// copied, so the merges below leave the ladder reward's dictionaries as they are;
+        /// EnergyExtension is taken by reference.
         /// </summary>
         public static GeneralReward CreateFromLadderReward(ApiParams apiParams, GameStateData gameState, LadderReward reward)
         {
@@ -266,8 +266,8 @@ namespace SportsData
             result.Id = reward.Id;
             result.Title = reward.Title;
 
-            result.Currency = reward.Currency;
-            result.Energy = reward.Energy;
+            result.Currency = reward.Currency != null ? new Dictionary<CurrencyType, int>(reward.Currency) : null;
+            result.Energy = reward.Energy != null ? new Dictionary<EnergyType, int>(reward.Energy) : null;
             result.EnergyExtension = reward.EnergyExtension;
 
             result.PlayerCards = new List<PlayerData>();

@@ -75,9 +75,8 @@ namespace SportsData
             }
             case "PlayerOverrides":
             {
-              // The override dictionary is handed the Gaussian parameter reader as its value
-              // reader.
-              data.PlayerOverrides = TeamSlotTypesDict<RandomTeamOverride>.ReadJson(reader, objectType, existingValue, serializer, RandomExtensions.GaussianParams.ReadJson);
+              // Each override value is read by the serializer as a RandomTeamOverride.
+              data.PlayerOverrides = TeamSlotTypesDict<RandomTeamOverride>.ReadJson(reader, objectType, existingValue, serializer, null);
               break;
             }
             default:
