@@ -143,11 +143,12 @@ public class UIScreen_DailyChallenges : UIScreen
     {
         while (true)
         {
-            // At one second or less, RestartScreen tears down and rebuilds the list;
-            // OnPreTransitionOut stops every coroutine, including this one, and OnSetup starts a
-            // fresh loop.
+            // At one second or less, the last second is waited out, then RestartScreen tears
+            // down and rebuilds the list; OnPreTransitionOut stops every coroutine, including
+            // this one, and OnSetup starts a fresh loop that no longer sees the same time left.
             if (_dailyChallengeModel.GetTimeRemaining().TotalSeconds <= 1)
             {
+                yield return new WaitForSeconds(1f);
                 RestartScreen();
             }
             

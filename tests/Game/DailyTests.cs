@@ -88,6 +88,22 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void OpenedInTheLastSecondBeforeTheResetTheScreenWaitsItOut()
+        {
+            using (GameBoot boot = new GameBoot())
+            {
+                IDailyChallenge model = InterfaceInjector.GetInterface<IDailyChallenge>();
+                model.GetTodaysChallenges();
+                using (new ServerTime.FreezeGun(ServerTime.UtcNow + model.GetTimeRemaining() - System.TimeSpan.FromSeconds(0.5)))
+                {
+                    Assert.Equal(3, Open().Length);
+                    GameBoot.Step(90);
+                    Assert.Equal("00:00:00", Label("TimeLeftTime"));
+                }
+            }
+        }
+
+        [Fact]
         public void AllClaimedShowsTheCoverAndTheNextChallengesTimer()
         {
             using (GameBoot boot = new GameBoot())

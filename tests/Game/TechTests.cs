@@ -40,6 +40,15 @@ namespace Tests.Game
             Assert.Equal(4, ObjectPool.Count(prefab));
             Assert.Equal(4, recycled);
 
+            // Below maxSize, a pool whose idle items were all destroyed grows instead of running out.
+            var other = Prefab("Other").AddComponent<RotationBehaviour>();
+            ObjectPool.CreatePool(other, new ObjectPool.LifetimeRules { requestedPoolSize = 1, maxSize = 2 });
+            var idle = other.Spawn();
+            idle.Recycle();
+            Object.Destroy(idle.gameObject);
+            Step();
+            Assert.NotNull(other.Spawn());
+
             ObjectPool.Clear();
             Step();
             Assert.False(ObjectPool.Exists(prefab));

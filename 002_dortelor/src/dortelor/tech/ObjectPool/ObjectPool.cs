@@ -301,7 +301,9 @@ namespace dortelor.tech.ObjectPool
 
                         return obj;
                     } 
-                } else if (instance.prefabLifetimeRules[prefab].requestedPoolSize < instance.prefabLifetimeRules[prefab].maxSize) {
+                }
+                // Also reached when the stack held only destroyed objects.
+                if (instance.prefabLifetimeRules[prefab].requestedPoolSize < instance.prefabLifetimeRules[prefab].maxSize) {
                     ExpandPool(prefab, 1);
 
                     // only one deep recursion should happen here
