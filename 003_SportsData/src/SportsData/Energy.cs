@@ -28,11 +28,9 @@ namespace SportsData
 				case "EnergyRefill":
                     {
                         int max = getEnergyDataByType().GetEnergyMaxValue(apiParams.tuning);
-                        // Sets the level to max, as RefillEnergy does: current plus the delta to
-                        // max. For example, 3 remaining with a max of 10 gives 10.
-                        int current = getEnergyDataByType().GetCurrentEnergyData(apiParams.tuning, apiParams.time).energyLevel;
-                        int deltaToMax = max - current;
-                        getEnergyDataByType().SetEnergyLevel(gameState._id, apiParams, current + deltaToMax, apiParams.time);
+                        // Sets the level to max, as RefillEnergy does. For example, 3 remaining
+                        // with a max of 10 gives 10.
+                        getEnergyDataByType().SetEnergyLevel(gameState._id, apiParams, max, apiParams.time);
                         break;
                     }
 				case "EnergyIncrement":
