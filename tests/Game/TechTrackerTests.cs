@@ -23,12 +23,12 @@ namespace Tests.Game
             ObjectTracker.instance.TakeSample("boot", "start");
             var big = new Texture2D(64, 64) { name = "big" };
             ObjectTracker.instance.TakeSample("boot", "end");
-            ObjectTracker.instance.Compare("boot", "match");
+            ObjectTracker.instance.Compare("boot", "match", showTop: -1);
             Application.logMessageReceived -= keep;
 
             int compared = logs.FindIndex(l => l.Contains("match Compare match_boot01"));
             Assert.True(compared >= 0);
-            Assert.Contains(logs.Skip(compared), l => l.Contains("UnityEngine.Texture2D") && l.EndsWith("16 kb"));
+            Assert.Contains(logs.Skip(compared), l => l.Contains("UnityEngine.Texture2D           big ") && l.EndsWith("16 kb"));
             string dir = Path.Combine(Application.temporaryCachePath, "ObjectTracker", "memory");
             string csv = Directory.GetFiles(dir, "*memory.csv").OrderBy(File.GetLastWriteTimeUtc).Last();
             for (int i = 0; i < 100 && !ReadShared(csv).Contains("end_boot2"); i++) Thread.Sleep(20);
@@ -46,14 +46,15 @@ namespace Tests.Game
             Assert.True(MemoryUtil.GetGCHeapSize() >= MemoryUtil.GetGCFreeBytes());
             Object.Destroy(big);
 
-            // The texture freed since the last sample shows as shrinkage.
+            // The texture freed since the last sample shows as shrinkage in its own line (other
+            // tests' objects may change the type's total in the same frame).
             Step();
             logs.Clear();
             Application.logMessageReceived += keep;
             ObjectTracker.instance.TakeSample("boot", "freed");
-            ObjectTracker.instance.Compare("boot", "after");
+            ObjectTracker.instance.Compare("boot", "after", showTop: -1);
             Application.logMessageReceived -= keep;
-            Assert.Contains(logs, l => l.Contains("UnityEngine.Texture2D") && l.EndsWith("-16 kb"));
+            Assert.Contains(logs, l => l.Contains("UnityEngine.Texture2D           big ") && l.EndsWith("-16 kb"));
         }
 
         private static string ReadShared(string path)
