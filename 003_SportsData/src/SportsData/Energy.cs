@@ -27,10 +27,8 @@ namespace SportsData
                 case "EventEnergy_Refill":
 				case "EnergyRefill":
                     {
-                        int max = getEnergyDataByType().GetEnergyMaxValue(apiParams.tuning);
-                        // Sets the level to max, as RefillEnergy does. For example, 3 remaining
-                        // with a max of 10 gives 10.
-                        getEnergyDataByType().SetEnergyLevel(gameState._id, apiParams, max, apiParams.time);
+                        // Sets the level to max. For example, 3 remaining with a max of 10 gives 10.
+                        getEnergyDataByType().RefillEnergy(gameState._id, apiParams);
                         break;
                     }
 				case "EnergyIncrement":
